@@ -596,7 +596,7 @@ namespace Valrelio.EduApp32
                                             {
                                                 isDispRailAddButton = false;
                                             }
-                                            else if (targetRail.railType == RAIL_TYPE.R2)
+                                            else if (targetRail.railType == RAIL_TYPE.S0)
                                             {
                                                 isDispRailAddButton = true;
                                             }
@@ -1435,7 +1435,7 @@ namespace Valrelio.EduApp32
 
             switch (target.railType)
             {
-                case RAIL_TYPE.R2:
+                case RAIL_TYPE.S0:
                     child.parent = target.transform.Find("AxisOfRotation/S0");
                     break;
                 case RAIL_TYPE.S1:

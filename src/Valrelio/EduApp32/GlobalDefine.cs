@@ -36,8 +36,10 @@ public enum RAIL_TYPE
     S2,     // STRIGHT_TWO
 }
 
-
-
+public enum DIRECTION
+{
+    E, NE, N, NW, W, SW, S, SE
+}
 
 public enum SIGHT_FX_TYPE
 {

@@ -42,7 +42,7 @@ namespace Valrelio.EduApp32
 	        case DESTINATION.STRAIGHT:
 	            if (_from == DIRECTION.E || _from == DIRECTION.N || _from == DIRECTION.W || _from == DIRECTION.S) // y = x
 	            {
-	                return isShort ? RAIL_TYPE.S0_SHORT : RAIL_TYPE.S0;
+	                return isShort ? RAIL_TYPE.S2 : RAIL_TYPE.S0;
 	            } else {
 	                return RAIL_TYPE.S1;
 	            }
