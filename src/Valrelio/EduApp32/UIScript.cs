@@ -1329,6 +1329,7 @@ namespace Valrelio.EduApp32 {
 		}
 
 		void _hideLoadingPanel() {
+			if (!dispLoadingPanel) return;
 			LoadingObj loadObj = LoadingPanel.transform.GetComponentInChildren<LoadingObj>();
 			loadObj.ObjAnimationPause();
 			NGUITools.SetActive(LoadingPanel, false);

@@ -1,0 +1,418 @@
+// Small helpers the scene builders share: objects by path, components, fields by name (the inspector's
+// serialized values, private ones too), NGUI widgets and buttons wired to their handlers, the UI root
+// with its camera, and the 3-D pieces every play scene has (floor, light, orbit cameras, builders).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Valrelio.EduApp32;
+
+namespace EduApp32.Host.Scenes
+{
+	public static class SceneKit
+	{
+		public const int UILayer = 5;
+		public const int FloorLayer = 11;
+
+		/// <summary>UI roots sit far from the 3-D world, so no world ray meets a widget collider.</summary>
+		public static readonly Vector3 UIRootPosition = new Vector3(10000f, 0f, 0f);
+		public const int ManualHeight = 750;
+
+		/// <summary>The three UI languages the scripts read ({LANG} of the inventory).</summary>
+		public static readonly string[] Langs = { "JA", "EN", "zh_TW" };
+
+		// ---------------------------------------------------------------- objects and fields
+
+		/// <summary>
+		/// The object at "a/b/c" below root (scene root when null), created where missing, with
+		/// local position 0, rotation identity and scale 1; children take the parent's layer.
+		/// </summary>
+		public static GameObject Obj(GameObject root, string path)
+		{
+			GameObject cur = root;
+			foreach (string part in path.Split('/'))
+			{
+				GameObject next = null;
+				if (cur != null)
+				{
+					Transform t = cur.transform.Find(part);
+					if (t != null)
+					{
+						next = t.gameObject;
+					}
+				}
+				if (next == null)
+				{
+					next = new GameObject(part);
+					if (cur != null)
+					{
+						next.transform.parent = cur.transform;
+						next.layer = cur.layer;
+					}
+					next.transform.localPosition = Vector3.zero;
+					next.transform.localRotation = Quaternion.identity;
+					next.transform.localScale = Vector3.one;
+				}
+				cur = next;
+			}
+			return cur;
+		}
+
+		public static GameObject Obj(string path)
+		{
+			return Obj(null, path);
+		}
+
+		/// <summary>The component of that type on the object, added when missing.</summary>
+		public static T Add<T>(GameObject go) where T : Component
+		{
+			T c = go.GetComponent<T>();
+			if (c == null)
+			{
+				c = go.AddComponent<T>();
+			}
+			return c;
+		}
+
+		/// <summary>Sets a field or property by name (private and inherited too); throws when there is none.</summary>
+		public static void Set(object target, string member, object value)
+		{
+			if (!TrySet(target, member, value))
+			{
+				throw new MissingMemberException(target.GetType().Name, member);
+			}
+		}
+
+		/// <summary>Sets a field or property by name when the type has it; false when it has not.</summary>
+		public static bool TrySet(object target, string member, object value)
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(member, flags);
+				if (f != null)
+				{
+					f.SetValue(target, value);
+					return true;
+				}
+				PropertyInfo p = t.GetProperty(member, flags);
+				if (p != null && p.CanWrite)
+				{
+					p.SetValue(target, value);
+					return true;
+				}
+			}
+			return false;
+		}
+
+		public static void Pos(GameObject go, float x, float y, float z = 0f)
+		{
+			go.transform.localPosition = new Vector3(x, y, z);
+		}
+
+		public static GameObject Off(GameObject go)
+		{
+			go.SetActive(false);
+			return go;
+		}
+
+		// ---------------------------------------------------------------- NGUI widgets
+
+		public static UIWidget Widget(GameObject parent, string path, float x = 0f, float y = 0f, int w = 100, int h = 100)
+		{
+			GameObject go = Obj(parent, path);
+			Pos(go, x, y);
+			UIWidget widget = Add<UIWidget>(go);
+			widget.width = w;
+			widget.height = h;
+			return widget;
+		}
+
+		public static UISprite Sprite(GameObject parent, string path, string spriteName, float x = 0f, float y = 0f, int w = 100, int h = 100)
+		{
+			GameObject go = Obj(parent, path);
+			Pos(go, x, y);
+			UISprite s = Add<UISprite>(go);
+			s.spriteName = spriteName;
+			s.width = w;
+			s.height = h;
+			return s;
+		}
+
+		public static UILabel Label(GameObject parent, string path, string text, float x = 0f, float y = 0f, int w = 300, int h = 40)
+		{
+			GameObject go = Obj(parent, path);
+			Pos(go, x, y);
+			UILabel l = Add<UILabel>(go);
+			l.text = text;
+			l.width = w;
+			l.height = h;
+			return l;
+		}
+
+		/// <summary>
+		/// A button: sprite, collider the size of the widget (so UICamera can hit it) and UIButton whose
+		/// onClick calls target.method, as the scene's inspector wires it. target null: no handler.
+		/// </summary>
+		public static UIButton Button(GameObject parent, string path, MonoBehaviour target, string method, float x, float y, int w = 110, int h = 80, string sprite = null)
+		{
+			GameObject go = Obj(parent, path);
+			Pos(go, x, y);
+			UISprite s = Add<UISprite>(go);
+			s.spriteName = sprite ?? go.name;
+			s.width = w;
+			s.height = h;
+			Collider(go, w, h);
+			UIButton b = Add<UIButton>(go);
+			b.normalSprite = s.spriteName;
+			if (target != null && method != null)
+			{
+				b.onClick.Add(new EventDelegate(target, method));
+			}
+			return b;
+		}
+
+		/// <summary>A hold-type control: press and release call the two handlers (NGUI's UIEventTrigger).</summary>
+		public static UIEventTrigger Hold(GameObject parent, string path, MonoBehaviour target, string pressMethod, string releaseMethod, float x, float y, int w = 90, int h = 90)
+		{
+			GameObject go = Obj(parent, path);
+			Pos(go, x, y);
+			UISprite s = Add<UISprite>(go);
+			s.spriteName = go.name;
+			s.width = w;
+			s.height = h;
+			Collider(go, w, h);
+			UIEventTrigger t = Add<UIEventTrigger>(go);
+			t.onPress.Add(new EventDelegate(target, pressMethod));
+			t.onRelease.Add(new EventDelegate(target, releaseMethod));
+			return t;
+		}
+
+		public static BoxCollider Collider(GameObject go, float w, float h)
+		{
+			BoxCollider c = Add<BoxCollider>(go);
+			c.center = Vector3.zero;
+			c.size = new Vector3(w, h, 1f);
+			return c;
+		}
+
+		/// <summary>A TweenPosition from/to (local pixels) whose onFinished calls target.method (none when null).</summary>
+		public static TweenPosition Tween(GameObject go, Vector3 from, Vector3 to, float duration, MonoBehaviour target, string method)
+		{
+			TweenPosition tw = Add<TweenPosition>(go);
+			tw.from = from;
+			tw.to = to;
+			tw.duration = duration;
+			go.transform.localPosition = from;
+			if (target != null && method != null)
+			{
+				tw.onFinished.Add(new EventDelegate(target, method));
+			}
+			return tw;
+		}
+
+		public static UIGrid Grid(GameObject parent, string path, float cellWidth, float cellHeight, int maxPerLine)
+		{
+			GameObject go = Obj(parent, path);
+			UIGrid g = Add<UIGrid>(go);
+			g.cellWidth = cellWidth;
+			g.cellHeight = cellHeight;
+			g.maxPerLine = maxPerLine;
+			return g;
+		}
+
+		// ---------------------------------------------------------------- roots, cameras, world
+
+		/// <summary>
+		/// The NGUI root: UIRoot (manualHeight 750), scaled so one unit is one pixel of a 750-high
+		/// screen, and a child "Camera" (orthographic, size 1) with UICamera, all on the UI layer.
+		/// </summary>
+		public static GameObject UIRootObject(string name, out Camera uiCamera)
+		{
+			GameObject root = new GameObject(name);
+			root.layer = UILayer;
+			root.transform.position = UIRootPosition;
+			root.transform.localScale = Vector3.one * (2f / ManualHeight);
+			UIRoot r = root.AddComponent<UIRoot>();
+			r.manualHeight = ManualHeight;
+
+			GameObject camGO = Obj(root, "Camera");
+			Pos(camGO, 0f, 0f, -500f);
+			uiCamera = camGO.AddComponent<Camera>();
+			uiCamera.orthographicSize = 1f;
+			TrySet(uiCamera, "orthographic", true);
+			TrySet(uiCamera, "nearClipPlane", -10f);
+			TrySet(uiCamera, "farClipPlane", 10f);
+			TrySet(uiCamera, "depth", 1f);
+			camGO.AddComponent<UICamera>();
+			return root;
+		}
+
+		public static Light DirectionalLight(GameObject parent, string path)
+		{
+			GameObject go = Obj(parent, path);
+			go.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
+			Light light = go.AddComponent<Light>();
+			light.shadows = LightShadows.None;
+			return light;
+		}
+
+		/// <summary>
+		/// The floor on layer 11: "BG" covering Define.FLOOR_SIZE (250 x 250) centred on the origin, its
+		/// top just below y = 0 so nothing standing on the ground touches it, and optionally a wide
+		/// "touchFloor" plane at y = -2 (GameController moves it up to a stacked piece's height).
+		/// </summary>
+		public static GameObject Floor(bool withTouchFloor, out GameObject touchFloor)
+		{
+			GameObject bg = Obj("BG");
+			bg.layer = FloorLayer;
+			BoxCollider c = bg.AddComponent<BoxCollider>();
+			c.center = new Vector3(0f, -0.1f, 0f);
+			c.size = new Vector3(Define.FLOOR_SIZE_X, 0.1f, Define.FLOOR_SIZE_Z);
+
+			touchFloor = null;
+			if (withTouchFloor)
+			{
+				touchFloor = Obj("touchFloor");
+				touchFloor.layer = FloorLayer;
+				touchFloor.transform.position = new Vector3(0f, -2f, 0f);
+				BoxCollider t = touchFloor.AddComponent<BoxCollider>();
+				t.center = Vector3.zero;
+				t.size = new Vector3(1000f, 0.1f, 1000f);
+			}
+
+			// Walls just outside the floor: rail tips and the new-rail ghost refuse to reach them.
+			GameObject walls = Obj("Walls");
+			float half = Define.FLOOR_SIZE_X * 0.5f;
+			Wall(walls, new Vector3(half + 1.5f, 2f, 0f), new Vector3(2f, 8f, Define.FLOOR_SIZE_Z + 6f));
+			Wall(walls, new Vector3(-half - 1.5f, 2f, 0f), new Vector3(2f, 8f, Define.FLOOR_SIZE_Z + 6f));
+			Wall(walls, new Vector3(0f, 2f, half + 1.5f), new Vector3(Define.FLOOR_SIZE_X + 6f, 8f, 2f));
+			Wall(walls, new Vector3(0f, 2f, -half - 1.5f), new Vector3(Define.FLOOR_SIZE_X + 6f, 8f, 2f));
+			return bg;
+		}
+
+		static void Wall(GameObject parent, Vector3 pos, Vector3 size)
+		{
+			GameObject w = new GameObject("WallCollider");
+			w.layer = Prefabs.WallLayer;
+			w.transform.parent = parent.transform;
+			w.transform.position = pos;
+			BoxCollider c = w.AddComponent<BoxCollider>();
+			c.isTrigger = true;
+			c.size = size;
+		}
+
+		/// <summary>
+		/// The three orbit cameras of the play scenes, sharing one Target at the origin: 0 edit (rail),
+		/// 1 play, 2 drive (orbit off: GameController parents it under the lead wagon).
+		/// </summary>
+		public static Camera[] OrbitCameras()
+		{
+			GameObject target = Obj("OrbitTarget");
+			string[] names = { "Main Camera", "PlayCamera", "DriveCamera" };
+			Camera[] cams = new Camera[3];
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject go = Obj(names[i]);
+				go.transform.position = new Vector3(0f, 94f, -34f);
+				go.transform.rotation = Quaternion.Euler(70f, 0f, 0f);
+				Camera cam = go.AddComponent<Camera>();
+				cam.fieldOfView = 60f;
+				TrySet(cam, "nearClipPlane", 0.3f);
+				TrySet(cam, "farClipPlane", 2000f);
+				if (i == 0)
+				{
+					go.tag = "MainCamera";
+				}
+				bl_CameraOrbit1 orbit = go.AddComponent<bl_CameraOrbit1>();
+				orbit.Target = target.transform;
+				orbit.MovementType = CameraMovementType.Normal;
+				orbit.DistanceClamp = new Vector2(5f, 220f);
+				orbit.YLimitClamp = new Vector2(5f, 90f);
+				orbit.initialHorizontal = 0f;
+				orbit.initialVirtical = i == 1 ? 30f : 70f;
+				orbit.initialDistance = 100f;
+				orbit.isOrbitOn = i != 2;
+				cams[i] = cam;
+			}
+			return cams;
+		}
+
+		/// <summary>"Nodes", "HitTest", "Trains", "Sights" and the "Builders" object with PrefabHolder and every builder singleton.</summary>
+		public static PrefabHolder Builders()
+		{
+			GameObject nodes = Obj("Nodes");
+			GameObject hitTest = Obj("HitTest");
+			GameObject trains = Obj("Trains");
+			GameObject sights = Obj("Sights");
+
+			GameObject b = Obj("Builders");
+			PrefabHolder holder = b.AddComponent<PrefabHolder>();
+			Prefabs.FillPrefabHolder(holder);
+			holder.nodeParent = nodes;
+			holder.hitTest = hitTest;
+			holder.trainParent = trains;
+			holder.sightParent = sights;
+			b.AddComponent<RailBuilder>();
+			b.AddComponent<PinBuilder>();
+			b.AddComponent<TrainBuilder>();
+			b.AddComponent<IndependentSightBuilder>();
+			b.AddComponent<ArrowsBuilder>();
+			b.AddComponent<RailBuilderForRailHitTest>();
+			return holder;
+		}
+
+		/// <summary>"SoundManager" with its BGM AudioSource and every clip field filled.</summary>
+		public static SoundManager Sound()
+		{
+			GameObject go = Obj("SoundManager");
+			go.AddComponent<AudioSource>();
+			SoundManager s = go.AddComponent<SoundManager>();
+			Prefabs.FillSoundManager(s);
+			return s;
+		}
+
+		/// <summary>A RenderTexture of that size, made through whichever constructor the engine offers.</summary>
+		public static RenderTexture NewRenderTexture(int w, int h)
+		{
+			foreach (object[] args in new[] { new object[] { w, h, 24 }, new object[] { w, h } })
+			{
+				try
+				{
+					return (RenderTexture)Activator.CreateInstance(typeof(RenderTexture), args);
+				}
+				catch (MissingMethodException)
+				{
+				}
+			}
+			RenderTexture rt = (RenderTexture)Activator.CreateInstance(typeof(RenderTexture), true);
+			TrySet(rt, "width", w);
+			TrySet(rt, "height", h);
+			return rt;
+		}
+
+		/// <summary>
+		/// Unity gives a scene component's serialized List/array/string fields empty values, never null:
+		/// after a scene is built, every root's game components get those defaults where still unset.
+		/// </summary>
+		public static void SerializedDefaults(params GameObject[] roots)
+		{
+			foreach (GameObject go in roots)
+			{
+				Prefabs.Serialized(go);
+			}
+		}
+
+		/// <summary>The language subtree object names for one scene: JA / EN / zh_TW.</summary>
+		public static IEnumerable<string> EachLang()
+		{
+			return Langs;
+		}
+
+		/// <summary>Field-name suffix for a language child: ja, en, zh_TW.</summary>
+		public static string Suffix(string lang)
+		{
+			return lang == "JA" ? "ja" : lang == "EN" ? "en" : "zh_TW";
+		}
+	}
+}
