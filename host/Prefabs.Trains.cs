@@ -20,6 +20,9 @@ namespace EduApp32.Host
 			GameObject wagon = new GameObject("Wagon");
 			Wagon w = Kit.Add<Wagon>(wagon);
 			RailPathController rpc = Kit.Add<RailPathController>(wagon);
+			// Inspector value: a wagon stands still until its train pushes a speed (Train.Update
+			// sends only changes, from 0), so a parked train does not creep at the field's 0.1.
+			rpc.speed = 0f;
 			Prefabs.Serialized(wagon);
 			rpc.OnHanten.AddPersistentListener(w, "OnHanten");
 

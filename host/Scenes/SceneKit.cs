@@ -260,7 +260,7 @@ namespace EduApp32.Host.Scenes
 		/// <summary>
 		/// The floor on layer 11: "BG" covering Define.FLOOR_SIZE (250 x 250) centred on the origin, its
 		/// top just below y = 0 so nothing standing on the ground touches it, and optionally a wide
-		/// "touchFloor" plane at y = -2 (GameController moves it up to a stacked piece's height).
+		/// "touchFloor" plane (object at y = -2, top at 0; GameController moves it up to a stacked piece's height).
 		/// </summary>
 		public static GameObject Floor(bool withTouchFloor, out GameObject touchFloor)
 		{
@@ -277,7 +277,9 @@ namespace EduApp32.Host.Scenes
 				touchFloor.layer = FloorLayer;
 				touchFloor.transform.position = new Vector3(0f, -2f, 0f);
 				BoxCollider t = touchFloor.AddComponent<BoxCollider>();
-				t.center = Vector3.zero;
+				// Its top 2 above the object (y = 0 at rest): raised to a piece's height - 2, drags
+				// of a stacked piece (OnDrag -> SightMove keeps the hit's y) stay at its level.
+				t.center = new Vector3(0f, 1.95f, 0f);
 				t.size = new Vector3(1000f, 0.1f, 1000f);
 			}
 
@@ -401,12 +403,6 @@ namespace EduApp32.Host.Scenes
 			{
 				Prefabs.Serialized(go);
 			}
-		}
-
-		/// <summary>The language subtree object names for one scene: JA / EN / zh_TW.</summary>
-		public static IEnumerable<string> EachLang()
-		{
-			return Langs;
 		}
 
 		/// <summary>Field-name suffix for a language child: ja, en, zh_TW.</summary>

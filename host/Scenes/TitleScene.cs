@@ -2,7 +2,6 @@
 // messages) with its panels and the {LANG} subtrees JA, EN and zh_TW, the buttons wired to TitleScript's
 // handlers, the template and add-pack buttons, "Title_Obj/Stage/Directional Light", the camera that
 // iTween moves up to the lists, the SoundManager and the rating dialog's PleaseListener.
-using System.Collections.Generic;
 using UnityEngine;
 using Valrelio.EduApp32;
 using static EduApp32.Host.Scenes.SceneKit;

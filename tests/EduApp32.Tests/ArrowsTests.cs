@@ -9,7 +9,7 @@ namespace EduApp32.Tests
 {
 	/// <summary>
 	/// Track building with the arrows at a selected pin (jobs 26–27), level crossings (job 42) and
-	/// the scenery highlight (jobs 49–53), in the Game scene opened on an empty saved layout.
+	/// the scenery highlight (jobs 49–53), in the Game scene opened on a saved layout.
 	/// </summary>
 	public class ArrowsTests : IDisposable
 	{
@@ -78,25 +78,20 @@ namespace EduApp32.Tests
 			}
 		}
 
-		/// <summary>
-		/// Lays a straight rail eastwards from start (as a first rail: no drop tween); its pin
-		/// setting then selects the far pin, whose arrows are probed.
-		/// </summary>
-		static void FirstRail(Vector3 start)
-		{
-			RailBuilder.Instance.InstantiateRailObject(start, DIRECTION.W, DESTINATION.STRAIGHT, true);
-		}
-
 		static Rail[] Rails()
 		{
 			return PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>();
 		}
 
-		static Arrows ArrowsAt(Vector3 pos)
+		/// <summary>
+		/// The arrow set at pos whose arrows point along heading (a through pin has two).
+		/// </summary>
+		static Arrows ArrowsAt(Vector3 pos, Vector3 heading)
 		{
 			foreach (Arrows a in PrefabHolder.Instance.hitTest.GetComponentsInChildren<Arrows>())
 			{
-				if (Vector3.Distance(a.transform.position, pos) < 0.01f)
+				if (Vector3.Distance(a.transform.position, pos) < 0.01f
+				 && Vector3.Distance(a.transform.TransformDirection(Vector3.right), heading) < 0.01f)
 				{
 					return a;
 				}
@@ -104,63 +99,11 @@ namespace EduApp32.Tests
 			return null;
 		}
 
-		static bool Shown(Arrows arrows, string holder)
+		static Arrows ArrowsAt(Vector3 pos)
 		{
-			return arrows.transform.Find(holder).gameObject.activeSelf;
+			return ArrowsAt(pos, Vector3.right);
 		}
 
-		string Tap(Arrows arrows, string holder, string collider)
-		{
-			return host.Do("tap " + Kit.IndexedPath(arrows.transform.Find(holder).GetComponentInChildren<Collider>().gameObject));
-		}
-
-		[Fact]
-		public void SelectedPinOffersItsArrowsAndEachBuildsItsRail()
-		{
-			Open(new WorldData());
-			FirstRail(new Vector3(40f, 0f, 0f));
-			host.Wait(1.5f);
-
-			Arrows arrows = ArrowsAt(new Vector3(50f, 0f, 0f));
-			Assert.NotNull(arrows);
-			Assert.True(Shown(arrows, "Forward"));
-			Assert.True(Shown(arrows, "ForwardLeft"));
-			Assert.True(Shown(arrows, "ForwardRight"));
-			Assert.True(Shown(arrows, "ForwardUp"));
-			Assert.False(Shown(arrows, "ForwardDown"));		// ground level: no way down
-
-			string said = Tap(arrows, "Forward", "forward");
-			Assert.Contains("forward", said);
-			host.Wait(1.5f);
-			Assert.Equal(2, Rails().Length);
-			Assert.Contains(Rails(), r => r.railType == RAIL_TYPE.S0 && Vector3.Distance(r.transform.position, new Vector3(50f, 0f, 0f)) < 0.01f);
-
-			// The new end pin (60,0,0) is selected next; going up makes a raised pin with a girder.
-			arrows = ArrowsAt(new Vector3(60f, 0f, 0f));
-			Assert.NotNull(arrows);
-			Tap(arrows, "ForwardUp", "forward_up");
-			host.Wait(1.5f);
-			Pin top = null;
-			foreach (Pin p in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>())
-			{
-				if (Vector3.Distance(p.transform.position, new Vector3(80f, 3.5f, 0f)) < 0.1f)
-				{
-					top = p;
-				}
-			}
-			Assert.NotNull(top);
-			Assert.Equal(2, top.level);
-			Assert.True(top.hasGirder);
-
-			// From the raised loose end the way down is offered, the way up is not (a slope hangs there).
-			arrows = ArrowsAt(top.transform.position);
-			Assert.NotNull(arrows);
-			Assert.False(Shown(arrows, "ForwardUp"));
-			Assert.False(Shown(arrows, "ForwardDown"));
-			Assert.True(Shown(arrows, "Forward"));
-			Assert.Equal(0, host.Errors);
-		}
-	
 		static Pin PinAt(Vector3 pos)
 		{
 			foreach (Pin p in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>())
@@ -173,21 +116,92 @@ namespace EduApp32.Tests
 			return null;
 		}
 
+		/// <summary>
+		/// A finger tap on the pin's ball, as the player selects a pin.
+		/// </summary>
+		string TapPin(Vector3 pos)
+		{
+			string said = host.Do("tap " + Kit.IndexedPath(PinAt(pos).transform.Find("Pin/Ball").gameObject));
+			Assert.Contains("/Ball", said.Substring(said.IndexOf("first hit:")));
+			host.Wait(1f);
+			return said;
+		}
+
+		static bool Shown(Arrows arrows, string holder)
+		{
+			return arrows.transform.Find(holder).gameObject.activeSelf;
+		}
+
+		/// <summary>
+		/// A finger tap on one arrow of the set; the host says what the ray met first.
+		/// </summary>
+		string Tap(Arrows arrows, string holder)
+		{
+			string said = host.Do("tap " + Kit.IndexedPath(arrows.transform.Find(holder).GetComponentInChildren<Collider>().gameObject));
+			Assert.Contains("first hit: HitTest/Arrows", said);
+			host.Wait(1f);
+			return said;
+		}
+
+		[Fact]
+		public void SelectedPinOffersItsArrowsAndEachBuildsItsRail()
+		{
+			Open(Line(1));
+			TapPin(new Vector3(50f, 0f, 0f));
+
+			Arrows arrows = ArrowsAt(new Vector3(50f, 0f, 0f));
+			Assert.NotNull(arrows);
+			Assert.True(Shown(arrows, "Forward"));
+			Assert.True(Shown(arrows, "ForwardLeft"));
+			Assert.True(Shown(arrows, "ForwardRight"));
+			Assert.True(Shown(arrows, "ForwardUp"));
+			Assert.False(Shown(arrows, "ForwardDown"));		// ground level: no way down
+
+			Tap(arrows, "Forward");
+			Assert.Equal(2, Rails().Length);
+			Assert.Contains(Rails(), r => r.railType == RAIL_TYPE.S0 && Vector3.Distance(r.transform.position, new Vector3(50f, 0f, 0f)) < 0.01f);
+
+			// The new end pin (60,0,0) is selected next; going up makes a raised pin with a girder.
+			arrows = ArrowsAt(new Vector3(60f, 0f, 0f));
+			Assert.NotNull(arrows);
+			Tap(arrows, "ForwardUp");
+			Pin top = PinAt(new Vector3(80f, 3.5f, 0f));
+			Assert.NotNull(top);
+			Assert.Equal(2, top.level);
+			Assert.True(top.hasGirder);
+
+			// A slope hangs at the raised loose end: no slope straight after it, a straight is fine.
+			arrows = ArrowsAt(top.transform.position);
+			Assert.NotNull(arrows);
+			Assert.False(Shown(arrows, "ForwardUp"));
+			Assert.False(Shown(arrows, "ForwardDown"));
+			Assert.True(Shown(arrows, "Forward"));
+			Assert.Equal(0, host.Errors);
+		}
+
 		[Fact]
 		public void ArrowWhoseRailWouldOverlapAnotherIsNotOffered()
 		{
-			Open(Line(1));
-			// A rail lying where a left curve from (50,0,0) would go, but clear of the straight.
+			Open(Line(2));
+			// A rail lying where a left curve eastwards from (50,0,0) would go, clear of the straights.
 			RailBuilder.Instance.InstantiateRailObject(new Vector3(52f, 0f, 3f), DIRECTION.W, DESTINATION.STRAIGHT, true);
 			host.Wait(1f);
 
-			string said = host.Do("tap " + Kit.IndexedPath(PinAt(new Vector3(50f, 0f, 0f)).transform.Find("Pin/Ball").gameObject));
-			host.Wait(1.5f);
-			Arrows arrows = ArrowsAt(new Vector3(50f, 0f, 0f));
-			Assert.True(arrows != null, said);
-			Assert.False(Shown(arrows, "ForwardLeft"));
-			Assert.True(Shown(arrows, "Forward"));
-			Assert.True(Shown(arrows, "ForwardRight"));
+			// (50,0,0) joins two rails: one arrow set each way, offering only branches beside them.
+			TapPin(new Vector3(50f, 0f, 0f));
+			Arrows east = ArrowsAt(new Vector3(50f, 0f, 0f), Vector3.right);
+			Arrows west = ArrowsAt(new Vector3(50f, 0f, 0f), Vector3.left);
+			Assert.False(Shown(east, "Forward"));		// along the rail already there
+			Assert.False(Shown(east, "ForwardLeft"));	// across the rail at z 3
+			Assert.True(Shown(east, "ForwardRight"));
+			Assert.False(Shown(east, "ForwardUp"));
+			Assert.False(Shown(west, "Forward"));
+			Assert.True(Shown(west, "ForwardLeft"));
+			Assert.True(Shown(west, "ForwardRight"));
+
+			// The branch makes the pin a point.
+			Tap(east, "ForwardRight");
+			Assert.True(PinAt(new Vector3(50f, 0f, 0f)).isPoint());
 			Assert.Equal(0, host.Errors);
 		}
 
@@ -208,13 +222,10 @@ namespace EduApp32.Tests
 			world.pins.Add(b);
 			Open(world);
 
-			string said = host.Do("tap " + Kit.IndexedPath(PinAt(new Vector3(50f, 0f, 0f)).transform.Find("Pin/Ball").gameObject));
-			host.Wait(2f);
+			TapPin(new Vector3(50f, 0f, 0f));
 			Arrows arrows = ArrowsAt(new Vector3(50f, 0f, 0f));
-			Assert.True(arrows != null, said);
 			Assert.True(Shown(arrows, "Forward"));
-			Tap(arrows, "Forward", "forward");
-			host.Wait(1f);
+			Tap(arrows, "Forward");
 
 			Assert.Contains(Rails(), r => r.railType == RAIL_TYPE.S2);
 			Assert.Equal(3, Rails().Length);
@@ -327,8 +338,8 @@ namespace EduApp32.Tests
 			Assert.Single(PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>());
 
 			// A tap on the placed piece selects it again with its highlight and arrows.
-			string said = host.Do("tap " + Kit.IndexedPath(sight.sightCollider.gameObject));
-			Assert.True(area.DispHitAreaObj.enabled, said);
+			host.Do("tap " + Kit.IndexedPath(sight.sightCollider.gameObject));
+			Assert.True(area.DispHitAreaObj.enabled);
 			Assert.True(area.ArrowsObj.activeSelf);
 			Assert.Equal(0, host.Errors);
 		}

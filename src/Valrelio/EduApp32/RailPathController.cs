@@ -122,12 +122,15 @@ namespace Valrelio.EduApp32 {
 					}
 				}
 			}
-			// Only logged. An out-of-range idx still throws on the indexing below.
+			// Only logged. A negative idx still throws on the indexing below.
 			if (idx < 0 || idx > RailPathDefine.PathVecs [targetPath.railTypeI].Length - 1) {
 				Debug.LogError("Error:"+idx);
 			}
 			targetLocalPosition = RailPathDefine.PathVecs [targetPath.railTypeI] [idx];
 			// Interpolation reads idx + 1, so idx must stay at least one below the last point.
+			if (idx > RailPathDefine.PathVecs [targetPath.railTypeI].Length - 2) {
+				idx = RailPathDefine.PathVecs [targetPath.railTypeI].Length - 2;
+			}
 			targetLocalPosition = RailPathDefine.PathVecs [targetPath.railTypeI] [idx] + (distance % RailPathDefine.interval [targetPath.railTypeI]) * (RailPathDefine.PathVecs [targetPath.railTypeI] [idx + 1] - RailPathDefine.PathVecs [targetPath.railTypeI] [idx]).normalized;
 			transform.position = targetPath.cachedTransform.TransformPoint (targetLocalPosition);
 			if (Direction == 1) {

@@ -722,7 +722,7 @@ namespace Valrelio.EduApp32 {
             NGUITools.SetActive(BasicPanel.transform.Find("Common/" + JA_OR_EN + "/Center/Mobile/AddPack/Badge").gameObject, false);
             NGUITools.SetActive(BasicPanel.transform.Find("Common/" + JA_OR_EN + "/Center/Tablet/AddPack/Badge").gameObject, false);
 
-            TitleAddPackButton[] list = AddPackPanel.GetComponentsInChildren<TitleAddPackButton>();
+            TitleAddPackButton[] list = AddPackPanel.GetComponentsInChildren<TitleAddPackButton>(true);
             foreach (TitleAddPackButton o in list) {
                 o.updateDisp();
             }

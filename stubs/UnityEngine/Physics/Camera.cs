@@ -40,9 +40,8 @@ namespace UnityEngine
 			}
 		}
 
-		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
-		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
-		public float aspect { get { float h = Screen.height * rect.height; return h > 0f ? Screen.width * rect.width / h : 1f; } }
+		// Width over height of the viewport in pixels.
+		float aspect { get { float h = Screen.height * rect.height; return h > 0f ? Screen.width * rect.width / h : 1f; } }
 
 		// Pixel point -> normalized device coordinates (-1..1 across the viewport).
 		void ToNdc(Vector3 p, out float nx, out float ny)

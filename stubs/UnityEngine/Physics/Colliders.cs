@@ -27,7 +27,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>The Rigidbody on this object or the nearest parent, as in Unity.</summary>
-		public Rigidbody attachedRigidbody
+		internal Rigidbody attachedRigidbody
 		{
 			get
 			{
@@ -102,7 +102,6 @@ namespace UnityEngine
 	{
 		public bool isKinematic;
 		public bool useGravity = true;
-		public float mass = 1f;
 		public Vector3 velocity = Vector3.zero;
 		Vector3 pendingVelocity = Vector3.zero;
 		Vector3 pendingAcceleration = Vector3.zero;
@@ -113,13 +112,13 @@ namespace UnityEngine
 			{
 				return;
 			}
-			float m = mass > 0f ? mass : 1f;
-			switch (mode)
+			if (mode == ForceMode.Force || mode == ForceMode.Acceleration)
 			{
-			case ForceMode.Force: pendingAcceleration += force * (1f / m); break;
-			case ForceMode.Acceleration: pendingAcceleration += force; break;
-			case ForceMode.Impulse: pendingVelocity += force * (1f / m); break;
-			default: pendingVelocity += force; break;
+				pendingAcceleration += force;	// the mass is 1
+			}
+			else
+			{
+				pendingVelocity += force;
 			}
 		}
 

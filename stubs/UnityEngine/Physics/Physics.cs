@@ -12,6 +12,9 @@
 // apart, a side disabled, deactivated, destroyed or no longer a trigger. So a collider switched on, or made a
 // trigger, where it already overlaps gets its Enter on the next step, and Enter/Exit stay balanced.
 // Messages go to the collider's own GameObject (GameObject.SendMessage, private methods included).
+// Raycast: the nearest hit among enabled colliders of active objects in the layer mask (by default every layer but
+// 2, "Ignore Raycast"), triggers included, exact against oriented boxes, spheres and capsules; a collider the ray
+// starts inside is not hit. Rigidbody: plain motion with gravity, no collisions.
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -41,11 +44,6 @@ namespace UnityEngine
 				ignoreMatrix[layer1] &= ~(1 << layer2);
 				ignoreMatrix[layer2] &= ~(1 << layer1);
 			}
-		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			return (ignoreMatrix[layer1 & 31] & (1 << (layer2 & 31))) != 0;
 		}
 
 		//=============================
@@ -127,11 +125,20 @@ namespace UnityEngine
 			}
 			world.Clear();
 
+			// A collider that is not a trigger can only meet a trigger on a layer it collides with.
+			int triggerLayers = 0;
+			foreach (Collider col in colliders)
+			{
+				if (col.isTrigger)
+				{
+					triggerLayers |= 1 << (col.gameObject.layer & 31);
+				}
+			}
 			int n = 0;
 			foreach (Collider col in colliders)
 			{
 				Shape s;
-				if (!col.GetShape(out s))
+				if ((!col.isTrigger && (triggerLayers & ~ignoreMatrix[col.gameObject.layer & 31]) == 0) || !col.GetShape(out s))
 				{
 					continue;
 				}

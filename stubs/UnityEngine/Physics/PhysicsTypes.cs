@@ -16,7 +16,7 @@ namespace UnityEngine
 			extents = size * 0.5f;
 		}
 
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
+		public Vector3 size { get { return extents * 2f; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
 
@@ -38,8 +38,8 @@ namespace UnityEngine
 			m_Direction = Physics.Normalize(direction);
 		}
 
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = Physics.Normalize(value); } }
+		public Vector3 origin { get { return m_Origin; } }
+		public Vector3 direction { get { return m_Direction; } }
 
 		public Vector3 GetPoint(float distance)
 		{
@@ -61,7 +61,7 @@ namespace UnityEngine
 
 		public Collider collider { get { return m_Collider; } }
 		public Vector3 point { get { return m_Point; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
+		public float distance { get { return m_Distance; } }
 
 		/// <summary>As in Unity: the transform of the Rigidbody the collider belongs to, else the collider's own
 		/// (a tap on a wagon's trigger child "WagonCollider" reports its Rigidbody object "Body").</summary>
@@ -86,11 +86,6 @@ namespace UnityEngine
 		{
 			{ 0, "Default" }, { 1, "TransparentFX" }, { 2, "Ignore Raycast" }, { 4, "Water" }, { 5, "UI" }
 		};
-
-		public int value;
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 
 		/// <summary>Host API: names a layer as the project settings would.</summary>
 		public static void SetLayerName(int layer, string name)

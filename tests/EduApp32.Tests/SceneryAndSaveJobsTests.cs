@@ -1,0 +1,657 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using EduApp32.Host;
+using UnityEngine;
+using Valrelio.EduApp32;
+using Xunit;
+
+namespace EduApp32.Tests
+{
+	/// <summary>
+	/// Game scene jobs 49–58 as a player runs them through the host: scenery (choose, place, rotate,
+	/// stack, reselect, move, delete), the menu and the way back to the title, saving (title,
+	/// files, overwrite, copy, reload), the Japanese attention notice and the back key.
+	/// </summary>
+	public class SceneryAndSaveJobsTests : IDisposable
+	{
+		readonly string dataDir;
+		readonly string streamingDir;
+		GameHost host;
+		string lang = "EN";
+
+		const string Ui = "GameUI/BasicPanel/";
+		const string Grid = "/SightSelector/Container/SelectScrollView/Grid/Button_SightSelect(Clone)";
+		const string Menu = "GameUI/MenuPanel/";
+
+		public SceneryAndSaveJobsTests()
+		{
+			string id = Guid.NewGuid().ToString("N");
+			dataDir = Path.Combine(Path.GetTempPath(), "eduapp32-save-" + id);
+			streamingDir = Path.Combine(Path.GetTempPath(), "eduapp32-save-streaming-" + id);
+		}
+
+		public void Dispose()
+		{
+			EngineHost.Reset();
+			Define.world_id = null;
+			foreach (string dir in new[] { dataDir, streamingDir })
+			{
+				try
+				{
+					if (Directory.Exists(dir))
+					{
+						Directory.Delete(dir, true);
+					}
+				}
+				catch (IOException)
+				{
+				}
+			}
+		}
+
+		/// <summary>
+		/// Starts the app (tutorial already seen) and opens template_default from the title's layout list.
+		/// </summary>
+		void OpenTemplate(SystemLanguage language = SystemLanguage.English, string streaming = null)
+		{
+			lang = language == SystemLanguage.Japanese ? "JA" : "EN";
+			host = GameHost.Start(dataDir, language, false, streaming);
+			PlayerPrefs.SetInt("prefKeyFirstTutorial", 1);
+			Title();
+		}
+
+		void Title()
+		{
+			Click("MyUI/BasicPanel/Common/" + lang + "/Center/Mobile/btn_start");
+			host.Wait(2f);
+			Click("MyUI/SelectPanel/Container_Selector/Menu_Template/SelectScrollView/Grid/template_default");
+			host.Wait(4f);
+			Assert.Equal("Game", EngineHost.SceneName);
+			Assert.Equal(GameController.STATE.RAIL, Gc.state);
+		}
+
+		static GameController Gc { get { return GameController.Instance; } }
+
+		void Click(string path)
+		{
+			string output = host.Do("click " + path.Replace("{L}", lang));
+			Assert.True(output.Split('\n').Any(l => l.StartsWith("clicked ")), output);
+		}
+
+		bool Active(string path)
+		{
+			GameObject go = host.Find(path.Replace("{L}", lang));
+			return go != null && go.activeInHierarchy;
+		}
+
+		bool OkEnabled()
+		{
+			return host.Find(Ui + lang + "/sight_btns/ok").GetComponent<UIButton>().isEnabled;
+		}
+
+		static IndependentSight[] Sights()
+		{
+			return PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>();
+		}
+
+		static IndependentSight Pending()
+		{
+			return Sights().SingleOrDefault(s => s.isPending);
+		}
+
+		/// <summary>Screen point of a world position through the scene's 3-D camera.</summary>
+		static string Screen(Vector3 world)
+		{
+			Vector3 p = Gc.orbitCamera.WorldToScreenPoint(world);
+			return p.x.ToString("0.#", CultureInfo.InvariantCulture) + " " + p.y.ToString("0.#", CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>Where a finger at screen (x, y) meets the floor (layer 11), as GameController sees it.</summary>
+		static Vector3 FloorAt(float x, float y)
+		{
+			Ray ray = Gc.orbitCamera.ScreenPointToRay(new Vector3(x, y, 0f));
+			RaycastHit hit;
+			Assert.True(Physics.Raycast(ray.origin, ray.direction, out hit, Mathf.Infinity, 1 << 11));
+			return ray.GetPoint(hit.distance);
+		}
+
+		void EnterSightEdit(int button)
+		{
+			Click(Ui + "{L}/Bottom/btn_sight");
+			host.Wait(1f);
+			Click(Ui + "{L}" + Grid + "[" + button + "]");
+		}
+
+		IndependentSight Place(float x, float y)
+		{
+			host.Do("tap " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture));
+			host.Wait(0.2f);
+			IndependentSight s = Pending();
+			Assert.NotNull(s);
+			return s;
+		}
+
+		static AudioSource SE()
+		{
+			return (AudioSource)Kit.Get(SoundManager.Instance, "seAudioSource");
+		}
+
+		[Fact]
+		public void SceneryModePlacesAPieceOnTheGridOnlyWhereItFitsOnTheFloor()
+		{
+			OpenTemplate();
+			Click(Ui + "EN/Bottom/btn_sight");
+			host.Wait(1f);
+			Assert.Equal(GameController.STATE.SIGHT_EDIT, Gc.state);
+			Assert.False((bool)Kit.Get(Gc, "isShowPins"));
+			Assert.Equal(SightDefine.Instance.sightParams.Count, host.Find(Ui + "EN/SightSelector/Container/SelectScrollView/Grid").transform.childCount);
+			Assert.Equal("House1", Gc.continuousCreatingSightName);
+			Assert.True(Active(Ui + "EN/SightSelector/Container/Caption"));
+
+			// A half-shift block goes to the centre of the 2.5 cell under the finger.
+			Click(Ui + "EN" + Grid + "[16]");
+			Assert.Equal("Block2.5x2.5", Gc.continuousCreatingSightName);
+			Vector3 floor = FloorAt(300f, 300f);
+			IndependentSight block = Place(300f, 300f);
+			Assert.Equal(Mathf.Floor(floor.x / 2.5f) * 2.5f + 1.25f, block.transform.position.x, 3);
+			Assert.Equal(Mathf.Floor(floor.z / 2.5f) * 2.5f + 1.25f, block.transform.position.z, 3);
+			Assert.True(OkEnabled());
+			Click(Ui + "EN/sight_btns/ok");
+			Assert.False(block.isPending);
+			Assert.False(Active(Ui + "EN/sight_btns"));
+
+			// A house goes to the nearest grid point; dragged onto the track its OK is refused.
+			Click(Ui + "EN" + Grid + "[1]");
+			floor = FloorAt(500f, 380f);
+			IndependentSight house = Place(500f, 380f);
+			Assert.Equal(Mathf.Round(floor.x / 2.5f) * 2.5f, house.transform.position.x, 3);
+			Assert.Equal(Mathf.Round(floor.z / 2.5f) * 2.5f, house.transform.position.z, 3);
+			Assert.True(OkEnabled());
+			host.Do("press " + Kit.IndexedPath(house.sightCollider.gameObject));
+			host.Do("move " + Screen(new Vector3(0f, 0f, 0f)));
+			host.Do("release");
+			host.Wait(0.2f);
+			Assert.Equal(0f, house.transform.position.x, 3);
+			Assert.False(OkEnabled());
+			Assert.Contains("not clicked", host.Do("click " + Ui + "EN/sight_btns/ok"));
+			Assert.True(house.isPending);
+
+			// A tap elsewhere cancels a piece that does not fit: it is removed.
+			host.Do("tap 300 600");
+			host.Wait(0.2f);
+			Assert.True(house == null);
+
+			// Past the floor's edge (the finger on touchFloor) OK is refused as well.
+			IndependentSight outside = Place(5f, 400f);
+			Assert.True(outside.transform.position.x < -Define.FLOOR_SIZE_X * 0.5f);
+			Assert.False(OkEnabled());
+
+			// Leaving the mode drops it and keeps the placed block.
+			Click(Ui + "EN/SightSelector/Container/CloseBtn");
+			host.Wait(1f);
+			Assert.Equal(GameController.STATE.RAIL, Gc.state);
+			Assert.Equal(new[] { block }, Sights());
+			Assert.Equal(0, host.Errors);
+		}
+
+		[Fact]
+		public void RotateTurnsAPieceByItsTypesStepAndTheNextPieceStartsAtThatAngle()
+		{
+			OpenTemplate();
+			EnterSightEdit(1);
+			IndependentSight house = Place(300f, 300f);
+			Click(Ui + "EN/sight_btns/rotate");
+			Click(Ui + "EN/sight_btns/rotate");
+			host.Wait(0.2f);
+			Assert.Equal(90f, house.transform.rotation.eulerAngles.y, 2);
+			Assert.True(OkEnabled());
+			Click(Ui + "EN/sight_btns/ok");
+			Assert.Equal(90f, Place(800f, 250f).transform.rotation.eulerAngles.y, 2);
+			Click(Ui + "EN/sight_btns/ok");
+
+			// Blocks turn by 90; choosing a type starts again from 0.
+			Click(Ui + "EN" + Grid + "[11]");
+			IndependentSight block = Place(1000f, 300f);
+			Assert.Equal(0f, block.transform.rotation.eulerAngles.y, 2);
+			Click(Ui + "EN/sight_btns/rotate");
+			Assert.Equal(90f, block.transform.rotation.eulerAngles.y, 2);
+			Assert.Equal(0, host.Errors);
+		}
+
+		[Fact]
+		public void BlocksStackOnABlockUpToTheHeightLimitAndADraggedUpperBlockKeepsItsLevel()
+		{
+			OpenTemplate();
+			EnterSightEdit(11);
+			IndependentSight ground = Place(300f, 300f);
+			Click(Ui + "EN/sight_btns/ok");
+
+			IndependentSight top = ground;
+			for (int level = 1; level <= 3; level++)
+			{
+				host.Do("tap " + Kit.IndexedPath(top.sightCollider.gameObject));
+				host.Wait(0.2f);
+				IndependentSight next = Pending();
+				Assert.NotNull(next);
+				Assert.Equal(3.5f * level, next.transform.position.y, 3);
+				Assert.True(OkEnabled());
+				if (level == 1)
+				{
+					// touchFloor follows the piece, so a drag keeps it on its level.
+					Assert.Equal(3.5f - 2f, Gc.touchFloor.transform.position.y, 3);
+					host.Do("press " + Kit.IndexedPath(next.sightCollider.gameObject));
+					host.Do("move " + Screen(next.transform.position + new Vector3(10f, 0f, 0f)));
+					host.Do("release");
+					host.Wait(0.2f);
+					Assert.Equal(3.5f, next.transform.position.y, 3);
+					Assert.True(next.transform.position.x > ground.transform.position.x + 5f);
+					host.Do("press " + Kit.IndexedPath(next.sightCollider.gameObject));
+					host.Do("move " + Screen(ground.transform.position + new Vector3(0f, 3.5f, 0f)));
+					host.Do("release");
+					host.Wait(0.2f);
+					Assert.Equal(0f, Vector3.Distance(ground.transform.position + new Vector3(0f, 3.5f, 0f), next.transform.position), 3);
+				}
+				Click(Ui + "EN/sight_btns/ok");
+				Assert.Equal(-2f, Gc.touchFloor.transform.position.y, 3);
+				top = next;
+			}
+
+			// A fifth level (17.5) is above 13.5: the tap on the top block makes nothing.
+			host.Do("tap " + Kit.IndexedPath(top.sightCollider.gameObject));
+			host.Wait(0.2f);
+			Assert.Null(Pending());
+			Assert.Equal(4, Sights().Length);
+			Assert.Equal(0, host.Errors);
+		}
+
+		[Fact]
+		public void APlacedPieceIsReselectedByTapOrLongPressMovedWithTheSoundAndDeleted()
+		{
+			OpenTemplate();
+			EnterSightEdit(1);
+			IndependentSight house = Place(300f, 300f);
+			Click(Ui + "EN/sight_btns/ok");
+			string collider = Kit.IndexedPath(house.sightCollider.gameObject);
+
+			// A tap selects it again: highlight, arrows and buttons; OK unmoved plays no OK sound.
+			host.Do("tap " + collider);
+			host.Wait(0.2f);
+			Assert.True(house.sightDispHitArea.DispHitAreaObj.enabled);
+			Assert.True(house.sightDispHitArea.ArrowsObj.activeSelf);
+			Assert.True(Active(Ui + "EN/sight_btns"));
+			int sounds = SE().oneShotCount;
+			Click(Ui + "EN/sight_btns/ok");
+			Assert.Equal(sounds, SE().oneShotCount);
+			Assert.False(Active(Ui + "EN/sight_btns"));
+
+			// A long press (0.43 s) selects it while the finger is still down.
+			host.Do("press " + collider);
+			host.Wait(0.6f);
+			Assert.True(Active(Ui + "EN/sight_btns"));
+			host.Do("release");
+			host.Wait(0.2f);
+
+			// Dragged by the finger it moves on the grid; OK after a move plays the OK sound.
+			Vector3 before = house.transform.position;
+			host.Do("press " + collider);
+			host.Do("move " + Screen(before + new Vector3(12.5f, 0f, 0f)));
+			host.Do("release");
+			host.Wait(0.2f);
+			Assert.Equal(before + new Vector3(12.5f, 0f, 0f), house.transform.position);
+			Click(Ui + "EN/sight_btns/ok");
+			Assert.Same(SoundManager.Instance.se_SightButtonOK, SE().lastOneShot);
+
+			host.Do("tap " + collider);
+			host.Wait(0.2f);
+			Click(Ui + "EN/sight_btns/delete");
+			host.Wait(0.2f);
+			Assert.Empty(Sights());
+			Assert.Equal(0, host.Errors);
+		}
+
+		[Fact]
+		public void TheMenuClosesAndReturnsToTheTitleOnlyAfterYesAndNothingIsSaved()
+		{
+			OpenTemplate();
+			host.Do("tap forward");
+			host.Wait(1f);
+			Click(Ui + "EN/btn_menu");
+			host.Wait(0.5f);
+			Assert.Equal(GameController.STATE.MENU, Gc.state);
+			Assert.False((bool)Kit.Get(Gc, "isShowPins"));
+			Assert.True(Active(Menu + "FirstMenu/EN"));
+			Click(Menu + "FirstMenu/EN/btn_close");
+			Assert.Equal(GameController.STATE.RAIL, Gc.state);
+			Assert.False(Active("GameUI/MenuPanel"));
+
+			Click(Ui + "EN/btn_menu");
+			Click(Menu + "FirstMenu/EN/btn_return_title");
+			Assert.True(Active(Menu + "ReturnTitleConfirm/EN"));
+			Assert.False(Active(Menu + "FirstMenu"));
+			Click(Menu + "ReturnTitleConfirm/EN/btn_no");
+			Assert.Equal(GameController.STATE.RAIL, Gc.state);
+			Assert.Equal("Game", EngineHost.SceneName);
+
+			Click(Ui + "EN/btn_menu");
+			Click(Menu + "FirstMenu/EN/btn_return_title");
+			Click(Menu + "ReturnTitleConfirm/EN/btn_yes");
+			host.Wait(1f);
+			Assert.Equal("Title", EngineHost.SceneName);
+			Assert.Empty(Directory.GetFiles(Define.path_save_data_dir));
+			Assert.Equal(0, host.Errors);
+		}
+
+		string Label(string path)
+		{
+			return host.Find(path.Replace("{L}", lang)).GetComponent<UILabel>().text;
+		}
+
+		/// <summary>Saves through the menu (a new layout keeps the title shown) and closes the "saved" panel.</summary>
+		void Save()
+		{
+			Click(Ui + "{L}/btn_menu");
+			Click(Menu + "FirstMenu/{L}/btn_save");
+			host.Wait(0.2f);
+			Click(Menu + "SaveMenu/{L}/btn_yes");
+			Click(Menu + "SaveDone/{L}/btn_ok");
+		}
+
+		void BackToTitle()
+		{
+			Click(Ui + "{L}/btn_menu");
+			Click(Menu + "FirstMenu/{L}/btn_return_title");
+			Click(Menu + "ReturnTitleConfirm/{L}/btn_yes");
+			host.Wait(1f);
+			Assert.Equal("Title", EngineHost.SceneName);
+		}
+
+		static WorldMeta Meta(string id)
+		{
+			return JsonUtility.FromJson<WorldMeta>(File.ReadAllText(Define.path_save_data_dir + id + ".metadata", Encoding.UTF8));
+		}
+
+		static string[] Ids()
+		{
+			return Directory.GetFiles(Define.path_save_data_dir).Select(Path.GetFileNameWithoutExtension).Distinct().OrderBy(x => x).ToArray();
+		}
+
+		[Fact]
+		public void ANewLayoutIsSavedUnderTheNumberedDefaultOrTheTypedTitleWithItsThreeFiles()
+		{
+			OpenTemplate();
+			host.Do("tap forward");
+			host.Wait(1f);
+			Click(Ui + "EN/btn_menu");
+			Click(Menu + "FirstMenu/EN/btn_save");
+			host.Wait(0.2f);
+			Assert.True(Active(Menu + "SaveMenu/EN/caption") && Active(Menu + "SaveMenu/EN/btn_input"));
+			Assert.False(Active(Menu + "SaveMenu/EN/FileName2") || Active(Menu + "SaveMenu/EN/toggle_overwrite"));
+			Assert.Equal("Layout1", Label(Menu + "SaveMenu/EN/btn_input/FileName"));
+			Assert.True(Gc.captureCamera.gameObject.activeSelf);
+			Assert.True(Active(Menu + "SaveMenu/EN/Image"));
+			Click(Menu + "SaveMenu/EN/btn_yes");
+			Assert.True(Active(Menu + "SaveDone/EN"));
+			Assert.False(Gc.captureCamera.gameObject.activeSelf);
+
+			string id = Assert.Single(Ids());
+			Assert.Equal(id, Define.world_id);
+			Assert.Equal(new[] { ".data", ".metadata", ".png" }, Directory.GetFiles(Define.path_save_data_dir).Select(Path.GetExtension).OrderBy(x => x));
+			WorldMeta meta = Meta(id);
+			Assert.Equal("Layout1", meta.user_title);
+			Assert.Equal(5, meta.version);
+			Assert.Equal(4, JsonUtility.FromJson<WorldData>(File.ReadAllText(Define.path_save_data_dir + id + ".data")).rails.Count);
+			byte[] png = File.ReadAllBytes(Define.path_save_data_dir + id + ".png");
+			Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4));
+			Click(Menu + "SaveDone/EN/btn_ok");
+			Assert.Equal(GameController.STATE.RAIL, Gc.state);
+
+			// A second new layout: the next number, then the keyboard's answer without commas, cut to 15.
+			BackToTitle();
+			Title();
+			Click(Ui + "EN/btn_menu");
+			Click(Menu + "FirstMenu/EN/btn_save");
+			Assert.Equal("Layout2", Label(Menu + "SaveMenu/EN/btn_input/FileName"));
+			Click(Menu + "SaveMenu/EN/btn_input");
+			host.Do("type My, first layout with a long name");
+			host.Wait(0.1f);
+			Assert.Equal("My first layout", Label(Menu + "SaveMenu/EN/btn_input/FileName"));
+			Click(Menu + "SaveMenu/EN/btn_yes");
+			Assert.Equal(2, Ids().Length);
+			Assert.Equal("My first layout", Meta(Define.world_id).user_title);
+			Assert.Equal(0, host.Errors);
+		}
+
+		static string V(Vector3 v)
+		{
+			return v.x.ToString("0.00", CultureInfo.InvariantCulture) + "," + v.y.ToString("0.00", CultureInfo.InvariantCulture) + "," + v.z.ToString("0.00", CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>The layout as the player sees it: rails, pins, scenery and trains, sorted.</summary>
+		static List<string> Layout()
+		{
+			List<string> list = new List<string>();
+			foreach (Rail r in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>())
+			{
+				list.Add("rail " + r.railType + " " + V(r.transform.position) + " " + r.fromto.from + " " + r.destination + " " + r.railAttachmentId);
+			}
+			foreach (Pin p in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>())
+			{
+				list.Add("pin " + V(p.transform.position) + " level " + p.level + " girder " + p.hasGirder + " " + p.girderDegree + " tips " + p.tips.Count + " " + p.switchState);
+			}
+			foreach (IndependentSight s in Sights())
+			{
+				list.Add("sight " + s.sightName + " " + V(s.transform.position) + " " + Mathf.Round(s.transform.rotation.eulerAngles.y));
+			}
+			foreach (Train t in PrefabHolder.Instance.trainParent.GetComponentsInChildren<Train>())
+			{
+				string train = "train " + t.trainId + " dir " + t.Direction + " run " + t.runAtStart;
+				foreach (Wagon w in t.wagons)
+				{
+					RailPathController c = w.GetComponent<RailPathController>();
+					train += " | wagon on " + V(c.targetPath.cachedRail.transform.position) + " at " + c.distance.ToString("0.00", CultureInfo.InvariantCulture) + " " + w.currentReverse;
+				}
+				list.Add(train);
+			}
+			list.Sort(StringComparer.Ordinal);
+			return list;
+		}
+
+		[Fact]
+		public void ASavedLayoutReloadsEqualAndIsOverwrittenUnderItsIdOrCopiedUnderANewOne()
+		{
+			OpenTemplate();
+			host.Do("tap forward_up");
+			host.Wait(1.5f);
+			host.Do("tap forward_left");
+			host.Wait(1.5f);
+			EnterSightEdit(1);
+			Place(300f, 300f);
+			Click(Ui + "EN/sight_btns/rotate");
+			Click(Ui + "EN/sight_btns/ok");
+			Click(Ui + "EN/SightSelector/Container/CloseBtn");
+			host.Wait(1f);
+			host.Do("tap Nodes/Rail[1]/AxisOfRotation/S0/RailDispHitArea");
+			host.Wait(1f);
+			Click(Ui + "EN/btn_rail/balloon/btn_addtrain");
+			host.Wait(1.5f);
+			Click(Ui + "EN/TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]");
+			host.Wait(1.5f);
+			for (int i = 0; i < 3; i++)
+			{
+				Click(Ui + "EN/add_train_btns/direction");	// wait, then turned and running, then turned and waiting
+			}
+			Click(Ui + "EN/add_train_btns/ok");
+			host.Wait(1f);
+			List<string> built = Layout();
+			Assert.Contains(built, x => x.Contains("girder True"));
+			Assert.Contains(built, x => x.StartsWith("sight House1") && x.EndsWith(" 45"));
+			Assert.Contains(built, x => x.StartsWith("train Type01 dir -1 run False"));
+
+			Save();
+			string id = Define.world_id;
+			BackToTitle();
+			Click("MyUI/BasicPanel/Common/EN/Center/Mobile/btn_savedata");
+			host.Wait(2f);
+			Click("MyUI/SelectPanel/Container_Selector/Menu_SaveData/SelectScrollView/Grid/Button_SaveData(Clone)");
+			host.Wait(4f);
+			Assert.Equal("Game", EngineHost.SceneName);
+			Assert.Equal(built, Layout());
+
+			// Overwrite (the default for a saved layout) keeps the id and the title.
+			Click(Ui + "EN/btn_menu");
+			Click(Menu + "FirstMenu/EN/btn_save");
+			Assert.True(Active(Menu + "SaveMenu/EN/toggle_overwrite"));
+			Assert.False(Active(Menu + "SaveMenu/EN/btn_input"));
+			Assert.Equal("Layout1", Label(Menu + "SaveMenu/EN/FileName2"));
+			Click(Menu + "SaveMenu/EN/btn_yes");
+			Assert.Equal(new[] { id }, Ids());
+			Assert.Equal("Layout1", Meta(id).user_title);
+			Click(Menu + "SaveDone/EN/btn_ok");
+
+			// Overwrite off: a copy under a new id and the copy title; the original stays.
+			Click(Ui + "EN/btn_menu");
+			Click(Menu + "FirstMenu/EN/btn_save");
+			Click(Menu + "SaveMenu/EN/toggle_overwrite");
+			Assert.Equal("btn_save_overwrite_off_en", host.Find(Menu + "SaveMenu/EN/toggle_overwrite").GetComponent<UISprite>().spriteName);
+			Assert.Equal("Layout1 (2)", Label(Menu + "SaveMenu/EN/FileName2"));
+			Click(Menu + "SaveMenu/EN/btn_yes");
+			Assert.Equal(2, Ids().Length);
+			Assert.NotEqual(id, Define.world_id);
+			Assert.Equal("Layout1 (2)", Meta(Define.world_id).user_title);
+			Assert.Equal("Layout1 (2)", Define.world_user_title);
+			Assert.Equal("Layout1", Meta(id).user_title);
+			Assert.Equal(0, host.Errors);
+		}
+
+		[Fact]
+		public void TheAttentionNoticeShowsOnceInJapaneseAtTenPiecesNotCountingTheTemplates()
+		{
+			// template_default with nine pieces of scenery of its own.
+			Directory.CreateDirectory(streamingDir);
+			string shipped = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+			File.Copy(Path.Combine(shipped, "template_default.metadata"), Path.Combine(streamingDir, "template_default.metadata"));
+			byte[] bytes = File.ReadAllBytes(Path.Combine(shipped, "template_default.data"));
+			WorldData world = JsonUtility.FromJson<WorldData>(Encoding.UTF8.GetString(bytes, 3, bytes.Length - 3));
+			for (int i = 0; i < 9; i++)
+			{
+				world.independent_sights.Add(new IndependentSightData(i + 1, "House1", new Vector3(-100f + 20f * i, 0f, -110f)));
+			}
+			File.WriteAllBytes(Path.Combine(streamingDir, "template_default.data"), new byte[] { 0xEF, 0xBB, 0xBF }.Concat(Encoding.UTF8.GetBytes(JsonUtility.ToJson(world))).ToArray());
+
+			OpenTemplate(SystemLanguage.Japanese, streamingDir);
+			Assert.Equal(9, Sights().Count(s => s.loadFromTemplate));
+			EnterSightEdit(1);
+			string attention = Menu + "Attention";
+			float[] xs = { 150f, 350f, 550f, 750f, 950f, 1150f };
+			for (int i = 0; i < 11; i++)
+			{
+				Place(xs[i % 6], i < 6 ? 200f : 540f);
+				Click(Ui + "JA/sight_btns/ok");
+				Assert.Equal(i == 9, Active(attention));
+				if (i == 9)
+				{
+					Click(attention + "/JA/btn_ok");
+					Assert.False(Active("GameUI/MenuPanel"));
+				}
+			}
+			Assert.Equal(20, Sights().Length);
+
+			// Kept with the layout.
+			Click(Ui + "JA/SightSelector/Container/CloseBtn");
+			host.Wait(1f);
+			Save();
+			Assert.True(Meta(Define.world_id).show_attention);
+			Assert.Equal(0, host.Errors);
+		}
+
+		void Back(GameController.STATE expected)
+		{
+			host.Do("key U");
+			host.Wait(0.5f);
+			Assert.Equal(expected, Gc.state);
+		}
+
+		void SelectFirstRail(string button)
+		{
+			host.Do("tap Nodes/Rail[1]/AxisOfRotation/S0/RailDispHitArea");
+			host.Wait(1f);
+			Click(Ui + "EN/btn_rail/balloon/" + button);
+			host.Wait(1.5f);
+			Assert.Equal(GameController.STATE.ADD_TRAIN, Gc.state);
+		}
+
+		[Fact]
+		public void TheBackKeyClosesTheTopmostLayerInTheCodesOrder()
+		{
+			OpenTemplate();
+			host.Do("key Escape");		// the back key of Android only
+			host.Wait(0.5f);
+			Assert.Equal(GameController.STATE.RAIL, Gc.state);
+
+			// Nothing open: the menu with the return-to-title question; again: closed.
+			Back(GameController.STATE.MENU);
+			Assert.True(Active(Menu + "ReturnTitleConfirm/EN"));
+			Back(GameController.STATE.RAIL);
+			Assert.False(Active("GameUI/MenuPanel"));
+
+			Click(Ui + "EN/btn_menu");
+			Back(GameController.STATE.RAIL);
+			Click(Ui + "EN/btn_menu");
+			Click(Menu + "FirstMenu/EN/btn_save");
+			Back(GameController.STATE.RAIL);
+			Assert.False(Gc.captureCamera.gameObject.activeSelf);
+			Click(Ui + "EN/btn_menu");
+			Click(Menu + "FirstMenu/EN/btn_save");
+			Click(Menu + "SaveMenu/EN/btn_yes");
+			Back(GameController.STATE.RAIL);
+			Assert.False(Active("GameUI/MenuPanel"));
+
+			Click(Ui + "EN/Bottom/btn_sight");
+			host.Wait(1f);
+			Back(GameController.STATE.RAIL);
+			host.Wait(1f);
+			Assert.False(Active(Ui + "EN/SightSelector"));
+
+			SelectFirstRail("btn_addrailparts");
+			Assert.True(Active(Ui + "EN/RailAttachmentSelector"));
+			Back(GameController.STATE.RAIL);
+			host.Wait(1f);
+			Assert.False(Active(Ui + "EN/RailAttachmentSelector"));
+
+			SelectFirstRail("btn_addtrain");
+			Back(GameController.STATE.RAIL);
+			host.Wait(1f);
+			Assert.False(Active(Ui + "EN/TrainSelector"));
+
+			// A pending train is dropped.
+			SelectFirstRail("btn_addtrain");
+			Click(Ui + "EN/TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]");
+			host.Wait(1.5f);
+			Assert.True(Active(Ui + "EN/add_train_btns"));
+			Back(GameController.STATE.RAIL);
+			host.Wait(0.5f);
+			Assert.Empty(PrefabHolder.Instance.trainParent.GetComponentsInChildren<Train>());
+
+			// In play: the driver's view is left first, then play stops.
+			SelectFirstRail("btn_addtrain");
+			Click(Ui + "EN/TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]");
+			host.Wait(1.5f);
+			Click(Ui + "EN/add_train_btns/ok");
+			host.Wait(0.5f);
+			Click(Ui + "EN/btn_play");
+			host.Wait(1f);
+			Click(Ui + "EN/Bottom/CameraMode");
+			Click(Ui + "EN/btn_drive");
+			host.Wait(1f);
+			Assert.True(Gc.isTrainPlayDrive);
+			Back(GameController.STATE.TRAIN_PLAY);
+			Assert.False(Gc.isTrainPlayDrive);
+			Back(GameController.STATE.RAIL);
+			Assert.Equal(0, host.Errors);
+		}
+	}
+}
