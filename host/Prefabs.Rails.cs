@@ -90,18 +90,30 @@ namespace EduApp32.Host
 			Kit.Renderer(mesh, "Rail");
 			Kit.Add<RailSetTween>(mesh);
 
+			// ONE collider: Rail.setRailDispHitAreaColliderOnOFF switches only GetComponent<Collider>(),
+			// and a probe rail's tap area must go off with it. A box along the chord, turned to it.
 			GameObject hitArea = Kit.Child(model, "RailDispHitArea");
-			foreach (Bounds b in boxes)
+			Vector3 chord = end - start;
+			Vector3 axisOfTurn = Vector3.Cross(Vector3.right, chord);
+			Quaternion turn = axisOfTurn.sqrMagnitude < 1e-8f ? Quaternion.identity : Quaternion.AngleAxis(Vector3.Angle(Vector3.right, chord), axisOfTurn.normalized);
+			Vector3 mid = (start + end) * 0.5f;
+			Vector3 lo = Vector3.zero, hi = Vector3.zero;
+			foreach (Vector3 p in pts)
 			{
-				Kit.Box(hitArea, b.center + new Vector3(0f, 0.05f, 0f), b.size + new Vector3(0.1f, 0.1f, 0.1f));
+				Vector3 q = Quaternion.Inverse(turn) * (p - mid);
+				lo = Vector3.Min(lo, q);
+				hi = Vector3.Max(hi, q);
 			}
+			hitArea.transform.localPosition = mid;
+			hitArea.transform.localRotation = turn;
+			Kit.Box(hitArea, new Vector3(0f, (lo.y + hi.y + RailTop + RailBottom) * 0.5f + 0.05f, (lo.z + hi.z) * 0.5f),
+				new Vector3(chord.magnitude - 1f, hi.y - lo.y + RailTop - RailBottom + 0.1f, hi.z - lo.z + RailHalfWidth * 2f + 0.1f));
 			MeshRenderer hitRenderer = Kit.Renderer(hitArea, "CautionWhite");
 			hitRenderer.enabled = false;
 			DispHitArea disp = Kit.Add<DispHitArea>(hitArea);
 			SetDispHitArea(disp, hitRenderer);
 
-			Vector3 mid = pts[pts.Length / 2];
-			Kit.Child(model, "RailCenter", mid);
+			Kit.Child(model, "RailCenter", pts[pts.Length / 2]);
 
 			Prefabs.Serialized(model);
 			return model;

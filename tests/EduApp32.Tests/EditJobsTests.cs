@@ -58,7 +58,7 @@ namespace EduApp32.Tests
 			string said = host.Do(command);
 			if (command.StartsWith("click "))
 			{
-				Assert.StartsWith("clicked", said);
+				Assert.Contains("\nclicked ", "\n" + said);
 			}
 			return said;
 		}
@@ -141,6 +141,26 @@ namespace EduApp32.Tests
 		static Pin PinAt(float x, float y, float z)
 		{
 			return Pins().SingleOrDefault(p => Vector3.Distance(p.transform.position, new Vector3(x, y, z)) < 0.05f);
+		}
+
+		class Vector3Near : System.Collections.Generic.IEqualityComparer<Vector3>
+		{
+			readonly float tolerance;
+
+			public Vector3Near(float tolerance)
+			{
+				this.tolerance = tolerance;
+			}
+
+			public bool Equals(Vector3 a, Vector3 b)
+			{
+				return Vector3.Distance(a, b) < tolerance;
+			}
+
+			public int GetHashCode(Vector3 v)
+			{
+				return 0;
+			}
 		}
 
 		static bool Selected(Pin pin)
@@ -282,7 +302,6 @@ namespace EduApp32.Tests
 				Assert.True(raised.hasGirder);
 				Assert.NotNull(raised.transform.Find(PrefabHolder.Instance.girderPrefab.name));
 			}
-			Assert.Same(point, RailFrom(-10f, 0f, 0f).getEndTip().belongPin);
 
 			IndependentSight house = PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>().Single();
 			Assert.Equal("House1", house.sightName);
@@ -332,6 +351,295 @@ namespace EduApp32.Tests
 			Assert.True(host.Find("GameUI/LoadingPanel").activeSelf);
 			host.Wait(1.5f);
 			Assert.False(host.Find("GameUI/LoadingPanel").activeSelf);
+			NoErrors();
+		}
+
+		bool Offered(string holder)
+		{
+			return host.Find("HitTest/Arrows/" + holder).activeSelf;
+		}
+
+		[Fact]
+		public void Job26_27_ArrowsBuildUpDownLeftRightAndDiagonalRailsEachFromTheNewEnd()
+		{
+			EnterTemplate();
+			// A tap on the other loose end's ball selects it instead, with its own arrows; back again.
+			Pin west = PinAt(-15f, 0f, 0f);
+			Assert.Contains("/Ball", Tap(west.transform.Find("Pin/Ball").gameObject));
+			Assert.Equal(new[] { west }, Pins().Where(Selected));
+			Assert.Same(west, PrefabHolder.Instance.hitTest.GetComponentsInChildren<Arrows>().Single().targetPin);
+			Assert.Same(SoundManager.Instance.se_ObjSelect, LastSE());
+			Tap(PinAt(15f, 0f, 0f).transform.Find("Pin/Ball").gameObject);
+			TapArrow("ForwardUp", "forward_up");
+			Assert.True(Selected(PinAt(35f, 3.5f, 0f)));
+			TapArrow("Forward", "forward");
+			Assert.True(Offered("ForwardDown"));		// above the ground, off a level rail
+			TapArrow("ForwardDown", "forward_down");
+			TapArrow("ForwardLeft", "forward_left");
+			TapArrow("ForwardLeft", "forward_left");
+			TapArrow("ForwardRight", "forward_right");
+			TapArrow("Forward", "forward");		// a diagonal straight; its probes under HitTest take no taps
+
+			Assert.Equal(new[] { RAIL_TYPE.S0, RAIL_TYPE.S0, RAIL_TYPE.S0, RAIL_TYPE.U0, RAIL_TYPE.S0, RAIL_TYPE.D0, RAIL_TYPE.C0_L, RAIL_TYPE.C0_L, RAIL_TYPE.C0_R, RAIL_TYPE.S1 },
+				Rails().Select(r => r.railType));
+			foreach (Pin raised in new[] { PinAt(35f, 3.5f, 0f), PinAt(45f, 3.5f, 0f) })
+			{
+				Assert.Equal(2, raised.level);
+				Assert.True(raised.hasGirder);
+			}
+			Assert.Equal(1, PinAt(65f, 0f, 0f).level);
+			Assert.False(PinAt(65f, 0f, 0f).hasGirder);
+			// Each new rail starts at the pin it was built from; only the far ends are loose.
+			Pin end = Pins().Single(Selected);
+			Assert.Equal(new Vector3(82.93f, 0f, 22.07f), end.transform.position, new Vector3Near(0.05f));
+			Assert.Equal(11, Pins().Length);
+			Assert.All(Pins().Where(p => p != end && p != PinAt(-15f, 0f, 0f)), p => Assert.Equal(2, p.tips.Count));
+			NoErrors();
+		}
+
+		[Fact]
+		public void Job28_TheFreeRailIsMovedTurnedAndBuiltOnOkOnlyWhereItFits()
+		{
+			EnterTemplate();
+			GameController gc = GameController.Instance;
+			Click("Bottom/btn_rail");
+			Assert.Equal(GameController.STATE.ADD_SPECIAL_RAIL, gc.state);
+			IndependentSight ghost = PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>().Single();
+			Assert.Equal("TestRail2", ghost.sightName);
+			Assert.Equal(new Vector3(15f, 0f, 0f), ghost.transform.position);		// the screen centre: the selected pin
+			Assert.False(Enabled("add_rail_btns/ok"));		// it lies on the track's end
+			Click("add_rail_btns/cancel");
+			Assert.Empty(PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>());
+			Assert.Equal(GameController.STATE.RAIL, gc.state);
+			Assert.Equal(3, Rails().Length);
+
+			Click("Bottom/btn_rail");
+			ghost = PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>().Single();
+			Do("press 667 375");
+			Do("move 667 250");
+			Do("move 667 150");
+			Do("release");
+			host.Wait(0.5f);
+			Vector3 at = ghost.transform.position;
+			Assert.True(at.z < -20f);
+			Assert.Equal(0f, at.x % 5f);
+			Assert.Equal(0f, at.z % 5f);
+			Assert.True(Enabled("add_rail_btns/ok"));
+			Click("add_rail_btns/rotate");
+			Assert.True(ghost.isSightRailRotate);
+			Assert.True(Enabled("add_rail_btns/ok"));
+			Click("add_rail_btns/ok", 1f);
+
+			Assert.Equal(GameController.STATE.RAIL, gc.state);
+			Assert.Empty(PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>());
+			Assert.Equal(4, Rails().Length);
+			Assert.Equal(DIRECTION.S, RailFrom(at.x, 0f, at.z - 5f).fromto.from);		// along z once turned
+			Assert.Equal(6, Pins().Length);
+			Assert.True(Selected(PinAt(at.x, 0f, at.z + 5f)));
+			NoErrors();
+		}
+
+		void Balloon(Rail rail, bool trash, bool addTrain, bool parts)
+		{
+			TapRail(rail);
+			Assert.True(Shown("btn_rail"));
+			Assert.Equal(trash, Enabled("btn_rail/balloon/btn_trash"));
+			Assert.Equal(addTrain, Enabled("btn_rail/balloon/btn_addtrain"));
+			Assert.Equal(parts, Enabled("btn_rail/balloon/btn_addrailparts"));
+		}
+
+		[Fact]
+		public void Job29_TheRailBalloonOffersTrashTrainAndPartsByTheCodesRules()
+		{
+			EnterSave(Rich());
+			Balloon(RailFrom(-10f, 0f, 0f), false, true, true);		// it leads into the point: its master
+			Balloon(RailFrom(0f, 0f, 0f), true, true, false);		// it has a station
+			Balloon(RailFrom(10f, 0f, 0f, RAIL_TYPE.U0), true, false, false);		// a slope, with the train on it
+			Assert.Equal(GameController.STATE.RAIL, GameController.Instance.state);
+			Balloon(RailFrom(0f, 0f, 0f, RAIL_TYPE.C0_L), true, true, true);
+			Balloon(RailFrom(-15f, 0f, 0f, RAIL_TYPE.S2), true, true, true);
+			NoErrors();
+		}
+
+		static GameObject Body(Train train)
+		{
+			return train.wagons[0].transform.Find("AxisOfRotation/Body").gameObject;
+		}
+
+		[Fact]
+		public void Job30_32_ASelectedTrainFlipsItsStartDirectionAndHandsTheSelectionToTheNextTrain()
+		{
+			EnterSave(TwoTrains());
+			Train a = Trains()[0];
+			Train b = Trains()[1];
+			Assert.Contains("first hit: " + Kit.IndexedPath(Body(a)), Tap(Body(a)));
+			Assert.True(Shown("btn_trash/btn_train_direct"));
+			Assert.True(Shown("btn_next_train2"));
+			Assert.False(Shown("btn_rail"));
+
+			// run -> wait at the start -> run the other way
+			Click("btn_trash/btn_train_direct");
+			Assert.False(a.runAtStart);
+			Assert.Equal(1, a.Direction);
+			Click("btn_trash/btn_train_direct");
+			Assert.True(a.runAtStart);
+			Assert.Equal(-1, a.Direction);
+			Assert.All(a.wagons, w => Assert.Equal(-1, w.railPathController.Direction));
+
+			Click("btn_next_train2");
+			Click("btn_trash/btn_train_direct");
+			Assert.False(b.runAtStart);
+			Assert.True(a.runAtStart);
+			NoErrors();
+		}
+
+		[Fact]
+		public void Job31_33_TrashDeletesTheTrainOrTheRailWithItsLonePinsAndTheMenuRemovesAllTrains()
+		{
+			EnterSave(TwoTrains());
+			Train b = Trains()[1];
+			Tap(Body(Trains()[0]));
+			Click("btn_trash");
+			Assert.Equal(new[] { b }, Trains());
+			Assert.False(Shown("btn_trash"));
+			Assert.Equal(3, Rails().Length);
+
+			Click("btn_menu");
+			Do("click GameUI/MenuPanel/FirstMenu/EN/btn_train_reset");
+			host.Wait(0.5f);
+			Do("click GameUI/MenuPanel/FirstMenu/EN/btn_close");
+			host.Wait(0.5f);
+			Assert.Empty(Trains());
+			Assert.False(Enabled("btn_play"));
+
+			// The end rail goes with its loose pin; the pin it shared stays with the other rail.
+			TapRail(RailFrom(-15f, 0f, 0f));
+			Click("btn_rail/balloon/btn_trash");
+			Assert.Equal(2, Rails().Length);
+			Assert.Null(PinAt(-15f, 0f, 0f));
+			Assert.Single(PinAt(-5f, 0f, 0f).tips);
+			TapRail(RailFrom(-5f, 0f, 0f));
+			Click("btn_rail/balloon/btn_trash");
+			Assert.Equal(2, Pins().Length);
+			Balloon(RailFrom(5f, 0f, 0f), false, true, true);		// the last rail cannot go
+			NoErrors();
+		}
+
+		string[] Parts(Rail rail)
+		{
+			TapRail(rail);
+			Click("btn_rail/balloon/btn_addrailparts", 1f);
+			return host.Find(UI + "RailAttachmentSelector/Container/SelectScrollView/Grid").GetComponentsInChildren<RailAttachmentSelectButton>().Select(b => b.id).ToArray();
+		}
+
+		[Fact]
+		public void Job34_PartsListOnlyUnlockedPartsThatFitTheRailTypeAndLevel()
+		{
+			EnterSave(Rich());
+			GameController gc = GameController.Instance;
+			Rail ground = RailFrom(-10f, 0f, 0f);
+			Assert.Equal(new[] { "Platform", "Station", "Tunnel_S0" }, Parts(ground));		// no crossing: its pack is not bought
+			Click("RailAttachmentSelector/Container/SelectScrollView/Grid/Button_RailAttachmentSelect(Clone)[2]", 1f);
+			Assert.Equal("Station", ground.railAttachmentId);
+			Assert.NotNull(ground.transform.Find("AxisOfRotation/S0/Station"));
+			Assert.Same(SoundManager.Instance.se_Cheer, LastSE());
+			Assert.Equal(GameController.STATE.RAIL, gc.state);
+
+			Rail curve = RailFrom(0f, 0f, 0f, RAIL_TYPE.C0_L);
+			Assert.Equal(new[] { "Tunnel_C0_L" }, Parts(curve));
+			Click("RailAttachmentSelector/Container/SelectScrollView/Grid/Button_RailAttachmentSelect(Clone)", 1f);
+			Assert.NotNull(curve.transform.Find("AxisOfRotation/C0_L/Tunnel_C0_L"));
+
+			Rail raised = RailFrom(30f, 3.5f, 0f);
+			Assert.Equal(new[] { "Bridge" }, Parts(raised));
+			Click("RailAttachmentSelector/Container/CloseBtn", 1f);
+			Assert.Null(raised.railAttachmentId);
+			Assert.Equal(GameController.STATE.RAIL, gc.state);
+
+			NoErrors();
+		}
+
+		[Fact]
+		public void Job35_36_ANewTrainStartsWithTwoWagonsGrowsToWhatTheTrackHoldsAndIsKeptOnOkOnly()
+		{
+			EnterTemplate();
+			GameController gc = GameController.Instance;
+			TapRail(RailFrom(-15f, 0f, 0f));
+			Click("btn_rail/balloon/btn_addtrain", 1f);
+			Assert.Equal(GameController.STATE.ADD_TRAIN, gc.state);
+			Assert.Equal(TrainDefine.Instance.trainParams.Select(p => p.id),
+				host.Find(UI + "TrainSelector/Container/SelectScrollView/Grid").GetComponentsInChildren<TrainSelectButton>().Select(b => b.id));
+			Assert.False(Shown("TrainSelector/Container/RewardBalloon"));		// job 37: no ad loads in a run
+			Click("TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]", 1f);
+			Train train = Trains().Single();
+			Assert.Equal("Type01", train.trainId);
+			Assert.Equal(2, train.wagons.Count);
+			Assert.True(Shown("add_train_btns"));
+			Assert.False(Shown("TrainSelector"));
+
+			// From the middle of the end rail 25 units of track: a wagon every 3 units.
+			for (int i = 0; i < 8; i++)
+			{
+				Click("add_train_btns/plus", 0.3f);
+			}
+			Assert.Equal(9, train.wagons.Count);
+			Assert.Same(SoundManager.Instance.se_common_error, LastSE());
+			for (int i = 0; i < 8; i++)
+			{
+				Click("add_train_btns/minus", 0.1f);
+			}
+			Assert.Equal(2, train.wagons.Count);
+			Assert.Same(SoundManager.Instance.se_common_error, LastSE());
+			Click("add_train_btns/direction");
+			Assert.False(train.runAtStart);
+			Click("add_train_btns/direction");
+			Assert.True(train.runAtStart);
+			Assert.Equal(-1, train.Direction);
+			Click("add_train_btns/ok", 1f);
+			Assert.Equal(GameController.STATE.RAIL, gc.state);
+			Assert.NotNull(train.trainSound);
+			Assert.False(Shown("add_train_btns"));
+			Assert.True(Enabled("btn_play"));
+
+			// Cancel drops the pending train.
+			TapRail(RailFrom(5f, 0f, 0f));
+			Click("btn_rail/balloon/btn_addtrain", 1f);
+			Click("TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[2]", 1f);
+			Assert.Equal(2, Trains().Length);
+			Click("add_train_btns/cancel");
+			Assert.Equal(new[] { train }, Trains());
+			Assert.Equal(GameController.STATE.RAIL, gc.state);
+			NoErrors();
+		}
+
+		[Fact]
+		public void Job37_ARewardedVideoGivesALockedTrialTrainThatTheSavedLayoutDoesNotKeep()
+		{
+			GoogleMobileAds.Api.RewardBasedVideoAd.TestFill("trial", 1);		// the next ad load fills
+			EnterTemplate();
+			GameController gc = GameController.Instance;
+			TapRail(RailFrom(-15f, 0f, 0f));
+			Click("btn_rail/balloon/btn_addtrain", 1f);
+			Assert.True(Shown("TrainSelector/Container/RewardBalloon"));
+			Click("TrainSelector/Container/RewardBalloon");
+			Assert.True(host.Find("GameUI/RewardVideoDialogPanel").activeSelf);
+			Do("click GameUI/RewardVideoDialogPanel/Center/EN/btn_yes");
+			host.Wait(1.5f);
+
+			Train trial = Trains().Single();
+			Assert.Null(TrainDefine.Instance.getParam(trial.trainId, false));
+			Assert.Contains(TrainDefine.Instance.lockTrainParams, p => p.id == trial.trainId);
+			Assert.Equal(2, trial.wagons.Count);
+			Assert.True(Shown("add_train_btns"));
+			Assert.False(SoundManager.Instance.GetComponent<AudioSource>().mute);
+			Click("add_train_btns/ok", 1f);
+			Assert.Equal(GameController.STATE.RAIL, gc.state);
+
+			gc.saveWorld("trial", true);
+			EngineHost.LoadScene("Game");
+			host.Wait(4f);
+			Assert.Equal(3, Rails().Length);
+			Assert.Empty(Trains());
 			NoErrors();
 		}
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using EduApp32.Host;
 using UnityEngine;
 using Valrelio.EduApp32;
@@ -8,10 +9,7 @@ using Xunit;
 
 namespace EduApp32.Tests
 {
-	/// <summary>
-	/// Play mode, jobs 38–48: layouts built in the Game scene as a player does (template_default,
-	/// the arrows, trains added through the rail balloon), then play, taps and clicks.
-	/// </summary>
+	/// <summary>Play mode, jobs 38–48, on layouts built as a player does: template_default, arrows, rail balloon.</summary>
 	public class PlayJobsTests : IDisposable
 	{
 		const string UI = "GameUI/BasicPanel/EN/";
@@ -50,8 +48,10 @@ namespace EduApp32.Tests
 			return said;
 		}
 
-		void Arrow(string holder, string name)
+		/// <summary>A tap on an arrow of the selected pin's set: Forward, ForwardLeft, ForwardUp...</summary>
+		void Arrow(string holder)
 		{
+			string name = "forward" + (holder.Length > 7 ? "_" + holder.Substring(7).ToLowerInvariant() : "");
 			Assert.Contains("first hit: HitTest/Arrows", Do("tap HitTest/Arrows/" + holder + "/Rotate/Offset/Model/" + name, 1f));
 		}
 
@@ -61,16 +61,9 @@ namespace EduApp32.Tests
 		/// </summary>
 		void Oval()
 		{
-			foreach (string a in new string[] { "L", "L", "L", "L", "F", "F", "F", "L", "L", "L", "L" })
+			foreach (char a in "LLLLFFFLLLL")
 			{
-				if (a == "L")
-				{
-					Arrow("ForwardLeft", "forward_left");
-				}
-				else
-				{
-					Arrow("Forward", "forward");
-				}
+				Arrow(a == 'L' ? "ForwardLeft" : "Forward");
 			}
 			Assert.Equal(14, Rails().Length);
 			Assert.Equal(2, PinAt(new Vector3(-15f, 0f, 0f)).tips.Count);		// the last curve joined the first pin
@@ -105,59 +98,21 @@ namespace EduApp32.Tests
 			return trains[trains.Length - 1];
 		}
 
-		static Rail[] Rails()
-		{
-			return PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>();
-		}
+		static Rail[] Rails() => PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>();
 
-		static Train[] Trains()
-		{
-			return PrefabHolder.Instance.trainParent.GetComponentsInChildren<Train>();
-		}
+		static Train[] Trains() => PrefabHolder.Instance.trainParent.GetComponentsInChildren<Train>();
 
-		static Pin PinAt(Vector3 pos)
-		{
-			foreach (Pin p in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>())
-			{
-				if (Vector3.Distance(p.transform.position, pos) < 0.1f)
-				{
-					return p;
-				}
-			}
-			return null;
-		}
+		static Pin PinAt(Vector3 pos) => Array.Find(PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>(), p => Vector3.Distance(p.transform.position, pos) < 0.1f);
 
-		static Train.DRIVE_STATE State(Train t)
-		{
-			return (Train.DRIVE_STATE)Kit.Get(t, "driveState");
-		}
+		static Train.DRIVE_STATE State(Train t) => (Train.DRIVE_STATE)Kit.Get(t, "driveState");
 
-		static float Speed(Train t)
-		{
-			return (float)Kit.Get(t, "speed");
-		}
+		static float Speed(Train t) => (float)Kit.Get(t, "speed");
 
-		static Wagon Lead(Train t)
-		{
-			return t.Direction == 1 ? t.wagons[t.wagons.Count - 1] : t.wagons[0];
-		}
+		static Wagon Lead(Train t) => t.Direction == 1 ? t.wagons[t.wagons.Count - 1] : t.wagons[0];
 
-		static Transform Body(Wagon w)
-		{
-			return w.transform.Find("AxisOfRotation/Body");
-		}
+		static Transform Body(Wagon w) => w.transform.Find("AxisOfRotation/Body");
 
-		static bool Shown(Wagon w)
-		{
-			foreach (string part in new string[] { "_01", "_02", "_03" })
-			{
-				if (Body(w).Find("Type01" + part).gameObject.activeSelf)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
+		static bool Shown(Wagon w) => Array.Exists(new string[] { "_01", "_02", "_03" }, part => Body(w).Find("Type01" + part).gameObject.activeSelf);
 
 		static bool ButtonShown(Wagon w, string name)
 		{
@@ -165,16 +120,9 @@ namespace EduApp32.Tests
 			return b.GetComponent<Renderer>().enabled && b.GetComponent<Collider>().enabled;
 		}
 
-		static bool Active(string path)
-		{
-			GameObject go = Kit.Find(path);
-			return go != null && go.activeInHierarchy;
-		}
+		static bool Active(string path) => Kit.Find(path) != null && Kit.Find(path).activeInHierarchy;
 
-		static bl_CameraOrbit1 Orbit
-		{
-			get { return GameController.Instance.bl_CameraOrbit1; }
-		}
+		static bl_CameraOrbit1 Orbit => GameController.Instance.bl_CameraOrbit1;
 
 		/// <summary>Runs until the condition holds (checked every frame); false after max seconds.</summary>
 		bool RunUntil(Func<bool> done, float max)
@@ -190,10 +138,7 @@ namespace EduApp32.Tests
 			return done();
 		}
 
-		static AudioClip LastSE()
-		{
-			return ((AudioSource)Kit.Get(SoundManager.Instance, "seAudioSource")).lastOneShot;
-		}
+		static AudioClip LastSE() => ((AudioSource)Kit.Get(SoundManager.Instance, "seAudioSource")).lastOneShot;
 
 		[Fact]
 		public void PlayHidesPinsShowsPointsRunsOrHoldsEachTrainAndStopReturnsToEditing()
@@ -206,6 +151,7 @@ namespace EduApp32.Tests
 
 			GameController gc = GameController.Instance;
 			Assert.Equal(GameController.STATE.TRAIN_PLAY, gc.state);
+			Assert.Equal(1f / 30f, Time.fixedDeltaTime, 4);
 			foreach (Pin p in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>())
 			{
 				Assert.False(p.transform.Find("Pin/Ball").GetComponent<Renderer>().enabled);
@@ -245,8 +191,8 @@ namespace EduApp32.Tests
 		[Fact]
 		public void TrainAcceleratesToTopSpeedClimbsTheSlopeDerailsOffTheRaisedEndAndIsRemovedOnStop()
 		{
-			Arrow("ForwardUp", "forward_up");
-			Arrow("Forward", "forward");			// a raised dead end at (45, 3.5, 0), level 2
+			Arrow("ForwardUp");
+			Arrow("Forward");			// a raised dead end at (45, 3.5, 0), level 2
 			Train train = AddTrain(1, 1, 1);
 			Do("click " + UI + "btn_play");
 
@@ -305,6 +251,9 @@ namespace EduApp32.Tests
 
 			// Job 40: the dead end turns the train back and it brakes; then it waits with its buttons.
 			Assert.Equal(Train.DRIVE_STATE.DECEL, State(train));
+			float v = Speed(train);
+			host.Wait(0.2f);
+			Assert.Equal(v - 12f * 0.2f, Speed(train), 1);		// braking at 12 per second
 			Assert.True(RunUntil(() => State(train) == Train.DRIVE_STATE.STOP, 1f));
 			Assert.False(train.runAtStart);
 			Assert.True(ButtonShown(train.wagons[0], "BtnDirectionBack") && ButtonShown(train.wagons[2], "BtnDirectionForward"));
@@ -369,8 +318,8 @@ namespace EduApp32.Tests
 		[Fact]
 		public void TwoTrainsMeetingBothTurnBackAndBrake()
 		{
-			Arrow("Forward", "forward");
-			Arrow("Forward", "forward");			// straights from x -15 to 35
+			Arrow("Forward");
+			Arrow("Forward");			// straights from x -15 to 35
 			Train east = AddTrain(1, 1);
 			Train west = AddTrain(5, 1, 0, 2);		// two direction clicks: runs the other way
 			Assert.Equal(-1, west.Direction);
@@ -425,6 +374,46 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
+		public void CrossingBeyondAPointClosesOnlyWhenThePointLeadsTheTrainOntoIt()
+		{
+			Oval();
+			Spur();
+			AddTrain(1, 1);
+			Do("click " + UI + "btn_menu", 1f);
+			Do("click GameUI/MenuPanel/FirstMenu/EN/btn_save", 1f);
+			Do("click GameUI/MenuPanel/SaveMenu/EN/btn_input", 0.5f);
+			Do("type crossing");
+			Do("click GameUI/MenuPanel/SaveMenu/EN/btn_yes", 2f);
+			// The crossing pack is not bought here: the save gets the crossing as a layout made with it holds it.
+			string file = Define.path_save_data_dir + Define.world_id + ".data";
+			WorldData world = JsonUtility.FromJson<WorldData>(File.ReadAllText(file));
+			world.rails.Find(r => r.start_pos.x > 4f && r.start_pos.x < 6f && r.dest == DESTINATION.STRAIGHT).rail_attachment_id = "Crossing1";
+			File.WriteAllText(file, JsonUtility.ToJson(world));
+			Define.isTemplate = false;
+			EngineHost.LoadScene("Game");
+			host.Wait(4f);
+
+			Rail crossingRail = Array.Find(Rails(), r => r.isCrossing);
+			Func<bool> closed = () => (bool)Kit.Get(crossingRail.crossing, "isClosed");
+			Train train = Trains()[0];
+			Func<bool> onIt = () => train.wagons.Exists(w => w.railPathController.targetPath.cachedRail == crossingRail);
+			// Set to the spur, the point does not lead onto the crossing: it stays open.
+			Do("click " + UI + "btn_play");
+			Assert.True(RunUntil(() => { Assert.False(closed()); return Lead(train).transform.position.x > -1f; }, 5f));
+			Do("click " + UI + "btn_stop", 3f);
+			Do("tap Nodes/Pin[3]/Point/PointCollider", 0.5f);
+			Assert.Equal(Pin.SWITCH_STATE.L, PinAt(new Vector3(5f, 0f, 0f)).switchState);
+			// Set to the straight, the crossing ahead closes before a wagon is on it.
+			Do("click " + UI + "btn_play");
+			Assert.True(RunUntil(closed, 1f));
+			Assert.False(onIt());
+			Assert.True(RunUntil(onIt, 5f));
+			Assert.True(RunUntil(() => !closed(), 10f));
+			Assert.False(onIt());
+			Assert.Equal(0, host.Errors);
+		}
+
+		[Fact]
 		public void FollowCameraOffAndOnNextTrainLouderSoundAndJoystick()
 		{
 			Oval();
@@ -452,7 +441,7 @@ namespace EduApp32.Tests
 			// The play-mode joystick: the knob right of centre turns the view.
 			float h = Orbit.Horizontal;
 			string knob = UI + "Bottom/CameraController2/orbitCon";
-			System.Text.RegularExpressions.Match at = System.Text.RegularExpressions.Regex.Match(Do("press " + knob), @"pressed at \(([-0-9.]+), ([-0-9.]+)\)");
+			Match at = Regex.Match(Do("press " + knob), @"pressed at \(([-0-9.]+), ([-0-9.]+)\)");
 			Assert.True(at.Success);
 			Do("move " + (float.Parse(at.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) + 60f) + " " + at.Groups[2].Value, 0.5f);
 			Do("release");
@@ -578,32 +567,42 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void RailPathControllerCarriesAWagonAcrossJoinedRailsAndBouncesAtADeadEnd()
+		public void RailPathControllerCarriesAWagonAcrossJoinedRailsTurningItOnAReversedRailAndBouncesAtADeadEnd()
 		{
-			// Not playing: no end colliders, so only the path walk acts on the wagons.
-			Train train = AddTrain(1, 1);
+			// A straight westwards from (-15,0,0): it meets the template's first rail start to start.
+			Do("tap Nodes/Pin[1]/Pin/Ball", 1.5f);
+			Arrow("Forward");
 			Rail[] rails = Rails();
-			List<Rail> visited = new List<Rail>();
-			RailPathController lead = train.wagons[1].railPathController;
+			Assert.Equal(DIRECTION.W, rails[3].direction);
+
+			// Not playing, so no end colliders: only the path walk acts on the wagons.
+			Train train = AddTrain(2, 1, 0, 2);		// runs west
+			Wagon lead = train.wagons[0];
+			RailPathController path = lead.railPathController;
+			Assert.Equal(-1, path.Direction);
 			foreach (Wagon w in train.wagons)
 			{
 				w.railPathController.speed = 8f;
 			}
-			float maxX = float.MinValue;
+			List<Rail> visited = new List<Rail>();
+			float minX = float.MaxValue;
 			Assert.True(RunUntil(() =>
 			{
-				Rail r = lead.targetPath.cachedRail;
+				Rail r = path.targetPath.cachedRail;
 				if (visited.Count == 0 || visited[visited.Count - 1] != r)
 				{
 					visited.Add(r);
 				}
-				maxX = Mathf.Max(maxX, lead.transform.position.x);
-				return lead.Direction == -1;
+				minX = Mathf.Min(minX, lead.transform.position.x);
+				return r == rails[3] && path.Direction == -1;
 			}, 10f));
-			Assert.Equal(new Rail[] { rails[0], rails[1], rails[2] }, visited.ToArray());
-			Assert.InRange(maxX, 14f, 15.01f);
+			Assert.Equal(new Rail[] { rails[1], rails[0], rails[3] }, visited.ToArray());
+			// Entered at its start the reversed rail runs +1 and OnHanten turned the wagon round.
+			Assert.True(lead.currentReverse);
+			Assert.Equal(180f, lead.transform.Find("AxisOfRotation").localEulerAngles.y, 1);
+			Assert.InRange(minX, -25.01f, -24f);		// bounced at the loose end
 			host.Wait(0.5f);
-			Assert.True(lead.transform.position.x < 14f);		// back the other way on the same rails
+			Assert.True(lead.transform.position.x > -24f);
 			Assert.Equal(0, host.Errors);
 		}
 	}

@@ -164,19 +164,22 @@ namespace EduApp32.Tests
 			Assert.False(block.isPending);
 			Assert.False(Active(Ui + "EN/sight_btns"));
 
-			// A house goes to the nearest grid point; dragged onto the track its OK is refused.
+			// A house goes to the nearest grid point; dragged onto the block or the track its OK is refused.
 			Click(Ui + "EN" + Grid + "[1]");
 			floor = FloorAt(500f, 380f);
 			IndependentSight house = Place(500f, 380f);
 			Assert.Equal(Mathf.Round(floor.x / 2.5f) * 2.5f, house.transform.position.x, 3);
 			Assert.Equal(Mathf.Round(floor.z / 2.5f) * 2.5f, house.transform.position.z, 3);
 			Assert.True(OkEnabled());
-			host.Do("press " + Kit.IndexedPath(house.sightCollider.gameObject));
-			host.Do("move " + Screen(new Vector3(0f, 0f, 0f)));
-			host.Do("release");
-			host.Wait(0.2f);
-			Assert.Equal(0f, house.transform.position.x, 3);
-			Assert.False(OkEnabled());
+			foreach (Vector3 onto in new[] { block.transform.position, Vector3.zero })
+			{
+				host.Do("press " + Kit.IndexedPath(house.sightCollider.gameObject));
+				host.Do("move " + Screen(onto));
+				host.Do("release");
+				host.Wait(0.2f);
+				Assert.True(Vector3.Distance(onto, house.transform.position) < 2f);
+				Assert.False(OkEnabled());
+			}
 			Assert.Contains("not clicked", host.Do("click " + Ui + "EN/sight_btns/ok"));
 			Assert.True(house.isPending);
 
@@ -210,8 +213,12 @@ namespace EduApp32.Tests
 			Assert.Equal(90f, house.transform.rotation.eulerAngles.y, 2);
 			Assert.True(OkEnabled());
 			Click(Ui + "EN/sight_btns/ok");
-			Assert.Equal(90f, Place(800f, 250f).transform.rotation.eulerAngles.y, 2);
-			Click(Ui + "EN/sight_btns/ok");
+			IndependentSight second = Place(800f, 250f);
+			Assert.Equal(90f, second.transform.rotation.eulerAngles.y, 2);
+			host.Do("tap 300 600");		// a tap elsewhere keeps a piece that fits
+			host.Wait(0.2f);
+			Assert.False(second.isPending);
+			Assert.Null(Pending());
 
 			// Blocks turn by 90; choosing a type starts again from 0.
 			Click(Ui + "EN" + Grid + "[11]");

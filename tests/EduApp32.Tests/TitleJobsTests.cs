@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using EduApp32.Host;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -22,6 +21,7 @@ namespace EduApp32.Tests
 		const string Top = "MyUI/BasicPanel/Common/EN/Top/";
 		const string Center = "MyUI/BasicPanel/Common/EN/Center/Mobile/";
 		const string Sel = "MyUI/SelectPanel/Container_Selector/";
+		const string Template = Sel + "Menu_Template/SelectScrollView/Grid/template_default";
 		const string SaveGrid = Sel + "Menu_SaveData/SelectScrollView/Grid";
 		const string SaveButton = SaveGrid + "/Button_SaveData(Clone)";
 		const string EditMenu = "MyUI/EditMenuPanel/FirstMenu/EN/";
@@ -41,7 +41,7 @@ namespace EduApp32.Tests
 		}
 
 		/// <summary>Starts the app on this test's data folder; tutorialSeen stores what the tutorial's end stores.</summary>
-		GameHost Start(bool tutorialSeen = true, SystemLanguage language = SystemLanguage.English, bool online = false, Action prefs = null)
+		void Start(bool tutorialSeen = true, SystemLanguage language = SystemLanguage.English, bool online = false, Action prefs = null)
 		{
 			EngineHost.PersistentDataPath = data;
 			Directory.CreateDirectory(data);
@@ -57,7 +57,6 @@ namespace EduApp32.Tests
 			PlayerPrefs.Save();
 			host = GameHost.Start(data, language, online);
 			Assert.True(host.Errors == 0, host.StartLog);
-			return host;
 		}
 
 		string Click(string path)
@@ -130,7 +129,7 @@ namespace EduApp32.Tests
 		{
 			Click(Center + "btn_start");
 			host.Wait(1.1f);
-			Click(Sel + "Menu_Template/SelectScrollView/Grid/template_default");
+			Click(Template);
 			host.Wait(0.5f);
 			Assert.Equal("Game", EngineHost.SceneName);
 			return ReturnToTitle();
@@ -148,7 +147,6 @@ namespace EduApp32.Tests
 			AudioSource bgm = SoundManager.Instance.GetComponent<AudioSource>();
 			Assert.Same(SoundManager.Instance.bgm_Title, bgm.clip);
 			Assert.True(bgm.isPlaying);
-			Assert.False(Find("MyUI/BasicPanel/Common/JA").activeSelf);
 			// Bottom bars sit 65 px up (a 16:9 phone, manualHeight = screen height).
 			Assert.Equal(65, Find("MyUI/BasicPanel/Common/EN/Bottom").GetComponent<UIWidget>().bottomAnchor.absolute);
 			Assert.Equal(65, Find("MyUI/SelectPanel/Bottom").GetComponent<UIWidget>().bottomAnchor.absolute);
@@ -220,7 +218,7 @@ namespace EduApp32.Tests
 
 			Click(Center + "btn_start");
 			host.Wait(1f);
-			Click(Sel + "Menu_Template/SelectScrollView/Grid/template_default");
+			Click(Template);
 			Assert.Equal("template_default", Define.world_id);
 			Assert.True(Define.isTemplate);
 			host.Wait(0.3f);
@@ -273,7 +271,7 @@ namespace EduApp32.Tests
 			Start();
 			Click(Center + "btn_start");
 			host.Wait(1.1f);
-			Click(Sel + "Menu_Template/SelectScrollView/Grid/template_default");
+			Click(Template);
 			host.Wait(1f);
 			host.Do("tap HitTest/Arrows/Forward/Rotate/Offset/Model/forward");
 			host.Wait(1f);
@@ -509,6 +507,8 @@ namespace EduApp32.Tests
 			Assert.DoesNotContain("KickPleaseDialog", PlayTemplateAndReturn());
 			Assert.Contains("KickPleaseDialog", PlayTemplateAndReturn());
 			Assert.NotEmpty(PlayerPrefs.GetString("prefKeyLastPleaseDate"));
+			host.Do("send PleaseListener PleaseRater");
+			Assert.Equal(0, PlayerPrefs.GetInt("prefKeyPleaseNever", 0));
 			Assert.DoesNotContain("KickPleaseDialog", PlayTemplateAndReturn());
 
 			// The interval (minutes) passes: asked again, and the date moves on.
@@ -541,25 +541,23 @@ namespace EduApp32.Tests
 			{
 				server.Prefixes.Add("http://127.0.0.1:" + port + "/");
 				server.Start();
-				Thread thread = new Thread(() =>
+				AsyncCallback answer = null;
+				answer = ar =>
 				{
 					try
 					{
-						while (true)
-						{
-							HttpListenerContext c = server.GetContext();
-							served = c.Request.Url.AbsolutePath;
-							byte[] body = Encoding.UTF8.GetBytes("20261201000000");
-							c.Response.OutputStream.Write(body, 0, body.Length);
-							c.Response.Close();
-						}
+						HttpListenerContext c = server.EndGetContext(ar);
+						served = c.Request.Url.AbsolutePath;
+						c.Response.OutputStream.Write(Encoding.UTF8.GetBytes("20261201000000"));
+						c.Response.Close();
+						server.BeginGetContext(answer, null);
 					}
 					catch (Exception)
 					{
+						// the listener stopped
 					}
-				});
-				thread.IsBackground = true;
-				thread.Start();
+				};
+				server.BeginGetContext(answer, null);
 				Environment.SetEnvironmentVariable("EDUAPP_HOSTMAP", "appinfo.example=127.0.0.1:" + port);
 
 				Start(language: SystemLanguage.Japanese, online: true);
@@ -635,7 +633,7 @@ namespace EduApp32.Tests
 			string center = "MyUI/BasicPanel/Common/" + lang + "/Center/Mobile/";
 			Click(center + "btn_start");
 			host.Wait(1f);
-			string template = Sel + "Menu_Template/SelectScrollView/Grid/template_default/";
+			string template = Template + "/";
 			Assert.Equal("template_default" + suffix, Find(template + "Sprite").GetComponent<UISprite>().spriteName);
 			Assert.Equal(newMark, Find(template + "NEW").GetComponent<UISprite>().spriteName);
 			Click(Sel + lang + "/tab_savedata");

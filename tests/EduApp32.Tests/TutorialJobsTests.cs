@@ -297,6 +297,8 @@ namespace EduApp32.Tests
 			Assert.True(Tc.orbitCameras[1].gameObject.activeSelf);
 			Assert.NotEqual("STOP", Kit.Get(UnityEngine.Object.FindObjectOfType<Train>(), "driveState").ToString());
 			Assert.Equal(Howto(16), Caption);
+			// The follow-camera label is set in Japanese whatever the language.
+			Assert.Equal("電車追従:ON", host.Find(UI + "Bottom/CameraMode/Label").GetComponent<UILabel>().text);
 			// The caption asks to turn the view with the stick: held to the right, the view turns.
 			float h = Orbit.Horizontal;
 			Do("press " + UI + "Bottom/CameraController2/orbitCon");

@@ -1,5 +1,5 @@
 // Stand-in for WWW, UnityWebRequest/DownloadHandler and TouchScreenKeyboard: files are read at once, HTTP goes
-// through HttpClient (EngineHost.HostMap maps a URL's host to a local address; offline it fails), and the
+// through HttpClient (EngineHost.HostMap maps a URL's host to a local address; offline, or to a host the map does not name, it fails), and the
 // on-screen keyboard is answered by the host (TouchScreenKeyboard.HostType).
 using System;
 using System.IO;
@@ -41,6 +41,12 @@ namespace UnityEngine
 				return Task.FromResult(((byte[])null, 0L, "Cannot resolve destination host"));
 			}
 			string target = MapUrl(url);
+			Uri t;
+			if (target == url && Uri.TryCreate(url, UriKind.Absolute, out t) && !t.IsLoopback)
+			{
+				// No network here beyond this machine: a host the host map doesn't name can't be reached.
+				return Task.FromResult(((byte[])null, 0L, "Cannot resolve destination host"));
+			}
 			return Task.Run(async () =>
 			{
 				try
