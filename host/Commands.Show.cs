@@ -247,8 +247,6 @@ namespace EduApp32.Host
 			}
 		}
 
-		static readonly string[] LangNames = { "JA", "EN", "zh_TW" };
-
 		static void Panels(GameHost host)
 		{
 			StringBuilder sb = new StringBuilder("panels:");
@@ -286,7 +284,7 @@ namespace EduApp32.Host
 				{
 					continue;
 				}
-				if (level < 3 && (Array.IndexOf(LangNames, c.name) >= 0 || c.name == "Common"))
+				if (level < 3 && (Array.IndexOf(Scenes.SceneKit.Langs, c.name) >= 0 || c.name == "Common"))
 				{
 					kids.Add(c.name + "{" + string.Join(", ", ActiveChildren(c.gameObject, level + 1)) + "}");
 				}

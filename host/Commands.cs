@@ -52,7 +52,6 @@ namespace EduApp32.Host
 					break;
 				case "release":
 					UICamera.HostRelease();
-					Input.SetMouseButton(0, false);
 					EngineHost.Step();
 					host.Print("released");
 					break;
@@ -110,15 +109,9 @@ namespace EduApp32.Host
 				host.Print("usage: click <path>");
 				return;
 			}
-			GameObject go = Kit.Find(path);
+			GameObject go = Shown(host, path, "clicked");
 			if (go == null)
 			{
-				host.Print("no object at " + path);
-				return;
-			}
-			if (!go.activeInHierarchy)
-			{
-				host.Print(Kit.IndexedPath(go) + " is inactive (not shown): not clicked");
 				return;
 			}
 			UIButton button = go.GetComponent<UIButton>();
@@ -148,15 +141,9 @@ namespace EduApp32.Host
 				TapAt(host, cam, new Vector2(sx, sy), "(" + Fmt(sx) + ", " + Fmt(sy) + ")");
 				return;
 			}
-			GameObject go = Kit.Find(path);
+			GameObject go = Shown(host, path, "tapped");
 			if (go == null)
 			{
-				host.Print("no object at " + path);
-				return;
-			}
-			if (!go.activeInHierarchy)
-			{
-				host.Print(Kit.IndexedPath(go) + " is inactive (not shown): not tapped");
 				return;
 			}
 			if (cam == null)
@@ -164,13 +151,7 @@ namespace EduApp32.Host
 				host.Print("no 3-D camera in this scene");
 				return;
 			}
-			Vector3 world = go.transform.position;
-			Collider col = go.GetComponent<Collider>();
-			if (col != null && col.enabled)
-			{
-				world = col.bounds.center;
-			}
-			Vector3 screen = cam.WorldToScreenPoint(world);
+			Vector3 screen = cam.WorldToScreenPoint(CenterOf(go));
 			if (screen.z <= 0f || screen.x < 0f || screen.y < 0f || screen.x > Screen.width || screen.y > Screen.height)
 			{
 				host.Print(Kit.IndexedPath(go) + " is not on screen (" + Fmt(screen.x) + ", " + Fmt(screen.y) + "): not tapped; move the camera first");
@@ -192,11 +173,9 @@ namespace EduApp32.Host
 				}
 			}
 			host.Print("tap " + what + ", first hit: " + first);
-			Input.SetMouseButton(0, true);
 			UICamera.HostPress(point);
 			EngineHost.Step();
 			UICamera.HostRelease();
-			Input.SetMouseButton(0, false);
 			EngineHost.Run(0.5f);
 		}
 
@@ -222,18 +201,41 @@ namespace EduApp32.Host
 		}
 
 		/// <summary>
+		/// The scene object at path when it is shown; else null, after saying so ("not " + done).
+		/// </summary>
+		static GameObject Shown(GameHost host, string path, string done)
+		{
+			GameObject go = Kit.Find(path);
+			if (go == null)
+			{
+				host.Print("no object at " + path);
+				return null;
+			}
+			if (!go.activeInHierarchy)
+			{
+				host.Print(Kit.IndexedPath(go) + " is inactive (not shown): not " + done);
+				return null;
+			}
+			return go;
+		}
+
+		/// <summary>
+		/// The centre of the object's collider if it has an enabled one, else its position.
+		/// </summary>
+		static Vector3 CenterOf(GameObject go)
+		{
+			Collider col = go.GetComponent<Collider>();
+			return col != null && col.enabled ? col.bounds.center : go.transform.position;
+		}
+
+		/// <summary>
 		/// Screen point of a scene object: through the UI camera whose layer it is on (NGUI
 		/// widgets), else through the scene's 3-D camera; the centre of its collider if it has one.
 		/// </summary>
 		internal static bool ScreenPointOf(GameObject go, out Vector2 point)
 		{
 			point = Vector2.zero;
-			Vector3 world = go.transform.position;
-			Collider col = go.GetComponent<Collider>();
-			if (col != null && col.enabled)
-			{
-				world = col.bounds.center;
-			}
+			Vector3 world = CenterOf(go);
 			Camera cam = null;
 			foreach (UICamera ui in UnityEngine.Object.FindObjectsOfType<UICamera>())
 			{
@@ -265,15 +267,9 @@ namespace EduApp32.Host
 				return;
 			}
 			string path = string.Join(" ", args.GetRange(1, args.Count - 2));
-			GameObject go = Kit.Find(path);
+			GameObject go = Shown(host, path, "held");
 			if (go == null)
 			{
-				host.Print("no object at " + path);
-				return;
-			}
-			if (!go.activeInHierarchy)
-			{
-				host.Print(Kit.IndexedPath(go) + " is inactive (not shown): not held");
 				return;
 			}
 			Vector2 point;
@@ -282,12 +278,10 @@ namespace EduApp32.Host
 				host.Print(Kit.IndexedPath(go) + " is not on screen: not held");
 				return;
 			}
-			Input.SetMouseButton(0, true);
 			bool got = UICamera.HostPress(point);
 			host.Print("holding " + Kit.IndexedPath(go) + " at (" + Fmt(point.x) + ", " + Fmt(point.y) + ") for " + seconds.ToString(CultureInfo.InvariantCulture) + " s" + (got ? "" : " (nothing took the press)"));
 			EngineHost.Run(seconds);
 			UICamera.HostRelease();
-			Input.SetMouseButton(0, false);
 			EngineHost.Step();
 		}
 
@@ -309,7 +303,6 @@ namespace EduApp32.Host
 			}
 			if (cmd == "press")
 			{
-				Input.SetMouseButton(0, true);
 				bool got = UICamera.HostPress(new Vector2(x, y));
 				host.Print("pressed at (" + Fmt(x) + ", " + Fmt(y) + ")" + (got ? "" : " (nothing took it)"));
 			}

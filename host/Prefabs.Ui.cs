@@ -60,7 +60,7 @@ namespace EduApp32.Host
 
 		static T Widget<T>(GameObject parent, string name, int width, int height) where T : UIWidget
 		{
-			GameObject go = parent == null ? new GameObject(name) : Kit.Child(parent, name);
+			GameObject go = Kit.Child(parent, name);
 			go.layer = Prefabs.UILayer;
 			T w = go.AddComponent<T>();
 			w.width = width;

@@ -5,6 +5,7 @@
 // RewardVideoDialogPanel, every button wired to the UIScript handler it serves.
 using UnityEngine;
 using Valrelio.EduApp32;
+using static EduApp32.Host.Kit;
 using static EduApp32.Host.Scenes.SceneKit;
 
 namespace EduApp32.Host.Scenes
@@ -24,8 +25,7 @@ namespace EduApp32.Host.Scenes
 			capGO.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
 			Camera capture = capGO.AddComponent<Camera>();
 			capture.fieldOfView = 60f;
-			RenderTexture captureTexture = NewRenderTexture(320, 180);
-			TrySet(capture, "targetTexture", captureTexture);
+			RenderTexture captureTexture = new RenderTexture(320, 180, 24);
 			Off(capGO);
 
 			Builders();
@@ -91,16 +91,10 @@ namespace EduApp32.Host.Scenes
 			Button(bottom, "btn_sight", ui, "showSightSelector", -600f, 0f);
 			Button(bottom, "btn_rail", ui, "actionNewRail", -480f, 0f);
 
-			GameObject mode = Button(bottom, "CameraMode", ui, "actionCameraMode", -420f, 0f, 260, 80).gameObject;
-			Tween(Obj(mode, "AM/Lever"), new Vector3(-40f, 0f, 0f), new Vector3(40f, 0f, 0f), 0.1f, null, null);
-			Label(mode, "Label", string.Empty, 0f, 50f);
-			Off(mode);
+			CameraModeLever(bottom, ui);
 
-			// Edit-mode camera controls: zoom (hold) and the cross keys.
-			GameObject cc = Obj(bottom, "CameraController");
-			Hold(cc, "btn_zoomin", ui, "pressZoomIn", "releaseZoomIn", 300f, 0f);
-			Hold(cc, "btn_zoomout", ui, "pressZoomOut", "releaseZoomOut", 400f, 0f);
-			GameObject cross = Obj(cc, "Cross");
+			// Camera controls: zoom (hold), the edit mode's cross keys, the play mode's orbit joystick.
+			GameObject cross = Obj(CameraControllers(bottom, ui, sfx), "Cross");
 			Pos(cross, 560f, 60f);
 			Button(cross, "btn_up", ui, "actionChangeAngleUp", 0f, 70f, 70, 60);
 			Button(cross, "btn_down", ui, "actionChangeAngleDown", 0f, -70f, 70, 60);
@@ -108,25 +102,13 @@ namespace EduApp32.Host.Scenes
 			Button(cross, "btn_right", ui, "actionChangeAngleRight", 70f, 0f, 60, 70);
 			Button(cross, "btn_reset", ui, "actionChangeAngleReset", 0f, 0f, 60, 60);
 
-			// Play-mode camera controls: zoom (hold) and the orbit joystick.
-			GameObject cc2 = Off(Obj(bottom, "CameraController2"));
-			Hold(cc2, "btn_zoomin", ui, "pressZoomIn", "releaseZoomIn", 300f, 0f);
-			Hold(cc2, "btn_zoomout", ui, "pressZoomOut", "releaseZoomOut", 400f, 0f);
-			GameObject joy = Hold(cc2, "orbitCon", ui, "pressJoystickOrbit", "releaseJoystickOrbit", 540f, 40f, 120, 120).gameObject;
-			Obj(joy, "Joystick");
-			Set(ui, "joyStickOrbit_" + sfx, joy);
-
 			GameObject point = Off(Button(bottom, "btn_point", ui, "actionNextPointChange", 0f, 0f).gameObject);
 			Off(Obj(point, "btn_point_type0_left"));
 			Off(Obj(point, "btn_point_type0_right"));
 
 			// ---- top and side buttons
 			Button(l, "btn_menu", ui, "actionMenuOpen", -600f, 320f);
-			Button(l, "btn_play", ui, "actionPlay", 600f, 320f);
-			Off(Button(l, "btn_stop", ui, "actionStop", 600f, 320f).gameObject);
-			Off(Button(l, "btn_drive", ui, "actionTrainPlayModeDrive", 600f, 210f).gameObject);
-			Off(Button(l, "btn_drive_cancel", ui, "actionTrainPlayModeDrive", 600f, 320f).gameObject);
-			Off(Button(l, "btn_next_train", ui, "actionNextTrain", 600f, 100f).gameObject);
+			PlayButtons(l, ui, "actionNextTrain");
 			Off(Button(l, "btn_next_train2", ui, "actionNextTrain2", 160f, 140f).gameObject);
 
 			// Selected train: trash, and its start-direction switch.
@@ -141,15 +123,7 @@ namespace EduApp32.Host.Scenes
 			Button(rail, "balloon/btn_addrailparts", ui, "actionAddRailAttachment", 130f, 140f);
 			Off(rail);
 
-			// Pending train.
-			GameObject addTrain = Obj(l, "add_train_btns");
-			Pos(addTrain, 0f, -220f);
-			Button(addTrain, "minus", ui, "trainSelectMinusButton", -240f, 0f);
-			Button(addTrain, "plus", ui, "trainSelectPlusButton", -120f, 0f);
-			Button(addTrain, "direction", ui, "trainSelectChangeDirectionButton", 0f, 0f);
-			Button(addTrain, "ok", ui, "trainSelectOKButton", 120f, 0f);
-			Button(addTrain, "cancel", ui, "trainSelectCancelButton", 240f, 0f);
-			Set(ui, "add_train_buttons_" + sfx, Off(addTrain));
+			AddTrainButtons(l, ui, sfx);
 
 			// Scenery piece being placed: its buttons follow it on screen.
 			GameObject sight = Obj(l, "sight_btns");
@@ -168,9 +142,7 @@ namespace EduApp32.Host.Scenes
 			Set(ui, "add_special_rail_buttons_" + sfx, Off(special));
 			Set(ui, "add_special_rail_buttons_ok_" + sfx, special.transform.Find("ok").gameObject);
 
-			// Dim background behind the selectors.
-			GameObject back = Off(Widget(l, "Back", 0f, 0f, 1334, 750).gameObject);
-			Set(ui, "Back_" + sfx, back);
+			Back(l, ui, sfx);
 
 			// ---- the three selectors: their containers slide in and out, and each tween's end calls UIScript
 			GameObject sightSel = Obj(l, "SightSelector");
@@ -240,11 +212,7 @@ namespace EduApp32.Host.Scenes
 				GameObject s = Off(Obj(save, lang));
 				// The thumbnail preview shows what the capture camera renders.
 				UITexture image = Add<UITexture>(Obj(s, "Image"));
-				object rt = captureTexture;
-				if (rt is Texture)
-				{
-					image.mainTexture = (Texture)rt;
-				}
+				image.mainTexture = captureTexture;
 				image.SetDimensions(320, 180);
 				Pos(image.gameObject, 0f, 150f);
 				Off(image.gameObject);

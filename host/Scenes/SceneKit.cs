@@ -1,19 +1,14 @@
-// Small helpers the scene builders share: objects by path, components, fields by name (the inspector's
-// serialized values, private ones too), NGUI widgets and buttons wired to their handlers, the UI root
-// with its camera, and the 3-D pieces every play scene has (floor, light, orbit cameras, builders).
-using System;
-using System.Collections.Generic;
-using System.Reflection;
+// Small helpers the scene builders share: objects by path, NGUI widgets and buttons wired to their
+// handlers, the UI root with its camera, the controls both play scenes' UIs have, and the 3-D pieces every
+// play scene has (floor, light, orbit cameras, builders). Components and fields by name: Kit.
 using UnityEngine;
 using Valrelio.EduApp32;
+using static EduApp32.Host.Kit;
 
 namespace EduApp32.Host.Scenes
 {
 	public static class SceneKit
 	{
-		public const int UILayer = 5;
-		public const int FloorLayer = 11;
-
 		/// <summary>UI roots sit far from the 3-D world, so no world ray meets a widget collider.</summary>
 		public static readonly Vector3 UIRootPosition = new Vector3(10000f, 0f, 0f);
 		public const int ManualHeight = 750;
@@ -63,48 +58,6 @@ namespace EduApp32.Host.Scenes
 			return Obj(null, path);
 		}
 
-		/// <summary>The component of that type on the object, added when missing.</summary>
-		public static T Add<T>(GameObject go) where T : Component
-		{
-			T c = go.GetComponent<T>();
-			if (c == null)
-			{
-				c = go.AddComponent<T>();
-			}
-			return c;
-		}
-
-		/// <summary>Sets a field or property by name (private and inherited too); throws when there is none.</summary>
-		public static void Set(object target, string member, object value)
-		{
-			if (!TrySet(target, member, value))
-			{
-				throw new MissingMemberException(target.GetType().Name, member);
-			}
-		}
-
-		/// <summary>Sets a field or property by name when the type has it; false when it has not.</summary>
-		public static bool TrySet(object target, string member, object value)
-		{
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(member, flags);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return true;
-				}
-				PropertyInfo p = t.GetProperty(member, flags);
-				if (p != null && p.CanWrite)
-				{
-					p.SetValue(target, value);
-					return true;
-				}
-			}
-			return false;
-		}
-
 		public static void Pos(GameObject go, float x, float y, float z = 0f)
 		{
 			go.transform.localPosition = new Vector3(x, y, z);
@@ -118,36 +71,43 @@ namespace EduApp32.Host.Scenes
 
 		// ---------------------------------------------------------------- NGUI widgets
 
-		public static UIWidget Widget(GameObject parent, string path, float x = 0f, float y = 0f, int w = 100, int h = 100)
+		/// <summary>A widget of kind T at path, placed at (x, y) with that size.</summary>
+		static T Widget<T>(GameObject parent, string path, float x, float y, int w, int h) where T : UIWidget
 		{
 			GameObject go = Obj(parent, path);
 			Pos(go, x, y);
-			UIWidget widget = Add<UIWidget>(go);
+			T widget = Add<T>(go);
 			widget.width = w;
 			widget.height = h;
 			return widget;
 		}
 
+		public static UIWidget Widget(GameObject parent, string path, float x = 0f, float y = 0f, int w = 100, int h = 100)
+		{
+			return Widget<UIWidget>(parent, path, x, y, w, h);
+		}
+
 		public static UISprite Sprite(GameObject parent, string path, string spriteName, float x = 0f, float y = 0f, int w = 100, int h = 100)
 		{
-			GameObject go = Obj(parent, path);
-			Pos(go, x, y);
-			UISprite s = Add<UISprite>(go);
+			UISprite s = Widget<UISprite>(parent, path, x, y, w, h);
 			s.spriteName = spriteName;
-			s.width = w;
-			s.height = h;
 			return s;
 		}
 
 		public static UILabel Label(GameObject parent, string path, string text, float x = 0f, float y = 0f, int w = 300, int h = 40)
 		{
-			GameObject go = Obj(parent, path);
-			Pos(go, x, y);
-			UILabel l = Add<UILabel>(go);
+			UILabel l = Widget<UILabel>(parent, path, x, y, w, h);
 			l.text = text;
-			l.width = w;
-			l.height = h;
 			return l;
+		}
+
+		/// <summary>A sprite (named sprite, else after its object) with a collider its size, so UICamera can hit it.</summary>
+		static UISprite Pressable(GameObject parent, string path, string sprite, float x, float y, int w, int h)
+		{
+			UISprite s = Widget<UISprite>(parent, path, x, y, w, h);
+			s.spriteName = sprite ?? s.gameObject.name;
+			Box(s.gameObject, Vector3.zero, new Vector3(w, h, 1f));
+			return s;
 		}
 
 		/// <summary>
@@ -156,14 +116,8 @@ namespace EduApp32.Host.Scenes
 		/// </summary>
 		public static UIButton Button(GameObject parent, string path, MonoBehaviour target, string method, float x, float y, int w = 110, int h = 80, string sprite = null)
 		{
-			GameObject go = Obj(parent, path);
-			Pos(go, x, y);
-			UISprite s = Add<UISprite>(go);
-			s.spriteName = sprite ?? go.name;
-			s.width = w;
-			s.height = h;
-			Collider(go, w, h);
-			UIButton b = Add<UIButton>(go);
+			UISprite s = Pressable(parent, path, sprite, x, y, w, h);
+			UIButton b = Add<UIButton>(s.gameObject);
 			b.normalSprite = s.spriteName;
 			if (target != null && method != null)
 			{
@@ -175,25 +129,10 @@ namespace EduApp32.Host.Scenes
 		/// <summary>A hold-type control: press and release call the two handlers (NGUI's UIEventTrigger).</summary>
 		public static UIEventTrigger Hold(GameObject parent, string path, MonoBehaviour target, string pressMethod, string releaseMethod, float x, float y, int w = 90, int h = 90)
 		{
-			GameObject go = Obj(parent, path);
-			Pos(go, x, y);
-			UISprite s = Add<UISprite>(go);
-			s.spriteName = go.name;
-			s.width = w;
-			s.height = h;
-			Collider(go, w, h);
-			UIEventTrigger t = Add<UIEventTrigger>(go);
+			UIEventTrigger t = Add<UIEventTrigger>(Pressable(parent, path, null, x, y, w, h).gameObject);
 			t.onPress.Add(new EventDelegate(target, pressMethod));
 			t.onRelease.Add(new EventDelegate(target, releaseMethod));
 			return t;
-		}
-
-		public static BoxCollider Collider(GameObject go, float w, float h)
-		{
-			BoxCollider c = Add<BoxCollider>(go);
-			c.center = Vector3.zero;
-			c.size = new Vector3(w, h, 1f);
-			return c;
 		}
 
 		/// <summary>A TweenPosition from/to (local pixels) whose onFinished calls target.method (none when null).</summary>
@@ -221,6 +160,68 @@ namespace EduApp32.Host.Scenes
 			return g;
 		}
 
+		// ---------------------------------------------------------------- the controls both play scenes' UIs have
+
+		/// <summary>
+		/// The zoom buttons (hold) of the bottom bar's CameraController (edit mode) and of CameraController2 (play
+		/// mode, hidden) with its orbit joystick, target's joyStickOrbit_{sfx}; returns CameraController.
+		/// </summary>
+		public static GameObject CameraControllers(GameObject bottom, MonoBehaviour target, string sfx)
+		{
+			GameObject cc = Obj(bottom, "CameraController");
+			Hold(cc, "btn_zoomin", target, "pressZoomIn", "releaseZoomIn", 300f, 0f);
+			Hold(cc, "btn_zoomout", target, "pressZoomOut", "releaseZoomOut", 400f, 0f);
+			GameObject cc2 = Off(Obj(bottom, "CameraController2"));
+			Hold(cc2, "btn_zoomin", target, "pressZoomIn", "releaseZoomIn", 300f, 0f);
+			Hold(cc2, "btn_zoomout", target, "pressZoomOut", "releaseZoomOut", 400f, 0f);
+			GameObject joy = Hold(cc2, "orbitCon", target, "pressJoystickOrbit", "releaseJoystickOrbit", 540f, 40f, 120, 120).gameObject;
+			Obj(joy, "Joystick");
+			Set(target, "joyStickOrbit_" + sfx, joy);
+			return cc;
+		}
+
+		/// <summary>The play camera's mode lever (hidden until play).</summary>
+		public static void CameraModeLever(GameObject bottom, MonoBehaviour target)
+		{
+			GameObject mode = Button(bottom, "CameraMode", target, "actionCameraMode", -420f, 0f, 260, 80).gameObject;
+			Tween(Obj(mode, "AM/Lever"), new Vector3(-40f, 0f, 0f), new Vector3(40f, 0f, 0f), 0.1f, null, null);
+			Label(mode, "Label", string.Empty, 0f, 50f);
+			Off(mode);
+		}
+
+		/// <summary>The pending train's buttons (hidden), target's add_train_buttons_{sfx}.</summary>
+		public static void AddTrainButtons(GameObject l, MonoBehaviour target, string sfx)
+		{
+			GameObject addTrain = Obj(l, "add_train_btns");
+			Pos(addTrain, 0f, -220f);
+			Button(addTrain, "minus", target, "trainSelectMinusButton", -240f, 0f);
+			Button(addTrain, "plus", target, "trainSelectPlusButton", -120f, 0f);
+			Button(addTrain, "direction", target, "trainSelectChangeDirectionButton", 0f, 0f);
+			Button(addTrain, "ok", target, "trainSelectOKButton", 120f, 0f);
+			Button(addTrain, "cancel", target, "trainSelectCancelButton", 240f, 0f);
+			Set(target, "add_train_buttons_" + sfx, Off(addTrain));
+		}
+
+		/// <summary>
+		/// Play, stop and the drive-camera buttons at the top right, and "next train" running nextTrainMethod
+		/// (all but play hidden); returns btn_play.
+		/// </summary>
+		public static GameObject PlayButtons(GameObject l, MonoBehaviour target, string nextTrainMethod)
+		{
+			GameObject play = Button(l, "btn_play", target, "actionPlay", 600f, 320f).gameObject;
+			Off(Button(l, "btn_stop", target, "actionStop", 600f, 320f).gameObject);
+			Off(Button(l, "btn_drive", target, "actionTrainPlayModeDrive", 600f, 210f).gameObject);
+			Off(Button(l, "btn_drive_cancel", target, "actionTrainPlayModeDrive", 600f, 320f).gameObject);
+			Off(Button(l, "btn_next_train", target, nextTrainMethod, 600f, 100f).gameObject);
+			return play;
+		}
+
+		/// <summary>The dim background behind the selectors (hidden), target's Back_{sfx}.</summary>
+		public static void Back(GameObject l, MonoBehaviour target, string sfx)
+		{
+			Set(target, "Back_" + sfx, Off(Widget(l, "Back", 0f, 0f, 1334, 750).gameObject));
+		}
+
 		// ---------------------------------------------------------------- roots, cameras, world
 
 		/// <summary>
@@ -230,7 +231,7 @@ namespace EduApp32.Host.Scenes
 		public static GameObject UIRootObject(string name, out Camera uiCamera)
 		{
 			GameObject root = new GameObject(name);
-			root.layer = UILayer;
+			root.layer = Prefabs.UILayer;
 			root.transform.position = UIRootPosition;
 			root.transform.localScale = Vector3.one * (2f / ManualHeight);
 			UIRoot r = root.AddComponent<UIRoot>();
@@ -240,10 +241,8 @@ namespace EduApp32.Host.Scenes
 			Pos(camGO, 0f, 0f, -500f);
 			uiCamera = camGO.AddComponent<Camera>();
 			uiCamera.orthographicSize = 1f;
-			TrySet(uiCamera, "orthographic", true);
-			TrySet(uiCamera, "nearClipPlane", -10f);
-			TrySet(uiCamera, "farClipPlane", 10f);
-			TrySet(uiCamera, "depth", 1f);
+			uiCamera.orthographic = true;
+			uiCamera.nearClipPlane = -10f;
 			camGO.AddComponent<UICamera>();
 			return root;
 		}
@@ -265,7 +264,7 @@ namespace EduApp32.Host.Scenes
 		public static GameObject Floor(bool withTouchFloor, out GameObject touchFloor)
 		{
 			GameObject bg = Obj("BG");
-			bg.layer = FloorLayer;
+			bg.layer = Prefabs.FloorLayer;
 			BoxCollider c = bg.AddComponent<BoxCollider>();
 			c.center = new Vector3(0f, -0.1f, 0f);
 			c.size = new Vector3(Define.FLOOR_SIZE_X, 0.1f, Define.FLOOR_SIZE_Z);
@@ -274,7 +273,7 @@ namespace EduApp32.Host.Scenes
 			if (withTouchFloor)
 			{
 				touchFloor = Obj("touchFloor");
-				touchFloor.layer = FloorLayer;
+				touchFloor.layer = Prefabs.FloorLayer;
 				touchFloor.transform.position = new Vector3(0f, -2f, 0f);
 				BoxCollider t = touchFloor.AddComponent<BoxCollider>();
 				// Its top 2 above the object (y = 0 at rest): raised to a piece's height - 2, drags
@@ -320,8 +319,6 @@ namespace EduApp32.Host.Scenes
 				go.transform.rotation = Quaternion.Euler(70f, 0f, 0f);
 				Camera cam = go.AddComponent<Camera>();
 				cam.fieldOfView = 60f;
-				TrySet(cam, "nearClipPlane", 0.3f);
-				TrySet(cam, "farClipPlane", 2000f);
 				if (i == 0)
 				{
 					go.tag = "MainCamera";
@@ -372,25 +369,6 @@ namespace EduApp32.Host.Scenes
 			SoundManager s = go.AddComponent<SoundManager>();
 			Prefabs.FillSoundManager(s);
 			return s;
-		}
-
-		/// <summary>A RenderTexture of that size, made through whichever constructor the engine offers.</summary>
-		public static RenderTexture NewRenderTexture(int w, int h)
-		{
-			foreach (object[] args in new[] { new object[] { w, h, 24 }, new object[] { w, h } })
-			{
-				try
-				{
-					return (RenderTexture)Activator.CreateInstance(typeof(RenderTexture), args);
-				}
-				catch (MissingMethodException)
-				{
-				}
-			}
-			RenderTexture rt = (RenderTexture)Activator.CreateInstance(typeof(RenderTexture), true);
-			TrySet(rt, "width", w);
-			TrySet(rt, "height", h);
-			return rt;
 		}
 
 		/// <summary>

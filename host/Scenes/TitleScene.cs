@@ -4,6 +4,7 @@
 // iTween moves up to the lists, the SoundManager and the rating dialog's PleaseListener.
 using UnityEngine;
 using Valrelio.EduApp32;
+using static EduApp32.Host.Kit;
 using static EduApp32.Host.Scenes.SceneKit;
 
 namespace EduApp32.Host.Scenes

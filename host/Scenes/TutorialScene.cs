@@ -5,6 +5,7 @@
 // train selector with its one scene-placed TrainSelectButton, and the pending-train buttons.
 using UnityEngine;
 using Valrelio.EduApp32;
+using static EduApp32.Host.Kit;
 using static EduApp32.Host.Scenes.SceneKit;
 
 namespace EduApp32.Host.Scenes
@@ -68,27 +69,12 @@ namespace EduApp32.Host.Scenes
 			// The caption of most steps is placed at this point (showCaption type 0).
 			Obj(bottom, "Panel/banner_wrapper").transform.localPosition = new Vector3(0f, 150f, 0f);
 
-			GameObject cc = Obj(bottom, "CameraController");
-			Hold(cc, "btn_zoomin", tc, "pressZoomIn", "releaseZoomIn", 300f, 0f);
-			Hold(cc, "btn_zoomout", tc, "pressZoomOut", "releaseZoomOut", 400f, 0f);
 			// The cross keys are there (actionStop re-enables them) but the tutorial has no handler for them.
-			GameObject cross = Obj(cc, "Cross");
+			GameObject cross = Obj(CameraControllers(bottom, tc, sfx), "Cross");
 			Pos(cross, 560f, 60f);
 			Button(cross, "btn_up", null, null, 0f, 70f, 70, 60);
 			Button(cross, "btn_down", null, null, 0f, -70f, 70, 60);
-
-			GameObject cc2 = Obj(bottom, "CameraController2");
-			Hold(cc2, "btn_zoomin", tc, "pressZoomIn", "releaseZoomIn", 300f, 0f);
-			Hold(cc2, "btn_zoomout", tc, "pressZoomOut", "releaseZoomOut", 400f, 0f);
-			GameObject joy = Hold(cc2, "orbitCon", tc, "pressJoystickOrbit", "releaseJoystickOrbit", 540f, 40f, 120, 120).gameObject;
-			Obj(joy, "Joystick");
-			Set(tc, "joyStickOrbit_" + sfx, joy);
-			Off(cc2);
-
-			GameObject mode = Button(bottom, "CameraMode", tc, "actionCameraMode", -420f, 0f, 260, 80).gameObject;
-			Tween(Obj(mode, "AM/Lever"), new Vector3(-40f, 0f, 0f), new Vector3(40f, 0f, 0f), 0.1f, null, null);
-			Label(mode, "Label", string.Empty, 0f, 50f);
-			Off(mode);
+			CameraModeLever(bottom, tc);
 
 			Off(Button(l, "btn_tutorial_cancel", tc, "actionTutorialCancel", -600f, 320f).gameObject);
 
@@ -124,23 +110,9 @@ namespace EduApp32.Host.Scenes
 			Off(sv);
 			Off(trainSel);
 
-			GameObject addTrain = Obj(l, "add_train_btns");
-			Pos(addTrain, 0f, -220f);
-			Button(addTrain, "minus", tc, "trainSelectMinusButton", -240f, 0f);
-			Button(addTrain, "plus", tc, "trainSelectPlusButton", -120f, 0f);
-			Button(addTrain, "direction", tc, "trainSelectChangeDirectionButton", 0f, 0f);
-			Button(addTrain, "ok", tc, "trainSelectOKButton", 120f, 0f);
-			Button(addTrain, "cancel", tc, "trainSelectCancelButton", 240f, 0f);
-			Set(tc, "add_train_buttons_" + sfx, Off(addTrain));
-
-			Off(Button(l, "btn_play", tc, "actionPlay", 600f, 320f).gameObject);
-			Off(Button(l, "btn_stop", tc, "actionStop", 600f, 320f).gameObject);
-			Off(Button(l, "btn_drive", tc, "actionTrainPlayModeDrive", 600f, 210f).gameObject);
-			Off(Button(l, "btn_drive_cancel", tc, "actionTrainPlayModeDrive", 600f, 320f).gameObject);
-			Off(Button(l, "btn_next_train", tc, "changeCameraTarget", 600f, 100f).gameObject);
-
-			GameObject back = Off(Widget(l, "Back", 0f, 0f, 1334, 750).gameObject);
-			Set(tc, "Back_" + sfx, back);
+			AddTrainButtons(l, tc, sfx);
+			Off(PlayButtons(l, tc, "changeCameraTarget"));
+			Back(l, tc, sfx);
 		}
 	}
 }

@@ -23,7 +23,6 @@ public class UICamera : MonoBehaviour
 			HostRelease();
 		}
 		SetMouse(screenPos);
-		Input.SetMouseButton(0, true);
 		sLastPos = screenPos;
 		GameObject widget = WidgetAt(screenPos);
 		if (widget != null)
@@ -67,7 +66,6 @@ public class UICamera : MonoBehaviour
 			return false;
 		}
 		sDown = false;
-		Input.SetMouseButton(0, false);
 		GameObject pressed = sPressed;
 		sPressed = null;
 		if (pressed == null)

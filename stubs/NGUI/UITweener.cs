@@ -14,17 +14,6 @@ public abstract class UITweener : MonoBehaviour
 	[SerializeField] bool mForward = true;
 	bool mPlaying;
 
-	/// <summary>Where the tween stands, 0 (from) to 1 (to); setting it applies that value.</summary>
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set
-		{
-			mFactor = Mathf.Clamp(value, 0f, 1f);
-			OnUpdate(mFactor, false);
-		}
-	}
-
 	public void Play(bool forward)
 	{
 		mForward = forward;

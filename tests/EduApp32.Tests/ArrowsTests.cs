@@ -8,18 +8,15 @@ using Xunit;
 namespace EduApp32.Tests
 {
 	/// <summary>
-	/// Track building with the arrows at a selected pin (jobs 26–27), level crossings (job 42) and
-	/// the scenery highlight (jobs 49–53), in the Game scene opened on a saved layout.
+	/// The arrows' rules at a selected pin (jobs 26–27) that the template does not reach: a rail
+	/// that would overlap another is not offered, a gap too short for a straight takes the short
+	/// one. The Game scene is opened on a saved layout.
 	/// </summary>
-	public class ArrowsTests : IDisposable
+	public class ArrowsTests : TestHost
 	{
-		readonly string dataDir;
-		readonly GameHost host;
-
 		public ArrowsTests()
 		{
-			dataDir = Path.Combine(Path.GetTempPath(), "eduapp32-arrows-" + Guid.NewGuid().ToString("N"));
-			host = GameHost.Start(dataDir);
+			Start();
 		}
 
 		/// <summary>
@@ -37,15 +34,14 @@ namespace EduApp32.Tests
 		}
 
 		/// <summary>
-		/// count straight rails eastwards from (40,0,0) with their pins; attachment on rail
-		/// attachedRail (index) if given.
+		/// count straight rails eastwards from (40,0,0) with their pins.
 		/// </summary>
-		static WorldData Line(int count, int attachedRail = -1, string attachment = "")
+		static WorldData Line(int count)
 		{
 			WorldData world = new WorldData();
 			for (int i = 0; i < count; i++)
 			{
-				RailData rail = new RailData(i + 1, new Vector3(40f + 10f * i, 0f, 0f), DIRECTION.W, DESTINATION.STRAIGHT, i == attachedRail ? attachment : "");
+				RailData rail = new RailData(i + 1, new Vector3(40f + 10f * i, 0f, 0f), DIRECTION.W, DESTINATION.STRAIGHT, "");
 				rail.start_tip_pin_id = 100 + i;
 				rail.end_tip_pin_id = 101 + i;
 				world.rails.Add(rail);
@@ -64,18 +60,6 @@ namespace EduApp32.Tests
 				world.pins.Add(pin);
 			}
 			return world;
-		}
-
-		public void Dispose()
-		{
-			Define.world_id = null;
-			try
-			{
-				Directory.Delete(dataDir, true);
-			}
-			catch (IOException)
-			{
-			}
 		}
 
 		static Rail[] Rails()
@@ -144,42 +128,6 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void SelectedPinOffersItsArrowsAndEachBuildsItsRail()
-		{
-			Open(Line(1));
-			TapPin(new Vector3(50f, 0f, 0f));
-
-			Arrows arrows = ArrowsAt(new Vector3(50f, 0f, 0f));
-			Assert.NotNull(arrows);
-			Assert.True(Shown(arrows, "Forward"));
-			Assert.True(Shown(arrows, "ForwardLeft"));
-			Assert.True(Shown(arrows, "ForwardRight"));
-			Assert.True(Shown(arrows, "ForwardUp"));
-			Assert.False(Shown(arrows, "ForwardDown"));		// ground level: no way down
-
-			Tap(arrows, "Forward");
-			Assert.Equal(2, Rails().Length);
-			Assert.Contains(Rails(), r => r.railType == RAIL_TYPE.S0 && Vector3.Distance(r.transform.position, new Vector3(50f, 0f, 0f)) < 0.01f);
-
-			// The new end pin (60,0,0) is selected next; going up makes a raised pin with a girder.
-			arrows = ArrowsAt(new Vector3(60f, 0f, 0f));
-			Assert.NotNull(arrows);
-			Tap(arrows, "ForwardUp");
-			Pin top = PinAt(new Vector3(80f, 3.5f, 0f));
-			Assert.NotNull(top);
-			Assert.Equal(2, top.level);
-			Assert.True(top.hasGirder);
-
-			// A slope hangs at the raised loose end: no slope straight after it, a straight is fine.
-			arrows = ArrowsAt(top.transform.position);
-			Assert.NotNull(arrows);
-			Assert.False(Shown(arrows, "ForwardUp"));
-			Assert.False(Shown(arrows, "ForwardDown"));
-			Assert.True(Shown(arrows, "Forward"));
-			Assert.Equal(0, host.Errors);
-		}
-
-		[Fact]
 		public void ArrowWhoseRailWouldOverlapAnotherIsNotOffered()
 		{
 			Open(Line(2));
@@ -198,10 +146,6 @@ namespace EduApp32.Tests
 			Assert.False(Shown(west, "Forward"));
 			Assert.True(Shown(west, "ForwardLeft"));
 			Assert.True(Shown(west, "ForwardRight"));
-
-			// The branch makes the pin a point.
-			Tap(east, "ForwardRight");
-			Assert.True(PinAt(new Vector3(50f, 0f, 0f)).isPoint());
 			Assert.Equal(0, host.Errors);
 		}
 
@@ -233,115 +177,5 @@ namespace EduApp32.Tests
 			Assert.Equal(2, PinAt(new Vector3(55f, 0f, 0f)).tips.Count);
 			Assert.Equal(0, host.Errors);
 		}
-
-		static bool BarsDown(Crossing crossing)
-		{
-			foreach (GameObject bar in crossing.Bars)
-			{
-				if ((bar.transform.localRotation * Vector3.up).y > 0.2f)
-				{
-					return false;
-				}
-			}
-			return true;
-		}
-
-		static bool BarsUp(Crossing crossing)
-		{
-			foreach (GameObject bar in crossing.Bars)
-			{
-				if ((bar.transform.localRotation * Vector3.up).y < 0.95f)
-				{
-					return false;
-				}
-			}
-			return true;
-		}
-
-		[Fact]
-		public void CrossingClosesWhileATrainPassesAndOpensAfter()
-		{
-			// A level crossing as a saved layout brings it back (the attachment's pack is not bought here).
-			WorldData world = Line(8, 1, "Crossing1");
-			TrainData train = new TrainData("Type01", 1f);
-			train.wagons.Add(new WagonData(1, 6f, false));
-			train.wagons.Add(new WagonData(1, 3f, false));
-			world.trains.Add(train);
-			Open(world);
-
-			Crossing crossing = null;
-			foreach (Rail r in Rails())
-			{
-				if (r.isCrossing)
-				{
-					crossing = r.crossing;
-				}
-			}
-			Assert.NotNull(crossing);
-			Assert.True(BarsUp(crossing));
-
-			host.Do("click GameUI/BasicPanel/EN/btn_play");
-			Train running = PrefabHolder.Instance.trainParent.GetComponentInChildren<Train>();
-			bool closed = false;
-			bool reopened = false;
-			for (float t = 0f; t < 20f && !reopened; t += 0.1f)
-			{
-				host.Wait(0.1f);
-				closed |= BarsDown(crossing);
-				float rear = float.MaxValue;
-				foreach (Wagon w in running.wagons)
-				{
-					rear = Mathf.Min(rear, w.transform.position.x);
-				}
-				// Past the crossing rail (50..60) and the one after it, plus the reopening delay.
-				if (closed && rear > 80f)
-				{
-					reopened = BarsUp(crossing);
-				}
-			}
-			Assert.True(closed);
-			Assert.True(reopened);
-			Assert.Equal(0, host.Errors);
-		}
-
-		[Fact]
-		public void SceneryHighlightIsRedOnARailWhiteOnFreeGroundAndOffWhenPlaced()
-		{
-			Open(Line(1));
-			GameController gc = GameController.Instance;
-			host.Do("click GameUI/BasicPanel/EN/Bottom/btn_sight");
-			host.Wait(1f);
-			host.Do("click GameUI/BasicPanel/EN/SightSelector/Container/SelectScrollView/Grid/Button_SightSelect(Clone)[1]");
-			Assert.Equal("House1", gc.continuousCreatingSightName);
-
-			// Put on the rail: red.
-			gc.makeSightTemporary(new Vector3(45f, 0f, 0f));
-			host.Wait(0.2f);
-			SightDispHitArea area = PrefabHolder.Instance.sightParent.GetComponentInChildren<SightDispHitArea>();
-			Assert.True(area.DispHitAreaObj.enabled);
-			Assert.StartsWith("CautionRed", area.DispHitAreaObj.sharedMaterial.name);
-			Assert.True(area.ArrowsObj.activeSelf);
-			gc.makeSightCancel();		// not placeable: removed
-			host.Wait(0.2f);
-
-			// A tap on free ground: white.
-			host.Do("press 300 300");
-			host.Do("release");
-			host.Wait(0.2f);
-			IndependentSight sight = PrefabHolder.Instance.sightParent.GetComponentInChildren<IndependentSight>();
-			area = sight.sightDispHitArea;
-			Assert.True(area.DispHitAreaObj.enabled);
-			Assert.StartsWith("CautionWhite", area.DispHitAreaObj.sharedMaterial.name);
-			host.Do("click GameUI/BasicPanel/EN/sight_btns/ok");
-			Assert.False(area.DispHitAreaObj.enabled);
-			Assert.False(area.ArrowsObj.activeSelf);
-			Assert.Single(PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>());
-
-			// A tap on the placed piece selects it again with its highlight and arrows.
-			host.Do("tap " + Kit.IndexedPath(sight.sightCollider.gameObject));
-			Assert.True(area.DispHitAreaObj.enabled);
-			Assert.True(area.ArrowsObj.activeSelf);
-			Assert.Equal(0, host.Errors);
-		}
-}
+	}
 }

@@ -13,17 +13,14 @@ namespace EduApp32.Tests
 	/// the title's template or save list, the loading screen, building track with the arrows and
 	/// the free rail, the rail and train balloons, rail parts, adding trains and the reward trial.
 	/// </summary>
-	public class EditJobsTests : IDisposable
+	public class EditJobsTests : TestHost
 	{
 		const string UI = "GameUI/BasicPanel/EN/";
-		readonly string dataDir;
-		readonly GameHost host;
 		readonly System.Text.StringBuilder errors = new System.Text.StringBuilder();
 
 		public EditJobsTests()
 		{
-			dataDir = Path.Combine(Path.GetTempPath(), "eduapp32-edit-" + Guid.NewGuid().ToString("N"));
-			host = GameHost.Start(dataDir);
+			Start();
 			Action<string> sink = EngineHost.LogSink;
 			EngineHost.LogSink = line =>
 			{
@@ -33,19 +30,6 @@ namespace EduApp32.Tests
 				}
 				sink(line);
 			};
-			PlayerPrefs.SetInt("prefKeyFirstTutorial", 1);		// the tutorial was seen: Start opens the lists
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			try
-			{
-				Directory.Delete(dataDir, true);
-			}
-			catch (IOException)
-			{
-			}
 		}
 
 		void NoErrors()
@@ -66,15 +50,6 @@ namespace EduApp32.Tests
 		void Click(string path, float wait = 0.5f)
 		{
 			Do("click " + UI + path);
-			host.Wait(wait);
-		}
-
-		/// <summary>Start on the title, then the template in the layout list.</summary>
-		void EnterTemplate(float wait = 4f)
-		{
-			Do("click MyUI/BasicPanel/Common/EN/Center/Mobile/btn_start");
-			host.Wait(2f);
-			Do("click MyUI/SelectPanel/Container_Selector/Menu_Template/SelectScrollView/Grid/template_default");
 			host.Wait(wait);
 		}
 
@@ -261,7 +236,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job23_EnteringFromTheTemplateSelectsItsFirstPinAndForgetsTheTemplate()
 		{
-			EnterTemplate();
+			OpenTemplate();
 
 			GameController gc = GameController.Instance;
 			Assert.Equal(GameController.STATE.RAIL, gc.state);
@@ -324,7 +299,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job25_TheLoadingScreenClosesAfterItsWaitOrAtOnceWhenTheInterstitialFails()
 		{
-			EnterTemplate(0.5f);
+			OpenTemplate(0.5f);
 			GameController gc = GameController.Instance;
 			Assert.True(host.Find("GameUI/LoadingPanel").activeSelf);
 			Assert.False(gc.stageLight.enabled);
@@ -362,7 +337,8 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job26_27_ArrowsBuildUpDownLeftRightAndDiagonalRailsEachFromTheNewEnd()
 		{
-			EnterTemplate();
+			OpenTemplate();
+			Assert.False(Offered("ForwardDown"));		// ground level: no way down
 			// A tap on the other loose end's ball selects it instead, with its own arrows; back again.
 			Pin west = PinAt(-15f, 0f, 0f);
 			Assert.Contains("/Ball", Tap(west.transform.Find("Pin/Ball").gameObject));
@@ -372,6 +348,7 @@ namespace EduApp32.Tests
 			Tap(PinAt(15f, 0f, 0f).transform.Find("Pin/Ball").gameObject);
 			TapArrow("ForwardUp", "forward_up");
 			Assert.True(Selected(PinAt(35f, 3.5f, 0f)));
+			Assert.False(Offered("ForwardUp") || Offered("ForwardDown"));		// no slope straight after a slope
 			TapArrow("Forward", "forward");
 			Assert.True(Offered("ForwardDown"));		// above the ground, off a level rail
 			TapArrow("ForwardDown", "forward_down");
@@ -400,7 +377,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job28_TheFreeRailIsMovedTurnedAndBuiltOnOkOnlyWhereItFits()
 		{
-			EnterTemplate();
+			OpenTemplate();
 			GameController gc = GameController.Instance;
 			Click("Bottom/btn_rail");
 			Assert.Equal(GameController.STATE.ADD_SPECIAL_RAIL, gc.state);
@@ -562,7 +539,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job35_36_ANewTrainStartsWithTwoWagonsGrowsToWhatTheTrackHoldsAndIsKeptOnOkOnly()
 		{
-			EnterTemplate();
+			OpenTemplate();
 			GameController gc = GameController.Instance;
 			TapRail(RailFrom(-15f, 0f, 0f));
 			Click("btn_rail/balloon/btn_addtrain", 1f);
@@ -616,7 +593,7 @@ namespace EduApp32.Tests
 		public void Job37_ARewardedVideoGivesALockedTrialTrainThatTheSavedLayoutDoesNotKeep()
 		{
 			GoogleMobileAds.Api.RewardBasedVideoAd.TestFill("trial", 1);		// the next ad load fills
-			EnterTemplate();
+			OpenTemplate();
 			GameController gc = GameController.Instance;
 			TapRail(RailFrom(-15f, 0f, 0f));
 			Click("btn_rail/balloon/btn_addtrain", 1f);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using EduApp32.Host;
 using UnityEngine;
@@ -13,53 +12,39 @@ namespace EduApp32.Tests
 	/// The game's save format through the engine's JsonUtility: serializeWorld of a layout the player extended
 	/// reads back into the same rails, pins and tips.
 	/// </summary>
-	public class EngineRulesTests
+	public class EngineRulesTests : TestHost
 	{
 		[Fact]
 		public void SerializedWorldReadsBackIntoTheSameRailsPinsAndTips()
 		{
-			string data = Path.Combine(Path.GetTempPath(), "eduapp32-engine-rules-" + Guid.NewGuid().ToString("N"));
-			try
+			Start();
+			OpenTemplate();
+			host.Do("tap HitTest/Arrows/Forward/Rotate/Offset/Model/forward");
+			host.Wait(2f);
+			Rail[] sceneRails = PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>();
+			Pin[] scenePins = PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>();
+			Assert.Equal(4, sceneRails.Length);
+
+			MethodInfo serialize = typeof(GameController).GetMethod("serializeWorld", BindingFlags.Instance | BindingFlags.NonPublic);
+			string json = (string)serialize.Invoke(GameController.Instance, null);
+			WorldData world = JsonUtility.FromJson<WorldData>(json);
+			Assert.Equal(json, JsonUtility.ToJson(world));
+			Assert.Equal(sceneRails.Length, world.rails.Count);
+			Assert.Equal(scenePins.Length, world.pins.Count);
+
+			Dictionary<int, PinData> pins = new Dictionary<int, PinData>();
+			foreach (PinData p in world.pins)
 			{
-				GameHost host = GameHost.Start(data, SystemLanguage.English, false);
-				Define.world_id = null;
-				EngineHost.LoadScene("Game");
-				host.Wait(3f);
-				host.Do("tap HitTest/Arrows/Forward/Rotate/Offset/Model/forward");
-				host.Wait(2f);
-				Rail[] sceneRails = PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>();
-				Pin[] scenePins = PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>();
-				Assert.Equal(4, sceneRails.Length);
-
-				MethodInfo serialize = typeof(GameController).GetMethod("serializeWorld", BindingFlags.Instance | BindingFlags.NonPublic);
-				string json = (string)serialize.Invoke(GameController.Instance, null);
-				WorldData world = JsonUtility.FromJson<WorldData>(json);
-				Assert.Equal(json, JsonUtility.ToJson(world));
-				Assert.Equal(sceneRails.Length, world.rails.Count);
-				Assert.Equal(scenePins.Length, world.pins.Count);
-
-				Dictionary<int, PinData> pins = new Dictionary<int, PinData>();
-				foreach (PinData p in world.pins)
-				{
-					pins.Add(p.pin_id, p);
-				}
-				foreach (RailData r in world.rails)
-				{
-					Rail rail = Array.Find(sceneRails, x => x.GetInstanceID() == r.rail_id);
-					Assert.NotNull(rail);
-					Assert.Equal("", r.rail_attachment_id);
-					Assert.Contains(pins[r.start_tip_pin_id].tips, t => t.rail_id == r.rail_id && t.is_start_tip);
-					Assert.Contains(pins[r.end_tip_pin_id].tips, t => t.rail_id == r.rail_id && !t.is_start_tip);
-					Assert.True(Vector3.Distance(r.start_pos, pins[r.start_tip_pin_id].position) < 0.01f);
-				}
+				pins.Add(p.pin_id, p);
 			}
-			finally
+			foreach (RailData r in world.rails)
 			{
-				EngineHost.Reset();
-				if (Directory.Exists(data))
-				{
-					Directory.Delete(data, true);
-				}
+				Rail rail = Array.Find(sceneRails, x => x.GetInstanceID() == r.rail_id);
+				Assert.NotNull(rail);
+				Assert.Equal("", r.rail_attachment_id);
+				Assert.Contains(pins[r.start_tip_pin_id].tips, t => t.rail_id == r.rail_id && t.is_start_tip);
+				Assert.Contains(pins[r.end_tip_pin_id].tips, t => t.rail_id == r.rail_id && !t.is_start_tip);
+				Assert.True(Vector3.Distance(r.start_pos, pins[r.start_tip_pin_id].position) < 0.01f);
 			}
 		}
 	}

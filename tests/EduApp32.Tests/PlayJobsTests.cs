@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using EduApp32.Host;
 using UnityEngine;
@@ -10,35 +11,14 @@ using Xunit;
 namespace EduApp32.Tests
 {
 	/// <summary>Play mode, jobs 38–48, on layouts built as a player does: template_default, arrows, rail balloon.</summary>
-	public class PlayJobsTests : IDisposable
+	public class PlayJobsTests : TestHost
 	{
 		const string UI = "GameUI/BasicPanel/EN/";
-		readonly string dataDir;
-		readonly GameHost host;
 
 		public PlayJobsTests()
 		{
-			dataDir = Path.Combine(Path.GetTempPath(), "eduapp32-play-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dataDir);
-			// The tutorial was seen: Start opens the layout list.
-			File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"ints\":{\"prefKeyFirstTutorial\":1}}");
-			host = GameHost.Start(dataDir);
-			Do("click MyUI/BasicPanel/Common/EN/Center/Mobile/btn_start", 2f);
-			Do("click MyUI/SelectPanel/Container_Selector/Menu_Template/SelectScrollView/Grid/template_default", 3f);
-			Assert.Equal("Game", EngineHost.SceneName);
-		}
-
-		public void Dispose()
-		{
-			Input.SetTouches();
-			EngineHost.Reset();
-			try
-			{
-				Directory.Delete(dataDir, true);
-			}
-			catch (IOException)
-			{
-			}
+			Start();
+			OpenTemplate(3f);
 		}
 
 		string Do(string command, float wait = 0f)
@@ -395,6 +375,10 @@ namespace EduApp32.Tests
 
 			Rail crossingRail = Array.Find(Rails(), r => r.isCrossing);
 			Func<bool> closed = () => (bool)Kit.Get(crossingRail.crossing, "isClosed");
+			// The bars' arms stand along local +y when up and lie across the road when down.
+			Func<float> highest = () => crossingRail.crossing.Bars.Max(b => (b.transform.localRotation * Vector3.up).y);
+			Func<float> lowest = () => crossingRail.crossing.Bars.Min(b => (b.transform.localRotation * Vector3.up).y);
+			Assert.True(lowest() > 0.95f);
 			Train train = Trains()[0];
 			Func<bool> onIt = () => train.wagons.Exists(w => w.railPathController.targetPath.cachedRail == crossingRail);
 			// Set to the spur, the point does not lead onto the crossing: it stays open.
@@ -408,8 +392,10 @@ namespace EduApp32.Tests
 			Assert.True(RunUntil(closed, 1f));
 			Assert.False(onIt());
 			Assert.True(RunUntil(onIt, 5f));
+			Assert.True(RunUntil(() => highest() < 0.2f, 1f));
 			Assert.True(RunUntil(() => !closed(), 10f));
 			Assert.False(onIt());
+			Assert.True(RunUntil(() => lowest() > 0.95f, 1.5f));
 			Assert.Equal(0, host.Errors);
 		}
 

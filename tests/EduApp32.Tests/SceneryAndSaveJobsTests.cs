@@ -16,61 +16,27 @@ namespace EduApp32.Tests
 	/// stack, reselect, move, delete), the menu and the way back to the title, saving (title,
 	/// files, overwrite, copy, reload), the Japanese attention notice and the back key.
 	/// </summary>
-	public class SceneryAndSaveJobsTests : IDisposable
+	public class SceneryAndSaveJobsTests : TestHost
 	{
-		readonly string dataDir;
-		readonly string streamingDir;
-		GameHost host;
 		string lang = "EN";
 
 		const string Ui = "GameUI/BasicPanel/";
 		const string Grid = "/SightSelector/Container/SelectScrollView/Grid/Button_SightSelect(Clone)";
 		const string Menu = "GameUI/MenuPanel/";
 
-		public SceneryAndSaveJobsTests()
-		{
-			string id = Guid.NewGuid().ToString("N");
-			dataDir = Path.Combine(Path.GetTempPath(), "eduapp32-save-" + id);
-			streamingDir = Path.Combine(Path.GetTempPath(), "eduapp32-save-streaming-" + id);
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			Define.world_id = null;
-			foreach (string dir in new[] { dataDir, streamingDir })
-			{
-				try
-				{
-					if (Directory.Exists(dir))
-					{
-						Directory.Delete(dir, true);
-					}
-				}
-				catch (IOException)
-				{
-				}
-			}
-		}
-
 		/// <summary>
 		/// Starts the app (tutorial already seen) and opens template_default from the title's layout list.
 		/// </summary>
-		void OpenTemplate(SystemLanguage language = SystemLanguage.English, string streaming = null)
+		void Open(SystemLanguage language = SystemLanguage.English, string streaming = null)
 		{
 			lang = language == SystemLanguage.Japanese ? "JA" : "EN";
-			host = GameHost.Start(dataDir, language, false, streaming);
-			PlayerPrefs.SetInt("prefKeyFirstTutorial", 1);
+			Start(language: language, streaming: streaming);
 			Title();
 		}
 
 		void Title()
 		{
-			Click("MyUI/BasicPanel/Common/" + lang + "/Center/Mobile/btn_start");
-			host.Wait(2f);
-			Click("MyUI/SelectPanel/Container_Selector/Menu_Template/SelectScrollView/Grid/template_default");
-			host.Wait(4f);
-			Assert.Equal("Game", EngineHost.SceneName);
+			OpenTemplate(4f, lang);
 			Assert.Equal(GameController.STATE.RAIL, Gc.state);
 		}
 
@@ -143,7 +109,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void SceneryModePlacesAPieceOnTheGridOnlyWhereItFitsOnTheFloor()
 		{
-			OpenTemplate();
+			Open();
 			Click(Ui + "EN/Bottom/btn_sight");
 			host.Wait(1f);
 			Assert.Equal(GameController.STATE.SIGHT_EDIT, Gc.state);
@@ -160,9 +126,14 @@ namespace EduApp32.Tests
 			Assert.Equal(Mathf.Floor(floor.x / 2.5f) * 2.5f + 1.25f, block.transform.position.x, 3);
 			Assert.Equal(Mathf.Floor(floor.z / 2.5f) * 2.5f + 1.25f, block.transform.position.z, 3);
 			Assert.True(OkEnabled());
+			// On free ground its highlight is white, with its move arrows; placed, both go.
+			SightDispHitArea area = block.sightDispHitArea;
+			Assert.True(area.DispHitAreaObj.enabled && area.ArrowsObj.activeSelf);
+			Assert.StartsWith("CautionWhite", area.DispHitAreaObj.sharedMaterial.name);
 			Click(Ui + "EN/sight_btns/ok");
 			Assert.False(block.isPending);
 			Assert.False(Active(Ui + "EN/sight_btns"));
+			Assert.False(area.DispHitAreaObj.enabled || area.ArrowsObj.activeSelf);
 
 			// A house goes to the nearest grid point; dragged onto the block or the track its OK is refused.
 			Click(Ui + "EN" + Grid + "[1]");
@@ -179,6 +150,7 @@ namespace EduApp32.Tests
 				host.Wait(0.2f);
 				Assert.True(Vector3.Distance(onto, house.transform.position) < 2f);
 				Assert.False(OkEnabled());
+				Assert.StartsWith("CautionRed", house.sightDispHitArea.DispHitAreaObj.sharedMaterial.name);
 			}
 			Assert.Contains("not clicked", host.Do("click " + Ui + "EN/sight_btns/ok"));
 			Assert.True(house.isPending);
@@ -204,7 +176,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void RotateTurnsAPieceByItsTypesStepAndTheNextPieceStartsAtThatAngle()
 		{
-			OpenTemplate();
+			Open();
 			EnterSightEdit(1);
 			IndependentSight house = Place(300f, 300f);
 			Click(Ui + "EN/sight_btns/rotate");
@@ -232,7 +204,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void BlocksStackOnABlockUpToTheHeightLimitAndADraggedUpperBlockKeepsItsLevel()
 		{
-			OpenTemplate();
+			Open();
 			EnterSightEdit(11);
 			IndependentSight ground = Place(300f, 300f);
 			Click(Ui + "EN/sight_btns/ok");
@@ -278,7 +250,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void APlacedPieceIsReselectedByTapOrLongPressMovedWithTheSoundAndDeleted()
 		{
-			OpenTemplate();
+			Open();
 			EnterSightEdit(1);
 			IndependentSight house = Place(300f, 300f);
 			Click(Ui + "EN/sight_btns/ok");
@@ -323,7 +295,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void TheMenuClosesAndReturnsToTheTitleOnlyAfterYesAndNothingIsSaved()
 		{
-			OpenTemplate();
+			Open();
 			host.Do("tap forward");
 			host.Wait(1f);
 			Click(Ui + "EN/btn_menu");
@@ -389,7 +361,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void ANewLayoutIsSavedUnderTheNumberedDefaultOrTheTypedTitleWithItsThreeFiles()
 		{
-			OpenTemplate();
+			Open();
 			host.Do("tap forward");
 			host.Wait(1f);
 			Click(Ui + "EN/btn_menu");
@@ -470,7 +442,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void ASavedLayoutReloadsEqualAndIsOverwrittenUnderItsIdOrCopiedUnderANewOne()
 		{
-			OpenTemplate();
+			Open();
 			host.Do("tap forward_up");
 			host.Wait(1.5f);
 			host.Do("tap forward_left");
@@ -538,6 +510,7 @@ namespace EduApp32.Tests
 		public void TheAttentionNoticeShowsOnceInJapaneseAtTenPiecesNotCountingTheTemplates()
 		{
 			// template_default with nine pieces of scenery of its own.
+			string streamingDir = Path.Combine(Data, "streaming");
 			Directory.CreateDirectory(streamingDir);
 			string shipped = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 			File.Copy(Path.Combine(shipped, "template_default.metadata"), Path.Combine(streamingDir, "template_default.metadata"));
@@ -549,7 +522,7 @@ namespace EduApp32.Tests
 			}
 			File.WriteAllBytes(Path.Combine(streamingDir, "template_default.data"), new byte[] { 0xEF, 0xBB, 0xBF }.Concat(Encoding.UTF8.GetBytes(JsonUtility.ToJson(world))).ToArray());
 
-			OpenTemplate(SystemLanguage.Japanese, streamingDir);
+			Open(SystemLanguage.Japanese, streamingDir);
 			Assert.Equal(9, Sights().Count(s => s.loadFromTemplate));
 			EnterSightEdit(1);
 			string attention = Menu + "Attention";
@@ -594,7 +567,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void TheBackKeyClosesTheTopmostLayerInTheCodesOrder()
 		{
-			OpenTemplate();
+			Open();
 			host.Do("key Escape");		// the back key of Android only
 			host.Wait(0.5f);
 			Assert.Equal(GameController.STATE.RAIL, Gc.state);

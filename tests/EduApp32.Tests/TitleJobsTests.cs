@@ -16,7 +16,7 @@ namespace EduApp32.Tests
 	/// The title screen's jobs (1–22) as a user runs them through the host: clicks, keys, typed
 	/// answers and native messages, each on a fresh data folder.
 	/// </summary>
-	public class TitleJobsTests : IDisposable
+	public class TitleJobsTests : TestHost
 	{
 		const string Top = "MyUI/BasicPanel/Common/EN/Top/";
 		const string Center = "MyUI/BasicPanel/Common/EN/Center/Mobile/";
@@ -26,38 +26,6 @@ namespace EduApp32.Tests
 		const string SaveButton = SaveGrid + "/Button_SaveData(Clone)";
 		const string EditMenu = "MyUI/EditMenuPanel/FirstMenu/EN/";
 		const string Packs = "MyUI/AddPackPanel/Container_Selector/Menu_AddPack/SelectScrollView/Grid/";
-
-		readonly string data = Path.Combine(Path.GetTempPath(), "eduapp32-title-" + Guid.NewGuid().ToString("N"));
-		GameHost host;
-
-		public void Dispose()
-		{
-			Environment.SetEnvironmentVariable("EDUAPP_HOSTMAP", null);
-			EngineHost.Reset();
-			if (Directory.Exists(data))
-			{
-				Directory.Delete(data, true);
-			}
-		}
-
-		/// <summary>Starts the app on this test's data folder; tutorialSeen stores what the tutorial's end stores.</summary>
-		void Start(bool tutorialSeen = true, SystemLanguage language = SystemLanguage.English, bool online = false, Action prefs = null)
-		{
-			EngineHost.PersistentDataPath = data;
-			Directory.CreateDirectory(data);
-			if (tutorialSeen)
-			{
-				PlayerPrefs.SetInt("prefKeyFirstTutorial", 1);
-			}
-			else
-			{
-				PlayerPrefs.DeleteKey("prefKeyFirstTutorial");
-			}
-			prefs?.Invoke();
-			PlayerPrefs.Save();
-			host = GameHost.Start(data, language, online);
-			Assert.True(host.Errors == 0, host.StartLog);
-		}
 
 		string Click(string path)
 		{
@@ -127,11 +95,7 @@ namespace EduApp32.Tests
 
 		string PlayTemplateAndReturn()
 		{
-			Click(Center + "btn_start");
-			host.Wait(1.1f);
-			Click(Template);
-			host.Wait(0.5f);
-			Assert.Equal("Game", EngineHost.SceneName);
+			OpenTemplate(0.5f);
 			return ReturnToTitle();
 		}
 
@@ -198,7 +162,9 @@ namespace EduApp32.Tests
 		{
 			Start();
 			Transform cam = Find("MyUI").GetComponent<TitleScript>().mainCamera.transform;
+			float y0 = cam.position.y;
 			Click(Center + "btn_start");
+			Assert.True(cam.position.y > y0 && cam.position.y < 5f, "the camera is on its way up: " + cam.position.y);
 			Assert.False(Find("MyUI/BasicPanel").activeSelf);
 			Assert.False(Find("MyUI/SelectPanel").activeSelf);
 			host.Wait(1f);
@@ -262,40 +228,6 @@ namespace EduApp32.Tests
 			Click(EditMenu + "btn_delete");
 			Click(EditMenu + "delete_confirm/btn_yes");
 			Assert.Equal(new[] { "Later", "Newest", "Middle" }, ListedTitles());
-			Assert.Equal(0, host.Errors);
-		}
-
-		[Fact]
-		public void SaveMadeInTheGameOpensFromTheSavedList()
-		{
-			Start();
-			Click(Center + "btn_start");
-			host.Wait(1.1f);
-			Click(Template);
-			host.Wait(1f);
-			host.Do("tap HitTest/Arrows/Forward/Rotate/Offset/Model/forward");
-			host.Wait(1f);
-			int rails = Find("Nodes").GetComponentsInChildren<Rail>().Length;
-			Click("GameUI/BasicPanel/EN/btn_menu");
-			host.Wait(0.5f);
-			Click("GameUI/MenuPanel/FirstMenu/EN/btn_save");
-			Click("GameUI/MenuPanel/SaveMenu/EN/btn_input");
-			host.Do("type Two rails");
-			Click("GameUI/MenuPanel/SaveMenu/EN/btn_yes");
-			host.Wait(1f);
-			Click("GameUI/MenuPanel/SaveDone/EN/btn_ok");
-			host.Wait(0.5f);
-			ReturnToTitle();
-
-			OpenSaveList();
-			Assert.Equal(new[] { "Two rails" }, ListedTitles());
-			string id = Path.GetFileNameWithoutExtension(Directory.GetFiles(Define.path_save_data_dir, "*.metadata").Single());
-			Click(SaveButton);
-			Assert.Equal(id, Define.world_id);
-			Assert.False(Define.isTemplate);
-			host.Wait(1f);
-			Assert.Equal("Game", EngineHost.SceneName);
-			Assert.Equal(rails, Find("Nodes").GetComponentsInChildren<Rail>().Length);
 			Assert.Equal(0, host.Errors);
 		}
 
@@ -439,6 +371,9 @@ namespace EduApp32.Tests
 			{
 				Click(item + i + "/switch");
 			}
+			// The knobs slide over 0.2 s rather than jump (the last one is still on its way).
+			TweenPosition autoScroll = Find(item + "4/switch/switch").GetComponent<TweenPosition>();
+			Assert.NotEqual(autoScroll.to, autoScroll.transform.localPosition);
 			host.Wait(0.2f);
 			Assert.Equal(1, PlayerPrefs.GetInt("prefKeySound", 0));
 			Assert.True(SoundManager.Instance.GetComponent<AudioSource>().isPlaying);

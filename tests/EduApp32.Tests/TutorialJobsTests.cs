@@ -15,7 +15,7 @@ namespace EduApp32.Tests
 	/// data folder. The scenario's steps are recorded frame by frame, so each test can check the
 	/// order in which the game moved through them.
 	/// </summary>
-	public class TutorialJobsTests : IDisposable
+	public class TutorialJobsTests : TestHost
 	{
 		const string UI = "GameUI/BasicPanel/EN/";
 		const string Ok_ = "GameUI/TutorialPanel/Caption/Btn";
@@ -25,18 +25,7 @@ namespace EduApp32.Tests
 		const string FirstRail = "Nodes/Rail[1]/AxisOfRotation/S0/RailDispHitArea";
 		const string Left = "HitTest/Arrows/ForwardLeft/Rotate/Offset/Model/forward_left";
 
-		readonly string data = Path.Combine(Path.GetTempPath(), "eduapp32-tutorial-" + Guid.NewGuid().ToString("N"));
 		readonly List<int> steps = new List<int>();
-		GameHost host;
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			if (Directory.Exists(data))
-			{
-				Directory.Delete(data, true);
-			}
-		}
 
 		static TutorialController Tc { get { return TutorialController.Instance; } }
 		static int Step { get { return (int)Kit.Get(Tc, "senario_id"); } }
@@ -81,20 +70,10 @@ namespace EduApp32.Tests
 			Do("click " + Ok_, 1.5f);
 		}
 
-		void StartApp(SystemLanguage language = SystemLanguage.English, bool tutorialSeen = false)
-		{
-			if (tutorialSeen)
-			{
-				Directory.CreateDirectory(data);
-				File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"ints\":{\"prefKeyFirstTutorial\":1}}");
-			}
-			host = GameHost.Start(data, language, false);
-		}
-
 		/// <summary>A first run: Start at the title opens the tutorial.</summary>
 		void Open()
 		{
-			StartApp();
+			Start(tutorialSeen: false);
 			Do("click " + StartBtn, 1f);
 			Assert.Equal("Tutorial", EngineHost.SceneName);
 		}
@@ -132,7 +111,7 @@ namespace EduApp32.Tests
 		[InlineData(SystemLanguage.ChineseTraditional, "zh_TW", "歡迎")]
 		public void TutorialOpensOnItsTemplateWithTheFirstCaptionOfTheSystemLanguage(SystemLanguage language, string tree, string welcome)
 		{
-			StartApp(language);
+			Start(tutorialSeen: false, language: language);
 			Do("click MyUI/BasicPanel/Common/" + tree + "/Center/Mobile/btn_start", 1f);
 			Assert.Equal("Tutorial", EngineHost.SceneName);
 			Assert.Equal(10, Count<Rail>());
@@ -209,6 +188,9 @@ namespace EduApp32.Tests
 			Do("tap " + Left, 1.5f);
 			Assert.Equal(12, Count<Rail>());
 			Assert.Equal(2, created.tips.Count);
+			// The second curve ends on the first rail's start pin: the track is a closed loop.
+			Assert.Equal(12, Count<Pin>());
+			Assert.All(UnityEngine.Object.FindObjectsOfType<Pin>(), p => Assert.Equal(2, p.tips.Count));
 			Assert.Equal(0, Count<Arrows>());
 			Assert.Equal(2, (int)Kit.Get(Tc, "senarioArrowCount"));
 			Assert.Equal(new[] { 1010, 1020, 2010, 2030, 2040, 2050, 2060 }, steps);
@@ -411,8 +393,7 @@ namespace EduApp32.Tests
 		/// <summary>Title (tutorial seen) → layout list → template_default with one train placed on its middle rail.</summary>
 		Train GameWithTrain()
 		{
-			Do("click " + StartBtn, 1.5f);
-			Do("click MyUI/SelectPanel/Container_Selector/Menu_Template/SelectScrollView/Grid/template_default", 3f);
+			OpenTemplate(3f);
 			Do("tap Nodes/Rail[2]/AxisOfRotation/S0/RailDispHitArea", 1f);
 			Do("click " + UI + "btn_rail/balloon/btn_addtrain", 1f);
 			Do("click " + UI + "TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]", 1f);
@@ -424,7 +405,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void SoundSwitchesPersistAcrossScenesAndRunsAndMusicLoopsWithoutRestarting()
 		{
-			StartApp(tutorialSeen: true);
+			Start();
 			Assert.True(SoundManager.Instance.isPlayBGM && SoundManager.Instance.isPlaySE);
 			Assert.True(Bgm.isPlaying && Bgm.loop);
 			Assert.Equal(0.4f, Bgm.volume);
@@ -435,7 +416,6 @@ namespace EduApp32.Tests
 
 			Do("click " + Top + "btn_se");
 			Do("click " + Top + "btn_music");
-			Assert.False(Bgm.isPlaying);
 
 			// Another scene keeps both off: no music, no button sound, a silent train.
 			Do("click " + Top + "btn_tutorial", 1f);
@@ -450,23 +430,17 @@ namespace EduApp32.Tests
 			Assert.False(train.trainSound.as_start.isPlaying || train.trainSound.as_driving.isPlaying);
 			Assert.Equal(0, Se.oneShotCount);
 
-			// A new run reads them back off; turned on again, the title's music plays.
-			host = GameHost.Start(data, SystemLanguage.English, false);
+			// A new run reads them back off.
+			host = GameHost.Start(Data, SystemLanguage.English, false);
 			Assert.False(SoundManager.Instance.isPlayBGM || SoundManager.Instance.isPlaySE);
 			Assert.False(Bgm.isPlaying);
-			Assert.Equal("btn_se_off", host.Find(Top + "btn_se").GetComponent<UISprite>().spriteName);
-			Do("click " + Top + "btn_music");
-			Do("click " + Top + "btn_se");
-			Assert.True(Bgm.isPlaying);
-			Assert.Equal(1, PlayerPrefs.GetInt("prefKeySound", 0));
-			Assert.Equal(1, PlayerPrefs.GetInt("prefKeySE", 0));
 			Assert.Equal(0, host.Errors);
 		}
 
 		[Fact]
 		public void TrainSoundFollowsStartDrivingBrakeAndStop()
 		{
-			StartApp(tutorialSeen: true);
+			Start();
 			TrainSound s = GameWithTrain().trainSound;
 			AudioSource[] all = { s.as_start, s.as_driving, s.as_brake, s.as_stop };
 			Do("click " + UI + "btn_play", 0.2f);

@@ -1,6 +1,4 @@
-using System.IO;
 using System.Reflection;
-using EduApp32.Host;
 using UnityEngine;
 using Valrelio.EduApp32;
 using Xunit;
@@ -13,33 +11,6 @@ namespace EduApp32.Tests
 	/// </summary>
 	public class TweenJobsTests
 	{
-		[Fact]
-		public void TitleOptionSwitchSlidesThenTheCameraRisesAndTheSaveListOpens()
-		{
-			GameHost host = GameHost.Start(Path.Combine(Path.GetTempPath(), "eduapp32-tweenjobs-" + System.Guid.NewGuid().ToString("N")));
-
-			// Option menu: the SE switch's knob stands at its "on" end, then slides to "off" in 0.2 s.
-			host.Do("click MyUI/BasicPanel/Common/EN/Top/btn_option");
-			TweenPosition knob = host.Find("MyUI/MenuPanel/Center/EN/item2/switch/switch").GetComponent<TweenPosition>();
-			Assert.Equal(knob.from, knob.transform.localPosition);
-			host.Do("click MyUI/MenuPanel/Center/EN/item2/switch");
-			Assert.NotEqual(knob.to, knob.transform.localPosition);
-			host.Wait(0.2f);
-			Assert.Equal(knob.to, knob.transform.localPosition);
-			Assert.Equal(0, PlayerPrefs.GetInt("prefKeySE", 1));
-			host.Do("click MyUI/MenuPanel/Center/EN/btn_close");
-
-			// Saved layouts: the camera rises to y 5 over 1 s, then cameraMoveFinished opens the list.
-			Transform cam = host.Find("MyUI").GetComponent<TitleScript>().mainCamera.transform;
-			float y0 = cam.position.y;
-			host.Do("click MyUI/BasicPanel/Common/EN/Center/Mobile/btn_savedata");
-			Assert.True(cam.position.y > y0 && cam.position.y < 5f, "the camera is on its way up: " + cam.position.y);
-			Assert.False(host.Find("MyUI/SelectPanel").activeSelf);
-			host.Wait(1f);
-			Assert.Equal(5f, cam.position.y, 4);
-			Assert.True(host.Find("MyUI/SelectPanel/Container_Selector/Menu_SaveData").activeInHierarchy);
-		}
-
 		[Fact]
 		public void PlacedRailDropsFromTwoUnitsAboveIntoPlace()
 		{

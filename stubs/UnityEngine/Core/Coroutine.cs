@@ -26,10 +26,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
 	// done when the work it stands for is done (a web request here)
 	public class AsyncOperation : YieldInstruction
 	{
@@ -37,8 +33,6 @@ namespace UnityEngine
 		internal Action settle;
 
 		public bool isDone { get { return check == null || check(); } }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 
 		internal void Settle() { settle?.Invoke(); }
 	}

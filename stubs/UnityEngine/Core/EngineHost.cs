@@ -31,7 +31,6 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> pending = new List<MonoBehaviour>();
 		static readonly List<Object> destroyQueue = new List<Object>();
-		static readonly List<KeyValuePair<double, Object>> delayedDestroys = new List<KeyValuePair<double, Object>>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<InvokeItem> invokes = new List<InvokeItem>();
 		static int deferDepth, assetDepth;
@@ -57,7 +56,6 @@ namespace UnityEngine
 			public MonoBehaviour target;
 			public string method;
 			public double due;
-			public float repeat;
 		}
 
 		class Scope : IDisposable
@@ -158,7 +156,6 @@ namespace UnityEngine
 			behaviours.Clear();
 			pending.Clear();
 			destroyQueue.Clear();
-			delayedDestroys.Clear();
 			coroutines.Clear();
 			invokes.Clear();
 			deferDepth = 0;
@@ -256,14 +253,6 @@ namespace UnityEngine
 			}
 
 			// end of frame
-			for (int i = delayedDestroys.Count - 1; i >= 0; i--)
-			{
-				if (delayedDestroys[i].Key <= time + 1e-6)
-				{
-					destroyQueue.Add(delayedDestroys[i].Value);
-					delayedDestroys.RemoveAt(i);
-				}
-			}
 			ProcessDestroys();
 			if (pendingScene != null)
 			{
@@ -284,18 +273,6 @@ namespace UnityEngine
 				}
 			}
 			Sweep();
-		}
-
-		public static void ApplicationPause(bool paused)
-		{
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-			{
-				MethodInfo m = Info(mb).pause;
-				if (m != null && !mb.destroyed && mb.go.activeInHierarchy)
-				{
-					Call(mb, m, new object[] { paused });
-				}
-			}
 		}
 
 		static void Sweep()
@@ -450,11 +427,6 @@ namespace UnityEngine
 			{
 				destroyQueue.Add(obj);
 			}
-		}
-
-		internal static void DelayDestroy(Object obj, float t)
-		{
-			delayedDestroys.Add(new KeyValuePair<double, Object>(time + t, obj));
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -632,14 +604,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void StopCoroutine(Coroutine c)
-		{
-			if (c != null)
-			{
-				c.done = true;
-			}
-		}
-
 		internal static void StopCoroutines(MonoBehaviour mb)
 		{
 			foreach (Coroutine co in coroutines)
@@ -652,19 +616,9 @@ namespace UnityEngine
 		}
 
 		// ---- Invoke ----
-		internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float repeat)
+		internal static void AddInvoke(MonoBehaviour mb, string method, float delay)
 		{
-			invokes.Add(new InvokeItem { target = mb, method = method, due = time + delay, repeat = repeat });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour mb, string method)
-		{
-			invokes.RemoveAll(i => ReferenceEquals(i.target, mb) && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour mb, string method)
-		{
-			return invokes.Exists(i => ReferenceEquals(i.target, mb) && i.method == method);
+			invokes.Add(new InvokeItem { target = mb, method = method, due = time + delay });
 		}
 
 		static void RunInvokes()
@@ -685,14 +639,7 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				if (it.repeat > 0)
-				{
-					it.due += it.repeat;
-				}
-				else
-				{
-					invokes.Remove(it);
-				}
+				invokes.Remove(it);
 				MethodInfo m = FindMethod(it.target.GetType(), it.method, null);
 				if (m == null)
 				{
@@ -706,7 +653,7 @@ namespace UnityEngine
 		// ---- messages and reflection ----
 		class TypeInfo
 		{
-			public MethodInfo awake, start, update, lateUpdate, onEnable, onDisable, onDestroy, pause;
+			public MethodInfo awake, start, update, lateUpdate, onEnable, onDisable, onDestroy;
 		}
 
 		static readonly Dictionary<Type, TypeInfo> infos = new Dictionary<Type, TypeInfo>();
@@ -726,7 +673,6 @@ namespace UnityEngine
 				info.onEnable = FindMethod(t, "OnEnable", null);
 				info.onDisable = FindMethod(t, "OnDisable", null);
 				info.onDestroy = FindMethod(t, "OnDestroy", null);
-				info.pause = FindMethod(t, "OnApplicationPause", true);
 				infos[t] = info;
 			}
 			return info;

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -24,13 +23,6 @@ namespace UnityEngine
 			tr.go = this;
 			components.Add(tr);
 			EngineHost.Register(this);
-		}
-		public GameObject(string name, params Type[] comps) : this(name)
-		{
-			foreach (Type t in comps)
-			{
-				AddComponent(t);
-			}
 		}
 		// used by Instantiate: no registration yet, no transform
 		internal GameObject(bool raw) { }
@@ -52,7 +44,6 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		public bool isStatic { get; set; }
 
 		public void SetActive(bool value)
 		{
@@ -90,28 +81,6 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in components)
-			{
-				if (type.IsInstanceOfType(c) && !c.destroyed)
-				{
-					return c;
-				}
-			}
-			return null;
-		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-			{
-				if (c.GetType().Name == type && !c.destroyed)
-				{
-					return c;
-				}
-			}
-			return null;
-		}
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -137,21 +106,6 @@ namespace UnityEngine
 			List<T> list = new List<T>();
 			Collect(tr, list, includeInactive, false);
 			return list.ToArray();
-		}
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = tr; t != null; t = t.parentTr)
-			{
-				if (t.go.activeInHierarchy)
-				{
-					T c = t.go.GetComponent<T>();
-					if (c != null)
-					{
-						return c;
-					}
-				}
-			}
-			return default(T);
 		}
 
 		static bool Collect<T>(Transform t, List<T> list, bool includeInactive, bool firstOnly)
@@ -181,8 +135,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -198,13 +150,6 @@ namespace UnityEngine
 			if (!found && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
-			}
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>())
-			{
-				EngineHost.SendTo(mb, methodName, value);
 			}
 		}
 
@@ -231,17 +176,6 @@ namespace UnityEngine
 				if (t != null && t.go.activeInHierarchy)
 				{
 					return t.go;
-				}
-			}
-			return null;
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in EngineHost.sceneObjects)
-			{
-				if (!go.destroyed && go.tag == tag && go.activeInHierarchy)
-				{
-					return go;
 				}
 			}
 			return null;

@@ -39,9 +39,6 @@ namespace UnityEngine
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Transform parent
 		{
@@ -62,19 +59,7 @@ namespace UnityEngine
 		}
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public int GetSiblingIndex() { return parentTr == null ? 0 : parentTr.children.IndexOf(this); }
-		public void SetSiblingIndex(int index)
-		{
-			if (parentTr != null)
-			{
-				parentTr.children.Remove(this);
-				parentTr.children.Insert(Mathf.Clamp(index, 0, parentTr.children.Count), this);
-			}
-		}
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (ReferenceEquals(p, parentTr))
@@ -114,7 +99,6 @@ namespace UnityEngine
 			Vector3 v = localPos + localRot * Vector3.Scale(localScl, p);
 			return parentTr == null ? v : parentTr.TransformPoint(v);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 v = parentTr == null ? p : parentTr.InverseTransformPoint(p);
@@ -122,8 +106,6 @@ namespace UnityEngine
 			return new Vector3(localScl.x != 0 ? v.x / localScl.x : 0, localScl.y != 0 ? v.y / localScl.y : 0, localScl.z != 0 ? v.z / localScl.z : 0);
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space space)
@@ -138,7 +120,6 @@ namespace UnityEngine
 				rotation = q * rotation;
 			}
 		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 		public void Rotate(Vector3 axis, float angle, Space space)
 		{
@@ -151,9 +132,6 @@ namespace UnityEngine
 				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 			}
 		}
-		public void Translate(Vector3 t) { position = position + rotation * t; }
-		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 
 		// relative "a/b/c" path; inactive children are found too
 		public Transform Find(string path)
@@ -169,7 +147,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string childName) { return Find(childName); }
 		internal Transform FindChild(string childName, bool activeOnly)
 		{
 			foreach (Transform c in children)
@@ -180,17 +157,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentTr)
-			{
-				if (ReferenceEquals(t, p))
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}

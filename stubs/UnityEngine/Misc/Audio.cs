@@ -14,11 +14,6 @@ namespace UnityEngine
 		}
 
 		public float length { get { return clipLength; } }
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-		{
-			return new AudioClip(name, frequency > 0 ? (float)lengthSamples / frequency : 0f);
-		}
 	}
 
 	public class AudioSource : Behaviour
@@ -30,9 +25,7 @@ namespace UnityEngine
 		public bool mute;
 		public bool playOnAwake;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public float spatialBlend;
-		public float minDistance = 1f;
 		public float maxDistance = 500f;
 		public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
 		// host side: what PlayOneShot played last and how many times it was called
@@ -59,7 +52,6 @@ namespace UnityEngine
 		public void Play() { startAt = EngineHost.time; }
 		public void PlayScheduled(double dspTime) { startAt = dspTime; }
 		public void Stop() { startAt = -1; }
-		public void Pause() { startAt = -1; }
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
 		public void PlayOneShot(AudioClip c, float volumeScale)
 		{

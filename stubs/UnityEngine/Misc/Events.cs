@@ -22,10 +22,6 @@ namespace UnityEngine.Events
 		{
 			persistent.Add(new PersistentCall { target = target, methodName = methodName });
 		}
-		public void AddListener(UnityAction call) { runtime.Add(call); }
-		public void RemoveListener(UnityAction call) { runtime.Remove(call); }
-		public void RemoveAllListeners() { runtime.Clear(); }
-		public int GetPersistentEventCount() { return persistent.Count; }
 
 		public void Invoke()
 		{

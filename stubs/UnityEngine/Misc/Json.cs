@@ -114,9 +114,5 @@ namespace UnityEngine
 			}
 			return JsonConvert.DeserializeObject(json, type, settings);
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			JsonConvert.PopulateObject(json, objectToOverwrite, settings);
-		}
 	}
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
 			}
 			set { mat = value; }
 		}
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MeshRenderer : Renderer
@@ -54,7 +53,6 @@ namespace UnityEngine
 		}
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public bool HasProperty(string propertyName) { return colors.ContainsKey(propertyName); }
 		public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
 		public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
 	}
@@ -62,8 +60,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public LightShadows shadows = LightShadows.None;
-		public float intensity = 1f;
-		public Color color = Color.white;
 	}
 
 	public class Texture : Object
@@ -217,16 +213,11 @@ namespace UnityEngine
 		public TextAsset(string text) { content = text ?? ""; }
 
 		public string text { get { return content; } }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
 		public override string ToString() { return content; }
 	}
 
 	public class ParticleSystem : Component
 	{
 		public float duration = 5f;
-		public bool isPlaying { get; private set; }
-
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 	}
 }

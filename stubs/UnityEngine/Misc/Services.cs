@@ -13,19 +13,12 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; } = 1f / 30f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
-		public static float unscaledDeltaTime { get { return EngineHost.FrameTime; } }
-		public static float unscaledTime { get { return (float)EngineHost.time; } }
-		public static float realtimeSinceStartup { get { return (float)EngineHost.time; } }
-		public static float timeSinceLevelLoad { get { return (float)EngineHost.time; } }
-		public static int frameCount { get { return EngineHost.frame; } }
 	}
 
 	public static class Screen
 	{
 		public static int width { get { return EngineHost.ScreenWidth; } }
 		public static int height { get { return EngineHost.ScreenHeight; } }
-		public static float dpi { get { return 160f; } }
-		public static int sleepTimeout { get; set; }
 	}
 
 	public struct Touch
@@ -33,62 +26,33 @@ namespace UnityEngine
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		static readonly bool[] buttons = new bool[3];
-		static readonly bool[] buttonsDown = new bool[3];
-		static readonly bool[] buttonsUp = new bool[3];
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static Touch[] touchList = new Touch[0];
 
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static int touchCount { get { return touchList.Length; } }
-		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 		public static Touch GetTouch(int index) { return touchList[index]; }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool anyKeyDown { get { return keysDown.Count > 0; } }
-		public static bool GetMouseButton(int button) { return buttons[button]; }
-		public static bool GetMouseButtonDown(int button) { return buttonsDown[button]; }
-		public static bool GetMouseButtonUp(int button) { return buttonsUp[button]; }
-		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+		// no mouse axes or keys in the host (the finger comes through UICamera): always 0
+		public static float GetAxis(string axisName) { return 0f; }
 
 		// host side: true during the next Step only
 		public static void SetKeyDown(KeyCode key) { keysDown.Add(key); }
-		// host side: held state of a mouse button (down/up flags last for the next Step)
-		public static void SetMouseButton(int button, bool down)
-		{
-			if (buttons[button] != down)
-			{
-				(down ? buttonsDown : buttonsUp)[button] = true;
-			}
-			buttons[button] = down;
-		}
 		// host side: the fingers on the screen until set again (none: no arguments)
 		public static void SetTouches(params Touch[] touches) { touchList = touches ?? new Touch[0]; }
-		// host side: an axis value (bl camera base reads them) until set again
-		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
 		internal static void EndFrame()
 		{
 			keysDown.Clear();
-			Array.Clear(buttonsDown, 0, 3);
-			Array.Clear(buttonsUp, 0, 3);
 		}
 
 		internal static void Clear()
 		{
 			EndFrame();
-			Array.Clear(buttons, 0, 3);
-			axes.Clear();
 			touchList = new Touch[0];
 			mousePosition = Vector3.zero;
 		}
@@ -100,16 +64,9 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return EngineHost.Platform; } }
 		public static SystemLanguage systemLanguage { get { return EngineHost.Language; } }
 		public static string identifier { get { return EngineHost.Identifier; } }
-		public static string bundleIdentifier { get { return EngineHost.Identifier; } }
-		public static string version { get { return "1.0"; } }
 		public static NetworkReachability internetReachability { get { return EngineHost.Reachability; } }
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
 		public static string streamingAssetsPath { get { return EngineHost.StreamingAssetsPath; } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool runInBackground { get; set; }
-		public static string loadedLevelName { get { return EngineHost.SceneName; } }
 
 		public static void LoadLevel(string name) { EngineHost.RequestScene(name); }
 		public static void Quit()
@@ -117,7 +74,6 @@ namespace UnityEngine
 			EngineHost.QuitRequested = true;
 			EngineHost.Log("Application.Quit");
 		}
-		public static void OpenURL(string url) { EngineHost.Log("OpenURL: " + url); }
 	}
 
 	public static class PlayerPrefs
@@ -153,11 +109,9 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0) { float v; return S.floats.TryGetValue(key, out v) ? v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { string v; return S.strings.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; }
-		public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; }
 		public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; }
 		public static bool HasKey(string key) { return S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key); }
 		public static void DeleteKey(string key) { Remove(key); }
-		public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; }
 		public static void Save()
 		{
 			Directory.CreateDirectory(EngineHost.PersistentDataPath);
@@ -175,7 +129,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.Log(Text(message)); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { EngineHost.Log("Warning: " + Text(message)); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message)
@@ -183,13 +136,11 @@ namespace UnityEngine
 			EngineHost.ErrorCount++;
 			EngineHost.Log("Error: " + Text(message));
 		}
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception)
 		{
 			EngineHost.ErrorCount++;
 			EngineHost.Log("Exception: " + exception);
 		}
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 
 		static string Text(object message)
 		{
@@ -204,7 +155,5 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static Object Load(string path) { Object o; return EngineHost.resources.TryGetValue(path, out o) ? o : null; }
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-		public static Object Load(string path, Type type) { Object o = Load(path); return type.IsInstanceOfType(o) ? o : null; }
 	}
 }

@@ -80,7 +80,6 @@ namespace UnityEngine
 	{
 		Task<(byte[], long, string)> task;
 		byte[] data;
-		string err;
 
 		public WWW(string url)
 		{
@@ -99,18 +98,15 @@ namespace UnityEngine
 			{
 				data = File.ReadAllBytes(path);
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				err = e.Message;
+				// a missing or unreadable file gives no bytes
 			}
 		}
 
 		public string url { get; private set; }
 		public bool isDone { get { Take(); return task == null; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public string error { get { Take(); return err; } }
 		public byte[] bytes { get { Take(); return data ?? new byte[0]; } }
-		public string text { get { return Web.Decode(bytes); } }
 		public void Dispose() { }
 
 		internal void Settle()
@@ -122,7 +118,7 @@ namespace UnityEngine
 		{
 			if (task != null && task.IsCompleted)
 			{
-				(data, _, err) = task.Result;
+				(data, _, _) = task.Result;
 				task = null;
 			}
 		}
@@ -134,10 +130,7 @@ namespace UnityEngine
 
 		public string text { get; set; }
 		public bool done { get; private set; }
-		public bool wasCanceled { get; private set; }
 		public bool active { get; set; } = true;
-		public static bool isSupported { get { return true; } }
-		public static bool visible { get { return current != null && !current.done; } }
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default,
 			bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
@@ -168,7 +161,6 @@ namespace UnityEngine.Networking
 	{
 		internal byte[] bytes;
 
-		public byte[] data { get { return bytes; } }
 		public string text { get { return Web.Decode(bytes); } }
 	}
 
@@ -181,17 +173,12 @@ namespace UnityEngine.Networking
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri); }
 
 		public string url { get; set; }
-		public int timeout { get; set; }
 		public DownloadHandler downloadHandler { get; set; }
 		public bool isDone { get { Take(); return task == null && started; } }
 		public bool isError { get { return error != null; } }
-		public bool isNetworkError { get { return isError && responseCode == 0; } }
-		public bool isHttpError { get { return responseCode >= 400; } }
 		public string error { get; private set; }
 		public long responseCode { get; private set; }
 		bool started;
-
-		public void SetRequestHeader(string name, string value) { }
 
 		public AsyncOperation Send()
 		{
@@ -199,7 +186,6 @@ namespace UnityEngine.Networking
 			task = Web.Fetch(url);
 			return new AsyncOperation { check = () => isDone, settle = () => task?.Wait(TimeSpan.FromSeconds(15)) };
 		}
-		public AsyncOperation SendWebRequest() { return Send(); }
 		public void Dispose() { }
 
 		void Take()

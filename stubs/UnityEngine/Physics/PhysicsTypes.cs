@@ -112,11 +112,5 @@ namespace UnityEngine
 			}
 			return -1;
 		}
-
-		public static string LayerToName(int layer)
-		{
-			string name;
-			return names.TryGetValue(layer, out name) ? name : "";
-		}
 	}
 }
