@@ -328,11 +328,20 @@ namespace EduApp32.Host
 			EngineHost.Run(EngineHost.FrameTime * 2f);
 		}
 
+		// What the native side sends (UnitySendMessage): the rating dialog's answers and the ad SDK's interstitial events.
+		static readonly HashSet<string> nativeMessages = new HashSet<string> { "PleaseNow", "PleaseRater", "PleaseNever",
+			"AdmobInterstitialOpened", "AdmobInterstitialFailed", "AdmobInterstitialClosed" };
+
 		static void Send(GameHost host, List<string> args)
 		{
 			if (args.Count < 3)
 			{
 				host.Print("usage: send <object> <method> [arg]");
+				return;
+			}
+			if (!nativeMessages.Contains(args[2]))
+			{
+				host.Print("not a message the platform sends: " + args[2] + " (" + string.Join(", ", nativeMessages) + ")");
 				return;
 			}
 			GameObject go = GameObject.Find(args[1]);

@@ -384,8 +384,9 @@ namespace EduApp32.Tests
 			Ok();
 			Assert.False(Shown(UI + "btn_tutorial_cancel"));
 
-			// Home goes at once.
-			Do("send GameController actionHome");
+			// Home (no button of the scene is wired to it) goes at once.
+			GameObject.Find("GameController").GetComponent<TutorialController>().actionHome();
+			EngineHost.Step();
 			Assert.Equal("Title", EngineHost.SceneName);
 			Assert.Equal(0, host.Errors);
 		}
