@@ -217,40 +217,10 @@ namespace UnityEngine
 				}
 			}
 			int count = behaviours.Count;
-			for (int i = 0; i < count; i++)
-			{
-				MonoBehaviour mb = behaviours[i];
-				if (mb.updateCall != null && mb.started && mb.onEnableCalled && !mb.destroyed)
-				{
-					try
-					{
-						mb.updateCall();
-					}
-					catch (Exception e)
-					{
-						Debug.LogException(e);
-					}
-				}
-			}
-
+			RunUpdates(count, false);
 			RunInvokes();
 			RunCoroutines();
-
-			for (int i = 0; i < count; i++)
-			{
-				MonoBehaviour mb = behaviours[i];
-				if (mb.lateUpdateCall != null && mb.started && mb.onEnableCalled && !mb.destroyed)
-				{
-					try
-					{
-						mb.lateUpdateCall();
-					}
-					catch (Exception e)
-					{
-						Debug.LogException(e);
-					}
-				}
-			}
+			RunUpdates(count, true);
 
 			// end of frame
 			ProcessDestroys();
@@ -259,6 +229,27 @@ namespace UnityEngine
 				LoadScene(pendingScene);
 			}
 			Input.EndFrame();
+		}
+
+		// Update (or LateUpdate) of the first `count` behaviours, those started and enabled
+		static void RunUpdates(int count, bool late)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				MonoBehaviour mb = behaviours[i];
+				Action call = late ? mb.lateUpdateCall : mb.updateCall;
+				if (call != null && mb.started && mb.onEnableCalled && !mb.destroyed)
+				{
+					try
+					{
+						call();
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
+				}
+			}
 		}
 
 		static void ProcessDestroys()

@@ -53,7 +53,8 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, true, position, rotation); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, true, position, rotation); }
 
-		public static Object FindObjectOfType(Type type)
+		// the live components of that type on active scene objects, in scene order
+		static IEnumerable<Object> SceneComponents(Type type)
 		{
 			foreach (GameObject go in EngineHost.sceneObjects)
 			{
@@ -63,32 +64,22 @@ namespace UnityEngine
 					{
 						if (type.IsInstanceOfType(c) && !c.destroyed)
 						{
-							return c;
+							yield return c;
 						}
 					}
 				}
+			}
+		}
+		public static Object FindObjectOfType(Type type)
+		{
+			foreach (Object o in SceneComponents(type))
+			{
+				return o;
 			}
 			return null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			List<Object> list = new List<Object>();
-			foreach (GameObject go in EngineHost.sceneObjects)
-			{
-				if (!go.destroyed && go.activeInHierarchy)
-				{
-					foreach (Component c in go.components)
-					{
-						if (type.IsInstanceOfType(c) && !c.destroyed)
-						{
-							list.Add(c);
-						}
-					}
-				}
-			}
-			return list.ToArray();
-		}
+		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(SceneComponents(type)).ToArray(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
 	}
 

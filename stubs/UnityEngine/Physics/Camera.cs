@@ -81,7 +81,7 @@ namespace UnityEngine
 		{
 			Quaternion q = transform.rotation;
 			Vector3 v = position - transform.position;
-			float x = Physics.Dot(v, q * Vector3.right), y = Physics.Dot(v, q * Vector3.up), z = Physics.Dot(v, q * Vector3.forward);
+			float x = Vector3.Dot(v, q * Vector3.right), y = Vector3.Dot(v, q * Vector3.up), z = Vector3.Dot(v, q * Vector3.forward);
 			float hh = HalfHeight();
 			if (!orthographic)
 			{

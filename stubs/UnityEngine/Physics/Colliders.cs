@@ -19,10 +19,7 @@ namespace UnityEngine
 				{
 					return new Bounds(transform.position, Vector3.zero);
 				}
-				Bounds b = new Bounds();
-				b.center = (s.min + s.max) * 0.5f;
-				b.extents = (s.max - s.min) * 0.5f;
-				return b;
+				return new Bounds((s.min + s.max) * 0.5f, s.max - s.min);
 			}
 		}
 

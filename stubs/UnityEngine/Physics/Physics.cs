@@ -60,7 +60,7 @@ namespace UnityEngine
 		{
 			hitInfo = new RaycastHit();
 			Vector3 d = Normalize(direction);
-			if (Dot(d, d) == 0f)
+			if (d.sqrMagnitude == 0f)
 			{
 				return false;
 			}
@@ -183,10 +183,7 @@ namespace UnityEngine
 					}
 				}
 			}
-			for (int i = 0; i < n; i++)
-			{
-				entries[i] = new Entry();
-			}
+			System.Array.Clear(entries, 0, n);
 
 			List<Pair> old = pairs;
 			HashSet<long> oldKeys = pairKeys;
@@ -359,22 +356,10 @@ namespace UnityEngine
 
 		static void Send(Collider self, int recv, int message, Collider other)
 		{
-			if ((recv & (1 << message)) == 0 || self == null)
+			// a live collider's object is live; SendMessage reports the receivers' exceptions itself
+			if ((recv & (1 << message)) != 0 && self != null)
 			{
-				return;
-			}
-			GameObject go = self.gameObject;
-			if (go == null)
-			{
-				return;
-			}
-			try
-			{
-				go.SendMessage(messages[message], other, SendMessageOptions.DontRequireReceiver);
-			}
-			catch (System.Exception e)
-			{
-				Debug.LogError(e.InnerException ?? e);
+				self.gameObject.SendMessage(messages[message], other, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 
@@ -414,35 +399,10 @@ namespace UnityEngine
 		//=============================
 		// Geometry
 		//=============================
-		internal static float Dot(Vector3 a, Vector3 b)
-		{
-			return a.x * b.x + a.y * b.y + a.z * b.z;
-		}
-
-		internal static float Len(Vector3 a)
-		{
-			return (float)System.Math.Sqrt(Dot(a, a));
-		}
-
 		internal static Vector3 Normalize(Vector3 a)
 		{
-			float l = Len(a);
+			float l = a.magnitude;
 			return l > 1e-12f ? a * (1f / l) : Vector3.zero;
-		}
-
-		static Vector3 Min(Vector3 a, Vector3 b)
-		{
-			return new Vector3(System.Math.Min(a.x, b.x), System.Math.Min(a.y, b.y), System.Math.Min(a.z, b.z));
-		}
-
-		static Vector3 Max(Vector3 a, Vector3 b)
-		{
-			return new Vector3(System.Math.Max(a.x, b.x), System.Math.Max(a.y, b.y), System.Math.Max(a.z, b.z));
-		}
-
-		static float Clamp01(float v)
-		{
-			return v < 0f ? 0f : (v > 1f ? 1f : v);
 		}
 
 		/// <summary>A collider in world space: an oriented box, or a capsule (a sphere when p0 == p1).</summary>
@@ -471,7 +431,7 @@ namespace UnityEngine
 				u[2] = m.c2;
 				for (int i = 0; i < 3; i++)
 				{
-					l[i] = Len(u[i]);
+					l[i] = u[i].magnitude;
 					u[i] = l[i] > 1e-12f ? u[i] * (1f / l[i]) : (i == 0 ? Vector3.right : (i == 1 ? Vector3.up : Vector3.forward));
 				}
 			}
@@ -512,8 +472,8 @@ namespace UnityEngine
 				s.p0 = s.c - u[k] * half;
 				s.p1 = s.c + u[k] * half;
 				Vector3 rr = new Vector3(s.r, s.r, s.r);
-				s.min = Min(s.p0, s.p1) - rr;
-				s.max = Max(s.p0, s.p1) + rr;
+				s.min = Vector3.Min(s.p0, s.p1) - rr;
+				s.max = Vector3.Max(s.p0, s.p1) + rr;
 				return s;
 			}
 
@@ -521,9 +481,9 @@ namespace UnityEngine
 			public float BoxDistance(Vector3 p)
 			{
 				Vector3 d = p - c;
-				float q0 = System.Math.Max(System.Math.Abs(Dot(d, a0)) - e0, 0f);
-				float q1 = System.Math.Max(System.Math.Abs(Dot(d, a1)) - e1, 0f);
-				float q2 = System.Math.Max(System.Math.Abs(Dot(d, a2)) - e2, 0f);
+				float q0 = System.Math.Max(System.Math.Abs(Vector3.Dot(d, a0)) - e0, 0f);
+				float q1 = System.Math.Max(System.Math.Abs(Vector3.Dot(d, a1)) - e1, 0f);
+				float q2 = System.Math.Max(System.Math.Abs(Vector3.Dot(d, a2)) - e2, 0f);
 				return (float)System.Math.Sqrt(q0 * q0 + q1 * q1 + q2 * q2);
 			}
 
@@ -532,7 +492,7 @@ namespace UnityEngine
 			public float BoxDistance(Vector3 q0, Vector3 q1)
 			{
 				Vector3 d = q1 - q0;
-				if (Dot(d, d) < 1e-12f)
+				if (Vector3.Dot(d, d) < 1e-12f)
 				{
 					return BoxDistance(q0);
 				}
@@ -568,7 +528,7 @@ namespace UnityEngine
 					Vector3 w = o - c;
 					for (int i = 0; i < 3; i++)
 					{
-						float lo = Dot(w, Axis(i)), ld = Dot(d, Axis(i)), e = Ext(i);
+						float lo = Vector3.Dot(w, Axis(i)), ld = Vector3.Dot(d, Axis(i)), e = Ext(i);
 						if (System.Math.Abs(ld) < 1e-12f)
 						{
 							if (System.Math.Abs(lo) > e)
@@ -600,12 +560,12 @@ namespace UnityEngine
 				if (RaySphere(o, d, p0, r, out ts)) best = ts;
 				if (RaySphere(o, d, p1, r, out ts)) best = System.Math.Min(best, ts);
 				Vector3 ba = p1 - p0, oa = o - p0;
-				float baba = Dot(ba, ba), bard = Dot(ba, d), baoa = Dot(ba, oa);
+				float baba = Vector3.Dot(ba, ba), bard = Vector3.Dot(ba, d), baoa = Vector3.Dot(ba, oa);
 				float qa = baba - bard * bard;
 				if (baba > 1e-12f && qa > 1e-9f)
 				{
-					float qb = baba * Dot(d, oa) - baoa * bard;
-					float qc = baba * Dot(oa, oa) - baoa * baoa - r * r * baba;
+					float qb = baba * Vector3.Dot(d, oa) - baoa * bard;
+					float qc = baba * Vector3.Dot(oa, oa) - baoa * baoa - r * r * baba;
 					float h = qb * qb - qa * qc;
 					if (h >= 0f)
 					{
@@ -622,7 +582,7 @@ namespace UnityEngine
 		static bool RaySphere(Vector3 o, Vector3 d, Vector3 p, float r, out float t)
 		{
 			Vector3 oc = o - p;
-			float b = Dot(oc, d), h = b * b - (Dot(oc, oc) - r * r);
+			float b = Vector3.Dot(oc, d), h = b * b - (Vector3.Dot(oc, oc) - r * r);
 			t = h >= 0f ? -b - (float)System.Math.Sqrt(h) : -1f;
 			return t >= 0f;
 		}
@@ -630,52 +590,52 @@ namespace UnityEngine
 		static float SegDistance(Vector3 p, Vector3 a, Vector3 b)
 		{
 			Vector3 ab = b - a;
-			float den = Dot(ab, ab);
-			float t = den > 1e-12f ? Clamp01(Dot(p - a, ab) / den) : 0f;
-			return Len(p - (a + ab * t));
+			float den = Vector3.Dot(ab, ab);
+			float t = den > 1e-12f ? Mathf.Clamp01(Vector3.Dot(p - a, ab) / den) : 0f;
+			return (p - (a + ab * t)).magnitude;
 		}
 
 		// Closest distance between segments p1-q1 and p2-q2 (Ericson, Real-Time Collision Detection 5.1.9).
 		static float SegSegDistance(Vector3 p1, Vector3 q1, Vector3 p2, Vector3 q2)
 		{
 			Vector3 d1 = q1 - p1, d2 = q2 - p2, r = p1 - p2;
-			float a = Dot(d1, d1), e = Dot(d2, d2), f = Dot(d2, r);
+			float a = Vector3.Dot(d1, d1), e = Vector3.Dot(d2, d2), f = Vector3.Dot(d2, r);
 			float s, t;
 			if (a <= 1e-12f && e <= 1e-12f)
 			{
-				return Len(r);
+				return r.magnitude;
 			}
 			if (a <= 1e-12f)
 			{
 				s = 0f;
-				t = Clamp01(f / e);
+				t = Mathf.Clamp01(f / e);
 			}
 			else
 			{
-				float c = Dot(d1, r);
+				float c = Vector3.Dot(d1, r);
 				if (e <= 1e-12f)
 				{
 					t = 0f;
-					s = Clamp01(-c / a);
+					s = Mathf.Clamp01(-c / a);
 				}
 				else
 				{
-					float b = Dot(d1, d2), den = a * e - b * b;
-					s = den > 1e-12f ? Clamp01((b * f - c * e) / den) : 0f;
+					float b = Vector3.Dot(d1, d2), den = a * e - b * b;
+					s = den > 1e-12f ? Mathf.Clamp01((b * f - c * e) / den) : 0f;
 					t = (b * s + f) / e;
 					if (t < 0f)
 					{
 						t = 0f;
-						s = Clamp01(-c / a);
+						s = Mathf.Clamp01(-c / a);
 					}
 					else if (t > 1f)
 					{
 						t = 1f;
-						s = Clamp01((b - c) / a);
+						s = Mathf.Clamp01((b - c) / a);
 					}
 				}
 			}
-			return Len((p1 + d1 * s) - (p2 + d2 * t));
+			return ((p1 + d1 * s) - (p2 + d2 * t)).magnitude;
 		}
 
 		/// <summary>True when the two shapes overlap by more than Eps.</summary>
@@ -706,10 +666,10 @@ namespace UnityEngine
 			for (int i = 0; i < 3; i++)
 			{
 				Vector3 ai = a.Axis(i);
-				t[i] = Dot(tv, ai);
+				t[i] = Vector3.Dot(tv, ai);
 				for (int j = 0; j < 3; j++)
 				{
-					R[i * 3 + j] = Dot(ai, b.Axis(j));
+					R[i * 3 + j] = Vector3.Dot(ai, b.Axis(j));
 					AR[i * 3 + j] = System.Math.Abs(R[i * 3 + j]) + 1e-6f;
 				}
 			}
