@@ -1,16 +1,10 @@
-// Stand-in for NGUI's UIGrid: Reposition lays the children out in child order, cell by cell from the
-// top-left (x grows right, y grows down), maxPerLine cells to a line (0: one line).
+// Stand-in for NGUI's UIGrid (horizontal arrangement only, the one the scenes use): Reposition lays the
+// children out in child order, cell by cell from the top-left (x grows right, y grows down), maxPerLine
+// cells to a line (0: one line).
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public int maxPerLine;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
@@ -23,15 +17,7 @@ public class UIGrid : MonoBehaviour
 			Transform child = t.GetChild(i);
 			int along = maxPerLine > 0 ? i % maxPerLine : i;
 			int across = maxPerLine > 0 ? i / maxPerLine : 0;
-			float z = child.localPosition.z;
-			if (arrangement == Arrangement.Horizontal)
-			{
-				child.localPosition = new Vector3(cellWidth * along, -cellHeight * across, z);
-			}
-			else
-			{
-				child.localPosition = new Vector3(cellWidth * across, -cellHeight * along, z);
-			}
+			child.localPosition = new Vector3(cellWidth * along, -cellHeight * across, child.localPosition.z);
 		}
 	}
 }

@@ -120,13 +120,6 @@ namespace Valrelio.EduApp32
 		/// </summary>
 		bool isCandidate(DESTINATION dest)
 		{
-			Tip sideTip = null;
-			foreach (Tip tip in targetPin.tips) {
-				if (tip != targetTip && RailHelper.isOppositeDirection(tip.getWorldDirection(), fromDirection)) {
-					sideTip = tip;
-				}
-			}
-
 			if (dest == DESTINATION.UP || dest == DESTINATION.DOWN) {
 				if (targetPin.tips.Count != 1 || targetPin.isExistSlope()) {
 					return false;
@@ -134,7 +127,8 @@ namespace Valrelio.EduApp32
 				return dest == DESTINATION.UP || targetPin.level >= 2;
 			}
 
-			if (sideTip != null) {
+			// A pin with arrows has at most two tips, so there is at most one such tip.
+			foreach (Tip sideTip in targetPin.getOppositeTips(targetTip)) {
 				Rail sideRail = sideTip.getRail();
 				if (sideRail.isSlope() || sideRail.getDestinationFromTip(sideTip) == dest) {
 					return false;

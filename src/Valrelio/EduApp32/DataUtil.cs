@@ -98,10 +98,6 @@ namespace Valrelio.EduApp32
 		/// </summary>
 		static int getDefaultTitleNumber(string title)
 		{
-			if (title == null)
-			{
-				return 0;
-			}
 			string[] prefixes = { Define.defaultUserTitle_ja, Define.defaultUserTitle_en, Define.defaultUserTitle_zh_TW };
 			foreach (string prefix in prefixes)
 			{
