@@ -104,13 +104,7 @@ namespace EduApp32.Host
 					string[] modes = { "title menu", "layout list", "saved list", "add-pack list" };
 					int mode = (int)Kit.Get(title, "selectPanelMode");
 					StringBuilder sb = new StringBuilder("title: language " + title.JA_OR_EN + ", " + (mode >= 0 && mode < modes.Length ? modes[mode] : "mode " + mode));
-					foreach (string flag in new string[] { "isRenameMode", "isPurchasing", "isRestoring" })
-					{
-						if (Kit.Get(title, flag) is bool && (bool)Kit.Get(title, flag))
-						{
-							sb.Append(", ").Append(flag);
-						}
-					}
+					sb.Append(Flags(title, "isRenameMode", "isPurchasing", "isRestoring"));
 					object editing = Kit.Get(title, "current_edit_world_id");
 					if (editing != null)
 					{
@@ -151,14 +145,19 @@ namespace EduApp32.Host
 		{
 			foreach (Pin pin in UnityEngine.Object.FindObjectsOfType<Pin>())
 			{
-				Transform ball = pin.transform.Find("Pin/Ball");
-				MeshRenderer r = ball != null ? ball.GetComponent<MeshRenderer>() : null;
+				MeshRenderer r = BallRenderer(pin);
 				if (r != null && pin.onMaterial != null && r.sharedMaterial == pin.onMaterial)
 				{
 					return ", selected pin " + Kit.IndexedPath(pin.gameObject) + " at " + V(pin.transform.position);
 				}
 			}
 			return "";
+		}
+
+		static MeshRenderer BallRenderer(Pin pin)
+		{
+			Transform ball = pin.transform.Find("Pin/Ball");
+			return ball != null ? ball.GetComponent<MeshRenderer>() : null;
 		}
 
 		static bool InHitTest(Component c)
@@ -210,13 +209,11 @@ namespace EduApp32.Host
 		{
 			Pin[] pins = UnityEngine.Object.FindObjectsOfType<Pin>();
 			host.Print(pins.Length + " pin(s):");
-			int i = 0;
 			foreach (Pin p in pins)
 			{
-				i++;
-				Transform ball = p.transform.Find("Pin/Ball");
-				bool shown = ball != null && ball.GetComponent<MeshRenderer>() != null && ball.GetComponent<MeshRenderer>().enabled;
-				bool selected = ball != null && ball.GetComponent<MeshRenderer>() != null && ball.GetComponent<MeshRenderer>().sharedMaterial == p.onMaterial;
+				MeshRenderer r = BallRenderer(p);
+				bool shown = r != null && r.enabled;
+				bool selected = r != null && r.sharedMaterial == p.onMaterial;
 				host.Print("  " + Kit.IndexedPath(p.gameObject) + " at " + V(p.transform.position) + " level " + p.level
 					+ ", rails " + (p.tips != null ? p.tips.Count : 0) + (p.isPoint() ? " (point " + p.switchState + ")" : "")
 					+ (shown ? "" : ", hidden") + (selected ? ", SELECTED" : ""));
@@ -251,7 +248,7 @@ namespace EduApp32.Host
 		{
 			StringBuilder sb = new StringBuilder("panels:");
 			int n = 0;
-			foreach (GameObject root in Kit.Roots().ToList())
+			foreach (GameObject root in EngineHost.SceneRoots)
 			{
 				foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
 				{
@@ -278,7 +275,7 @@ namespace EduApp32.Host
 		static List<string> ActiveChildren(GameObject go, int level)
 		{
 			List<string> kids = new List<string>();
-			foreach (Transform c in Kit.Children(go))
+			foreach (Transform c in go.transform)
 			{
 				if (!c.gameObject.activeSelf)
 				{
@@ -301,17 +298,16 @@ namespace EduApp32.Host
 			List<GameObject> roots = new List<GameObject>();
 			if (path.Length > 0)
 			{
-				GameObject go = Kit.Find(path);
+				GameObject go = Commands.Found(host, path);
 				if (go == null)
 				{
-					host.Print("no object at " + path);
 					return;
 				}
 				roots.Add(go);
 			}
 			else
 			{
-				roots.AddRange(Kit.Roots());
+				roots.AddRange(EngineHost.SceneRoots);
 			}
 			int n = 0;
 			foreach (GameObject root in roots)
@@ -355,10 +351,9 @@ namespace EduApp32.Host
 
 		static void Label(GameHost host, string path)
 		{
-			GameObject go = Kit.Find(path);
+			GameObject go = Commands.Found(host, path);
 			if (go == null)
 			{
-				host.Print("no object at " + path);
 				return;
 			}
 			UILabel label = go.GetComponent<UILabel>() ?? go.GetComponentInChildren<UILabel>(true);
@@ -383,16 +378,15 @@ namespace EduApp32.Host
 			string path = string.Join(" ", parts);
 			if (path.Length == 0)
 			{
-				foreach (GameObject root in Kit.Roots())
+				foreach (GameObject root in EngineHost.SceneRoots)
 				{
 					host.Print(Line(root, 0));
 				}
 				return;
 			}
-			GameObject go = Kit.Find(path);
+			GameObject go = Commands.Found(host, path);
 			if (go == null)
 			{
-				host.Print("no object at " + path);
 				return;
 			}
 			host.Print(Kit.IndexedPath(go) + (go.activeInHierarchy ? "" : " (inactive)"));
@@ -405,7 +399,7 @@ namespace EduApp32.Host
 			{
 				return;
 			}
-			foreach (Transform c in Kit.Children(go))
+			foreach (Transform c in go.transform)
 			{
 				host.Print(Line(c.gameObject, level));
 				TreeBelow(host, c.gameObject, level + 1, depth);
@@ -499,7 +493,7 @@ namespace EduApp32.Host
 		static void FindName(GameHost host, string name)
 		{
 			int n = 0;
-			foreach (GameObject root in Kit.Roots().ToList())
+			foreach (GameObject root in EngineHost.SceneRoots)
 			{
 				foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
 				{
@@ -516,7 +510,7 @@ namespace EduApp32.Host
 			host.Print(n + " object(s) named like \"" + name + "\"" + (n > 40 ? " (first 40 shown)" : ""));
 		}
 
-		static string V(Vector3 v)
+		internal static string V(Vector3 v)
 		{
 			return "(" + Commands.Fmt(v.x) + ", " + Commands.Fmt(v.y) + ", " + Commands.Fmt(v.z) + ")";
 		}

@@ -169,7 +169,7 @@ namespace EduApp32.Host
 				Ray ray = cam.ScreenPointToRay(new Vector3(point.x, point.y, 0f));
 				if (Physics.Raycast(ray.origin, ray.direction, out hit, Mathf.Infinity))
 				{
-					first = Kit.IndexedPath(hit.collider.gameObject) + " at " + "(" + Fmt(hit.point.x) + ", " + Fmt(hit.point.y) + ", " + Fmt(hit.point.z) + ")";
+					first = Kit.IndexedPath(hit.collider.gameObject) + " at " + Show.V(hit.point);
 				}
 			}
 			host.Print("tap " + what + ", first hit: " + first);
@@ -205,16 +205,24 @@ namespace EduApp32.Host
 		/// </summary>
 		static GameObject Shown(GameHost host, string path, string done)
 		{
+			GameObject go = Found(host, path);
+			if (go != null && !go.activeInHierarchy)
+			{
+				host.Print(Kit.IndexedPath(go) + " is inactive (not shown): not " + done);
+				return null;
+			}
+			return go;
+		}
+
+		/// <summary>
+		/// The scene object at path (Kit.Find); else null, after saying so.
+		/// </summary>
+		internal static GameObject Found(GameHost host, string path)
+		{
 			GameObject go = Kit.Find(path);
 			if (go == null)
 			{
 				host.Print("no object at " + path);
-				return null;
-			}
-			if (!go.activeInHierarchy)
-			{
-				host.Print(Kit.IndexedPath(go) + " is inactive (not shown): not " + done);
-				return null;
 			}
 			return go;
 		}

@@ -108,10 +108,7 @@ namespace EduApp32.Host
 			hitArea.transform.localRotation = turn;
 			Kit.Box(hitArea, new Vector3(0f, (lo.y + hi.y + RailTop + RailBottom) * 0.5f + 0.05f, (lo.z + hi.z) * 0.5f),
 				new Vector3(chord.magnitude - 1f, hi.y - lo.y + RailTop - RailBottom + 0.1f, hi.z - lo.z + RailHalfWidth * 2f + 0.1f));
-			MeshRenderer hitRenderer = Kit.Renderer(hitArea, "CautionWhite");
-			hitRenderer.enabled = false;
-			DispHitArea disp = Kit.Add<DispHitArea>(hitArea);
-			SetDispHitArea(disp, hitRenderer);
+			DispArea<DispHitArea>(hitArea);
 
 			Kit.Child(model, "RailCenter", pts[pts.Length / 2]);
 
@@ -119,11 +116,19 @@ namespace EduApp32.Host
 			return model;
 		}
 
-		public static void SetDispHitArea(DispHitArea disp, Renderer renderer)
+		/// <summary>
+		/// The tap-area highlight on go: a hidden CautionWhite renderer and T (DispHitArea or
+		/// SightDispHitArea) with its two materials and that renderer.
+		/// </summary>
+		public static T DispArea<T>(GameObject go) where T : Component
 		{
+			MeshRenderer renderer = Kit.Renderer(go, "CautionWhite");
+			renderer.enabled = false;
+			T disp = Kit.Add<T>(go);
 			Kit.Set(disp, "CautionWhite", Prefabs.Mat("CautionWhite"));
 			Kit.Set(disp, "CautionRed", Prefabs.Mat("CautionRed"));
 			Kit.Set(disp, "DispHitAreaObj", renderer);
+			return disp;
 		}
 
 		/// <summary>

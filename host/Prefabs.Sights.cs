@@ -51,12 +51,7 @@ namespace EduApp32.Host
 			Kit.Add<IndependentSight_Collider>(col);
 
 			GameObject disp = Kit.Child(visual, "SightDispHitArea");
-			MeshRenderer r = Kit.Renderer(disp, "CautionWhite");
-			r.enabled = false;
-			SightDispHitArea area = Kit.Add<SightDispHitArea>(disp);
-			area.CautionWhite = Prefabs.Mat("CautionWhite");
-			area.CautionRed = Prefabs.Mat("CautionRed");
-			area.DispHitAreaObj = r;
+			SightDispHitArea area = DispArea<SightDispHitArea>(disp);
 			GameObject arrows = Kit.Child(disp, "MoveArrows");
 			Kit.Renderer(arrows, "Arrow");
 			arrows.SetActive(false);

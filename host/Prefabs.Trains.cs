@@ -44,10 +44,7 @@ namespace EduApp32.Host
 				Kit.Renderer(arrow, "Arrow");
 				arrow.SetActive(false);
 			}
-			GameObject disp = Kit.Child(axis, "DispHitArea");
-			MeshRenderer dispRenderer = Kit.Renderer(disp, "CautionWhite");
-			dispRenderer.enabled = false;
-			SetDispHitArea(Kit.Add<DispHitArea>(disp), dispRenderer);
+			DispArea<DispHitArea>(Kit.Child(axis, "DispHitArea"));
 			Prefabs.Serialized(wagon);
 			Prefabs.Wagon = wagon;
 

@@ -15,8 +15,7 @@ namespace EduApp32.Host.Scenes
 		public static void Build()
 		{
 			// ---- world
-			GameObject touchFloor;
-			Floor(true, out touchFloor);
+			GameObject touchFloor = Floor();
 			Light light = DirectionalLight(null, "Stage/Directional Light");
 			Camera[] cams = OrbitCameras();
 
@@ -28,8 +27,8 @@ namespace EduApp32.Host.Scenes
 			RenderTexture captureTexture = new RenderTexture(320, 180, 24);
 			Off(capGO);
 
-			Builders();
-			Sound();
+			PrefabHolder holder = Builders();
+			SoundManager sound = Sound();
 
 			// ---- controller (the name matters: Rail and Pin SendMessage to "GameController")
 			GameController gc = Obj("GameController").AddComponent<GameController>();
@@ -79,7 +78,7 @@ namespace EduApp32.Host.Scenes
 			ui.LoadingPanel = loading;
 			LoadingLetters(loading);
 
-			SerializedDefaults(gc.gameObject, gameUI, GameObject.Find("Builders"), GameObject.Find("SoundManager"));
+			SerializedDefaults(gc.gameObject, gameUI, holder.gameObject, sound.gameObject);
 		}
 
 		static void BuildBasicLang(UIScript ui, GameObject l, string lang)
@@ -189,9 +188,7 @@ namespace EduApp32.Host.Scenes
 		{
 			GameObject d = Widget(scrollView, "Draggable", -370f, 157f, 740, 112).gameObject;
 			d.transform.localPosition = new Vector3(-370f, 157f, 5f);
-			BoxCollider c = d.AddComponent<BoxCollider>();
-			c.size = new Vector3(740f, 112f, 0f);
-			c.center = new Vector3(370f, -56f, 0f);
+			Box(d, new Vector3(370f, -56f, 0f), new Vector3(740f, 112f, 0f));
 		}
 
 		static void BuildMenu(UIScript ui, GameObject menu, RenderTexture captureTexture)

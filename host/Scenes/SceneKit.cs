@@ -258,29 +258,22 @@ namespace EduApp32.Host.Scenes
 
 		/// <summary>
 		/// The floor on layer 11: "BG" covering Define.FLOOR_SIZE (250 x 250) centred on the origin, its
-		/// top just below y = 0 so nothing standing on the ground touches it, and optionally a wide
-		/// "touchFloor" plane (object at y = -2, top at 0; GameController moves it up to a stacked piece's height).
+		/// top just below y = 0 so nothing standing on the ground touches it, and a wide "touchFloor"
+		/// plane (object at y = -2, top at 0; GameController moves it up to a stacked piece's height),
+		/// which it returns.
 		/// </summary>
-		public static GameObject Floor(bool withTouchFloor, out GameObject touchFloor)
+		public static GameObject Floor()
 		{
 			GameObject bg = Obj("BG");
 			bg.layer = Prefabs.FloorLayer;
-			BoxCollider c = bg.AddComponent<BoxCollider>();
-			c.center = new Vector3(0f, -0.1f, 0f);
-			c.size = new Vector3(Define.FLOOR_SIZE_X, 0.1f, Define.FLOOR_SIZE_Z);
+			Box(bg, new Vector3(0f, -0.1f, 0f), new Vector3(Define.FLOOR_SIZE_X, 0.1f, Define.FLOOR_SIZE_Z));
 
-			touchFloor = null;
-			if (withTouchFloor)
-			{
-				touchFloor = Obj("touchFloor");
-				touchFloor.layer = Prefabs.FloorLayer;
-				touchFloor.transform.position = new Vector3(0f, -2f, 0f);
-				BoxCollider t = touchFloor.AddComponent<BoxCollider>();
-				// Its top 2 above the object (y = 0 at rest): raised to a piece's height - 2, drags
-				// of a stacked piece (OnDrag -> SightMove keeps the hit's y) stay at its level.
-				t.center = new Vector3(0f, 1.95f, 0f);
-				t.size = new Vector3(1000f, 0.1f, 1000f);
-			}
+			GameObject touchFloor = Obj("touchFloor");
+			touchFloor.layer = Prefabs.FloorLayer;
+			touchFloor.transform.position = new Vector3(0f, -2f, 0f);
+			// Its top 2 above the object (y = 0 at rest): raised to a piece's height - 2, drags
+			// of a stacked piece (OnDrag -> SightMove keeps the hit's y) stay at its level.
+			Box(touchFloor, new Vector3(0f, 1.95f, 0f), new Vector3(1000f, 0.1f, 1000f));
 
 			// Walls just outside the floor: rail tips and the new-rail ghost refuse to reach them.
 			GameObject walls = Obj("Walls");
@@ -289,7 +282,7 @@ namespace EduApp32.Host.Scenes
 			Wall(walls, new Vector3(-half - 1.5f, 2f, 0f), new Vector3(2f, 8f, Define.FLOOR_SIZE_Z + 6f));
 			Wall(walls, new Vector3(0f, 2f, half + 1.5f), new Vector3(Define.FLOOR_SIZE_X + 6f, 8f, 2f));
 			Wall(walls, new Vector3(0f, 2f, -half - 1.5f), new Vector3(Define.FLOOR_SIZE_X + 6f, 8f, 2f));
-			return bg;
+			return touchFloor;
 		}
 
 		static void Wall(GameObject parent, Vector3 pos, Vector3 size)
@@ -298,9 +291,7 @@ namespace EduApp32.Host.Scenes
 			w.layer = Prefabs.WallLayer;
 			w.transform.parent = parent.transform;
 			w.transform.position = pos;
-			BoxCollider c = w.AddComponent<BoxCollider>();
-			c.isTrigger = true;
-			c.size = size;
+			Box(w, Vector3.zero, size, true);
 		}
 
 		/// <summary>

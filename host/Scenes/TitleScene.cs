@@ -37,8 +37,9 @@ namespace EduApp32.Host.Scenes
 			Camera mainCamera = camGO.AddComponent<Camera>();
 			mainCamera.fieldOfView = 60f;
 
-			Sound();
-			Obj("PleaseListener").AddComponent<PleaseListener>();
+			SoundManager sound = Sound();
+			GameObject please = Obj("PleaseListener");
+			please.AddComponent<PleaseListener>();
 
 			// ---- UI root: receives Purchaser's SendMessage by the name "MyUI"
 			Camera uiCamera;
@@ -86,7 +87,7 @@ namespace EduApp32.Host.Scenes
 			Pos(line.LinePanel, 0f, 0f, -40f);
 			Button(line.LinePanel, "btn_close", line, "actionLineMenuClose", 0f, -200f);
 
-			SerializedDefaults(myUI, GameObject.Find("SoundManager"), GameObject.Find("PleaseListener"));
+			SerializedDefaults(myUI, sound.gameObject, please);
 		}
 
 		static void BuildBasicPanel(TitleScript ts, GameObject basic)

@@ -18,12 +18,11 @@ namespace EduApp32.Host.Scenes
 		public static void Build()
 		{
 			// ---- world
-			GameObject touchFloor;
-			Floor(true, out touchFloor);
+			Floor();
 			Light light = DirectionalLight(null, "Stage/Directional Light");
 			Camera[] cams = OrbitCameras();
-			Builders();
-			Sound();
+			PrefabHolder holder = Builders();
+			SoundManager sound = Sound();
 
 			TutorialController tc = Obj("GameController").AddComponent<TutorialController>();
 			tc.orbitCameras = cams;
@@ -58,7 +57,7 @@ namespace EduApp32.Host.Scenes
 			Off(Sprite(panel, "Swipe", "swipe", 0f, 0f, 300, 200).gameObject);
 			Off(panel);
 
-			SerializedDefaults(tc.gameObject, gameUI, GameObject.Find("Builders"), GameObject.Find("SoundManager"));
+			SerializedDefaults(tc.gameObject, gameUI, holder.gameObject, sound.gameObject);
 		}
 
 		static void BuildBasicLang(TutorialController tc, GameObject l, string lang)
