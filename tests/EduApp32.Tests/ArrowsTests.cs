@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using EduApp32.Host;
 using UnityEngine;
 using Valrelio.EduApp32;
 using Xunit;
@@ -17,20 +14,6 @@ namespace EduApp32.Tests
 		public ArrowsTests()
 		{
 			Start();
-		}
-
-		/// <summary>
-		/// Opens the Game scene on a saved layout, as the title's save list does, and waits for the
-		/// loading screen to close.
-		/// </summary>
-		void Open(WorldData world)
-		{
-			File.WriteAllText(Define.path_save_data_dir + "layout.data", JsonUtility.ToJson(world));
-			File.WriteAllText(Define.path_save_data_dir + "layout.metadata", JsonUtility.ToJson(new WorldMeta("layout", 5, "layout")));
-			Define.world_id = "layout";
-			Define.isTemplate = false;
-			EngineHost.LoadScene("Game");
-			host.Wait(4f);
 		}
 
 		/// <summary>
@@ -62,11 +45,6 @@ namespace EduApp32.Tests
 			return world;
 		}
 
-		static Rail[] Rails()
-		{
-			return PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>();
-		}
-
 		/// <summary>
 		/// The arrow set at pos whose arrows point along heading (a through pin has two).
 		/// </summary>
@@ -88,26 +66,13 @@ namespace EduApp32.Tests
 			return ArrowsAt(pos, Vector3.right);
 		}
 
-		static Pin PinAt(Vector3 pos)
-		{
-			foreach (Pin p in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>())
-			{
-				if (Vector3.Distance(p.transform.position, pos) < 0.1f)
-				{
-					return p;
-				}
-			}
-			return null;
-		}
-
 		/// <summary>
 		/// A finger tap on the pin's ball, as the player selects a pin.
 		/// </summary>
 		string TapPin(Vector3 pos)
 		{
-			string said = host.Do("tap " + Kit.IndexedPath(PinAt(pos).transform.Find("Pin/Ball").gameObject));
+			string said = Tap(PinAt(pos).transform.Find("Pin/Ball").gameObject);
 			Assert.Contains("/Ball", said.Substring(said.IndexOf("first hit:")));
-			host.Wait(1f);
 			return said;
 		}
 
@@ -121,16 +86,15 @@ namespace EduApp32.Tests
 		/// </summary>
 		string Tap(Arrows arrows, string holder)
 		{
-			string said = host.Do("tap " + Kit.IndexedPath(arrows.transform.Find(holder).GetComponentInChildren<Collider>().gameObject));
+			string said = Tap(arrows.transform.Find(holder).GetComponentInChildren<Collider>().gameObject);
 			Assert.Contains("first hit: HitTest/Arrows", said);
-			host.Wait(1f);
 			return said;
 		}
 
 		[Fact]
 		public void ArrowWhoseRailWouldOverlapAnotherIsNotOffered()
 		{
-			Open(Line(2));
+			OpenLayout(Line(2));
 			// A rail lying where a left curve eastwards from (50,0,0) would go, clear of the straights.
 			RailBuilder.Instance.InstantiateRailObject(new Vector3(52f, 0f, 3f), DIRECTION.W, DESTINATION.STRAIGHT, true);
 			host.Wait(1f);
@@ -164,7 +128,7 @@ namespace EduApp32.Tests
 			b.tips.Add(new TipData(2, false));
 			world.pins.Add(a);
 			world.pins.Add(b);
-			Open(world);
+			OpenLayout(world);
 
 			TapPin(new Vector3(50f, 0f, 0f));
 			Arrows arrows = ArrowsAt(new Vector3(50f, 0f, 0f));
@@ -173,7 +137,7 @@ namespace EduApp32.Tests
 
 			Assert.Contains(Rails(), r => r.railType == RAIL_TYPE.S2);
 			Assert.Equal(3, Rails().Length);
-			Assert.Equal(4, PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>().Length);
+			Assert.Equal(4, Pins().Length);
 			Assert.Equal(2, PinAt(new Vector3(55f, 0f, 0f)).tips.Count);
 			Assert.Equal(0, host.Errors);
 		}

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using EduApp32.Host;
 using UnityEngine;
@@ -15,7 +14,6 @@ namespace EduApp32.Tests
 	/// </summary>
 	public class EditJobsTests : TestHost
 	{
-		const string UI = "GameUI/BasicPanel/EN/";
 		readonly System.Text.StringBuilder errors = new System.Text.StringBuilder();
 
 		public EditJobsTests()
@@ -37,60 +35,22 @@ namespace EduApp32.Tests
 			Assert.True(host.Errors == 0, errors.ToString());
 		}
 
-		string Do(string command)
-		{
-			string said = host.Do(command);
-			if (command.StartsWith("click "))
-			{
-				Assert.Contains("\nclicked ", "\n" + said);
-			}
-			return said;
-		}
-
+		/// <summary>A click on a button under UI; full paths go to TestHost's Click.</summary>
 		void Click(string path, float wait = 0.5f)
 		{
-			Do("click " + UI + path);
+			base.Click(UI + path);
 			host.Wait(wait);
-		}
-
-		/// <summary>The layout written as a save file, then opened from the title's saved list.</summary>
-		void EnterSave(WorldData world)
-		{
-			File.WriteAllText(Define.path_save_data_dir + "layout.data", JsonUtility.ToJson(world));
-			File.WriteAllBytes(Define.path_save_data_dir + "layout.png", new Texture2D(4, 4).EncodeToPNG());
-			File.WriteAllText(Define.path_save_data_dir + "layout.metadata", JsonUtility.ToJson(new WorldMeta("layout", 5, "layout")));
-			Do("click MyUI/BasicPanel/Common/EN/Center/Mobile/btn_savedata");
-			host.Wait(2f);
-			Do("click MyUI/SelectPanel/Container_Selector/Menu_SaveData/SelectScrollView/Grid/Button_SaveData(Clone)");
-			host.Wait(4f);
-			Assert.Equal("Game", EngineHost.SceneName);
-		}
-
-		/// <summary>A finger tap on a 3-D object; the host says what the ray met first.</summary>
-		string Tap(GameObject go, float wait = 1f)
-		{
-			string said = host.Do("tap " + Kit.IndexedPath(go));
-			host.Wait(wait);
-			return said;
-		}
-
-		string TapRail(Rail rail)
-		{
-			string said = Tap(rail.transform.Find("AxisOfRotation/" + rail.railType + "/RailDispHitArea").gameObject);
-			Assert.Contains("first hit: " + Kit.IndexedPath(rail.gameObject), said);
-			return said;
 		}
 
 		void TapArrow(string holder, string collider)
 		{
-			string said = host.Do("tap HitTest/Arrows/" + holder + "/Rotate/Offset/Model/" + collider);
-			Assert.Contains("first hit: HitTest/Arrows", said);
-			host.Wait(1.5f);
+			Assert.Contains("first hit: HitTest/Arrows", Do("tap HitTest/Arrows/" + holder + "/Rotate/Offset/Model/" + collider, 1.5f));
 		}
 
-		bool Shown(string path)
+		/// <summary>Whether the object under UI is shown.</summary>
+		new bool Shown(string path)
 		{
-			return host.Find(UI + path).activeInHierarchy;
+			return base.Shown(UI + path);
 		}
 
 		bool Enabled(string path)
@@ -98,24 +58,14 @@ namespace EduApp32.Tests
 			return host.Find(UI + path).GetComponent<UIButton>().isEnabled;
 		}
 
-		static Rail[] Rails()
-		{
-			return PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>();
-		}
-
 		static Rail RailFrom(float x, float y, float z, RAIL_TYPE type = RAIL_TYPE.S0)
 		{
 			return Rails().Single(r => r.railType == type && Vector3.Distance(r.transform.position, new Vector3(x, y, z)) < 0.05f);
 		}
 
-		static Pin[] Pins()
-		{
-			return PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>();
-		}
-
 		static Pin PinAt(float x, float y, float z)
 		{
-			return Pins().SingleOrDefault(p => Vector3.Distance(p.transform.position, new Vector3(x, y, z)) < 0.05f);
+			return PinAt(new Vector3(x, y, z));
 		}
 
 		class Vector3Near : System.Collections.Generic.IEqualityComparer<Vector3>
@@ -141,16 +91,6 @@ namespace EduApp32.Tests
 		static bool Selected(Pin pin)
 		{
 			return pin.transform.Find("Pin/Ball").GetComponent<MeshRenderer>().sharedMaterial == pin.onMaterial;
-		}
-
-		static Train[] Trains()
-		{
-			return PrefabHolder.Instance.trainParent.GetComponentsInChildren<Train>();
-		}
-
-		static AudioClip LastSE()
-		{
-			return SoundManager.Instance.GetComponents<AudioSource>().Select(s => s.lastOneShot).LastOrDefault(c => c != null);
 		}
 
 		// ---- layouts as the save files hold them ----
@@ -255,7 +195,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job24_ASaveComesBackAsSavedAndSkipsATrainOfALockedPack()
 		{
-			EnterSave(Rich());
+			OpenLayout(Rich());
 
 			GameController gc = GameController.Instance;
 			Assert.Equal(GameController.STATE.RAIL, gc.state);
@@ -278,7 +218,7 @@ namespace EduApp32.Tests
 				Assert.NotNull(raised.transform.Find(PrefabHolder.Instance.girderPrefab.name));
 			}
 
-			IndependentSight house = PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>().Single();
+			IndependentSight house = Sights().Single();
 			Assert.Equal("House1", house.sightName);
 			Assert.Equal(new Vector3(-20f, 0f, 20f), house.transform.position);
 			Assert.Equal(90f, house.transform.rotation.eulerAngles.y, 2);
@@ -308,7 +248,7 @@ namespace EduApp32.Tests
 			host.Wait(1.5f);
 			Assert.False(host.Find("GameUI/LoadingPanel").activeSelf);
 			Assert.True(gc.stageLight.enabled);
-			Assert.Same(SoundManager.Instance.bgm_Title, SoundManager.Instance.GetComponent<AudioSource>().clip);
+			Assert.Same(SoundManager.Instance.bgm_Title, Bgm.clip);
 			Assert.Equal("", PlayerPrefs.GetString("prefKeyLastInterstitialDate", ""));
 
 			// From the 6th game on, the interstitial is asked for; it fails here and the screen goes at once.
@@ -344,7 +284,7 @@ namespace EduApp32.Tests
 			Assert.Contains("/Ball", Tap(west.transform.Find("Pin/Ball").gameObject));
 			Assert.Equal(new[] { west }, Pins().Where(Selected));
 			Assert.Same(west, PrefabHolder.Instance.hitTest.GetComponentsInChildren<Arrows>().Single().targetPin);
-			Assert.Same(SoundManager.Instance.se_ObjSelect, LastSE());
+			Assert.Same(SoundManager.Instance.se_ObjSelect, Se.lastOneShot);
 			Tap(PinAt(15f, 0f, 0f).transform.Find("Pin/Ball").gameObject);
 			TapArrow("ForwardUp", "forward_up");
 			Assert.True(Selected(PinAt(35f, 3.5f, 0f)));
@@ -381,22 +321,21 @@ namespace EduApp32.Tests
 			GameController gc = GameController.Instance;
 			Click("Bottom/btn_rail");
 			Assert.Equal(GameController.STATE.ADD_SPECIAL_RAIL, gc.state);
-			IndependentSight ghost = PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>().Single();
+			IndependentSight ghost = Sights().Single();
 			Assert.Equal("TestRail2", ghost.sightName);
 			Assert.Equal(new Vector3(15f, 0f, 0f), ghost.transform.position);		// the screen centre: the selected pin
 			Assert.False(Enabled("add_rail_btns/ok"));		// it lies on the track's end
 			Click("add_rail_btns/cancel");
-			Assert.Empty(PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>());
+			Assert.Empty(Sights());
 			Assert.Equal(GameController.STATE.RAIL, gc.state);
 			Assert.Equal(3, Rails().Length);
 
 			Click("Bottom/btn_rail");
-			ghost = PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>().Single();
+			ghost = Sights().Single();
 			Do("press 667 375");
 			Do("move 667 250");
 			Do("move 667 150");
-			Do("release");
-			host.Wait(0.5f);
+			Do("release", 0.5f);
 			Vector3 at = ghost.transform.position;
 			Assert.True(at.z < -20f);
 			Assert.Equal(0f, at.x % 5f);
@@ -408,7 +347,7 @@ namespace EduApp32.Tests
 			Click("add_rail_btns/ok", 1f);
 
 			Assert.Equal(GameController.STATE.RAIL, gc.state);
-			Assert.Empty(PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>());
+			Assert.Empty(Sights());
 			Assert.Equal(4, Rails().Length);
 			Assert.Equal(DIRECTION.S, RailFrom(at.x, 0f, at.z - 5f).fromto.from);		// along z once turned
 			Assert.Equal(6, Pins().Length);
@@ -428,7 +367,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job29_TheRailBalloonOffersTrashTrainAndPartsByTheCodesRules()
 		{
-			EnterSave(Rich());
+			OpenLayout(Rich());
 			Balloon(RailFrom(-10f, 0f, 0f), false, true, true);		// it leads into the point: its master
 			Balloon(RailFrom(0f, 0f, 0f), true, true, false);		// it has a station
 			Balloon(RailFrom(10f, 0f, 0f, RAIL_TYPE.U0), true, false, false);		// a slope, with the train on it
@@ -446,7 +385,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job30_32_ASelectedTrainFlipsItsStartDirectionAndHandsTheSelectionToTheNextTrain()
 		{
-			EnterSave(TwoTrains());
+			OpenLayout(TwoTrains());
 			Train a = Trains()[0];
 			Train b = Trains()[1];
 			Assert.Contains("first hit: " + Kit.IndexedPath(Body(a)), Tap(Body(a)));
@@ -473,7 +412,7 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job31_33_TrashDeletesTheTrainOrTheRailWithItsLonePinsAndTheMenuRemovesAllTrains()
 		{
-			EnterSave(TwoTrains());
+			OpenLayout(TwoTrains());
 			Train b = Trains()[1];
 			Tap(Body(Trains()[0]));
 			Click("btn_trash");
@@ -482,9 +421,9 @@ namespace EduApp32.Tests
 			Assert.Equal(3, Rails().Length);
 
 			Click("btn_menu");
-			Do("click GameUI/MenuPanel/FirstMenu/EN/btn_train_reset");
+			base.Click("GameUI/MenuPanel/FirstMenu/EN/btn_train_reset");
 			host.Wait(0.5f);
-			Do("click GameUI/MenuPanel/FirstMenu/EN/btn_close");
+			base.Click("GameUI/MenuPanel/FirstMenu/EN/btn_close");
 			host.Wait(0.5f);
 			Assert.Empty(Trains());
 			Assert.False(Enabled("btn_play"));
@@ -512,14 +451,14 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job34_PartsListOnlyUnlockedPartsThatFitTheRailTypeAndLevel()
 		{
-			EnterSave(Rich());
+			OpenLayout(Rich());
 			GameController gc = GameController.Instance;
 			Rail ground = RailFrom(-10f, 0f, 0f);
 			Assert.Equal(new[] { "Platform", "Station", "Tunnel_S0" }, Parts(ground));		// no crossing: its pack is not bought
 			Click("RailAttachmentSelector/Container/SelectScrollView/Grid/Button_RailAttachmentSelect(Clone)[2]", 1f);
 			Assert.Equal("Station", ground.railAttachmentId);
 			Assert.NotNull(ground.transform.Find("AxisOfRotation/S0/Station"));
-			Assert.Same(SoundManager.Instance.se_Cheer, LastSE());
+			Assert.Same(SoundManager.Instance.se_Cheer, Se.lastOneShot);
 			Assert.Equal(GameController.STATE.RAIL, gc.state);
 
 			Rail curve = RailFrom(0f, 0f, 0f, RAIL_TYPE.C0_L);
@@ -560,13 +499,13 @@ namespace EduApp32.Tests
 				Click("add_train_btns/plus", 0.3f);
 			}
 			Assert.Equal(9, train.wagons.Count);
-			Assert.Same(SoundManager.Instance.se_common_error, LastSE());
+			Assert.Same(SoundManager.Instance.se_common_error, Se.lastOneShot);
 			for (int i = 0; i < 8; i++)
 			{
 				Click("add_train_btns/minus", 0.1f);
 			}
 			Assert.Equal(2, train.wagons.Count);
-			Assert.Same(SoundManager.Instance.se_common_error, LastSE());
+			Assert.Same(SoundManager.Instance.se_common_error, Se.lastOneShot);
 			Click("add_train_btns/direction");
 			Assert.False(train.runAtStart);
 			Click("add_train_btns/direction");
@@ -600,7 +539,7 @@ namespace EduApp32.Tests
 			Assert.True(Shown("TrainSelector/Container/RewardBalloon"));
 			Click("TrainSelector/Container/RewardBalloon");
 			Assert.True(host.Find("GameUI/RewardVideoDialogPanel").activeSelf);
-			Do("click GameUI/RewardVideoDialogPanel/Center/EN/btn_yes");
+			base.Click("GameUI/RewardVideoDialogPanel/Center/EN/btn_yes");
 			host.Wait(1.5f);
 
 			Train trial = Trains().Single();
@@ -608,7 +547,7 @@ namespace EduApp32.Tests
 			Assert.Contains(TrainDefine.Instance.lockTrainParams, p => p.id == trial.trainId);
 			Assert.Equal(2, trial.wagons.Count);
 			Assert.True(Shown("add_train_btns"));
-			Assert.False(SoundManager.Instance.GetComponent<AudioSource>().mute);
+			Assert.False(Bgm.mute);
 			Click("add_train_btns/ok", 1f);
 			Assert.Equal(GameController.STATE.RAIL, gc.state);
 

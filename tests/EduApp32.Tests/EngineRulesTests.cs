@@ -21,8 +21,8 @@ namespace EduApp32.Tests
 			OpenTemplate();
 			host.Do("tap HitTest/Arrows/Forward/Rotate/Offset/Model/forward");
 			host.Wait(2f);
-			Rail[] sceneRails = PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>();
-			Pin[] scenePins = PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>();
+			Rail[] sceneRails = Rails();
+			Pin[] scenePins = Pins();
 			Assert.Equal(4, sceneRails.Length);
 
 			MethodInfo serialize = typeof(GameController).GetMethod("serializeWorld", BindingFlags.Instance | BindingFlags.NonPublic);

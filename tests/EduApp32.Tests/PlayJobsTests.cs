@@ -13,19 +13,10 @@ namespace EduApp32.Tests
 	/// <summary>Play mode, jobs 38–48, on layouts built as a player does: template_default, arrows, rail balloon.</summary>
 	public class PlayJobsTests : TestHost
 	{
-		const string UI = "GameUI/BasicPanel/EN/";
-
 		public PlayJobsTests()
 		{
 			Start();
 			OpenTemplate(3f);
-		}
-
-		string Do(string command, float wait = 0f)
-		{
-			string said = host.Do(command);
-			host.Wait(wait);
-			return said;
 		}
 
 		/// <summary>A tap on an arrow of the selected pin's set: Forward, ForwardLeft, ForwardUp...</summary>
@@ -49,19 +40,19 @@ namespace EduApp32.Tests
 			Assert.Equal(2, PinAt(new Vector3(-15f, 0f, 0f)).tips.Count);		// the last curve joined the first pin
 		}
 
-		/// <summary>A right-hand branch eastwards at (5,0,0): that pin becomes a point.</summary>
-		void Spur()
+		/// <summary>A right-hand branch eastwards at (5,0,0): that pin becomes a point. Returns the branch's curve.</summary>
+		Rail Spur()
 		{
 			Do("tap Nodes/Pin[3]/Pin/Ball", 1.5f);
 			Assert.Contains("first hit: HitTest/Arrows[1]/ForwardRight", Do("tap HitTest/Arrows[1]/ForwardRight/Rotate/Offset/Model/forward_right", 1f));
 			Assert.True(PinAt(new Vector3(5f, 0f, 0f)).isPoint());
+			return Array.Find(Rails(), r => r.railType == RAIL_TYPE.C0_R);
 		}
 
 		/// <summary>Adds a train through the rail's balloon: type button, extra wagons, direction clicks.</summary>
 		Train AddTrain(int rail, int typeButton, int plus = 0, int directionClicks = 0)
 		{
-			Rail r = Rails()[rail - 1];
-			Do("tap " + Kit.IndexedPath(r.transform.Find("AxisOfRotation/" + r.railType + "/RailDispHitArea").gameObject), 1f);
+			TapRail(Rails()[rail - 1]);
 			Do("click " + UI + "btn_rail/balloon/btn_addtrain", 1f);
 			Do("click " + UI + "TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[" + typeButton + "]", 1f);
 			for (int i = 0; i < plus; i++)
@@ -77,12 +68,6 @@ namespace EduApp32.Tests
 			Assert.Equal(2 + plus, trains[trains.Length - 1].wagons.Count);
 			return trains[trains.Length - 1];
 		}
-
-		static Rail[] Rails() => PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>();
-
-		static Train[] Trains() => PrefabHolder.Instance.trainParent.GetComponentsInChildren<Train>();
-
-		static Pin PinAt(Vector3 pos) => Array.Find(PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>(), p => Vector3.Distance(p.transform.position, pos) < 0.1f);
 
 		static Train.DRIVE_STATE State(Train t) => (Train.DRIVE_STATE)Kit.Get(t, "driveState");
 
@@ -100,8 +85,6 @@ namespace EduApp32.Tests
 			return b.GetComponent<Renderer>().enabled && b.GetComponent<Collider>().enabled;
 		}
 
-		static bool Active(string path) => Kit.Find(path) != null && Kit.Find(path).activeInHierarchy;
-
 		static bl_CameraOrbit1 Orbit => GameController.Instance.bl_CameraOrbit1;
 
 		/// <summary>Runs until the condition holds (checked every frame); false after max seconds.</summary>
@@ -118,8 +101,6 @@ namespace EduApp32.Tests
 			return done();
 		}
 
-		static AudioClip LastSE() => ((AudioSource)Kit.Get(SoundManager.Instance, "seAudioSource")).lastOneShot;
-
 		[Fact]
 		public void PlayHidesPinsShowsPointsRunsOrHoldsEachTrainAndStopReturnsToEditing()
 		{
@@ -132,7 +113,7 @@ namespace EduApp32.Tests
 			GameController gc = GameController.Instance;
 			Assert.Equal(GameController.STATE.TRAIN_PLAY, gc.state);
 			Assert.Equal(1f / 30f, Time.fixedDeltaTime, 4);
-			foreach (Pin p in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>())
+			foreach (Pin p in Pins())
 			{
 				Assert.False(p.transform.Find("Pin/Ball").GetComponent<Renderer>().enabled);
 				Assert.Equal(p.tips.Count == 3, p.transform.Find("Point").gameObject.activeSelf);
@@ -148,13 +129,12 @@ namespace EduApp32.Tests
 			Assert.Equal(GameController.CAMERA_STATE.AUTO, gc.cameraState);
 			Assert.Same(Body(Lead(waiting)).gameObject, Orbit.lasttarget);
 			Assert.Same(gc.orbitCameras[1], gc.orbitCamera);
-			AudioSource bgm = SoundManager.Instance.GetComponent<AudioSource>();
 			host.Wait(1f);
-			Assert.Contains(bgm.clip, SoundManager.Instance.bgm_Plays);
-			Assert.True(bgm.isPlaying && bgm.loop);
-			Assert.Equal("Chasing Camera:ON", Kit.Find(UI + "Bottom/CameraMode/Label").GetComponent<UILabel>().text);
-			Assert.True(Active(UI + "btn_stop"));
-			Assert.False(Active(UI + "btn_play"));
+			Assert.Contains(Bgm.clip, SoundManager.Instance.bgm_Plays);
+			Assert.True(Bgm.isPlaying && Bgm.loop);
+			Assert.Equal("Chasing Camera:ON", Label(UI + "Bottom/CameraMode/Label"));
+			Assert.True(Shown(UI + "btn_stop"));
+			Assert.False(Shown(UI + "btn_play"));
 
 			// Job 45: stop brakes the trains and brings the editing state back.
 			Do("click " + UI + "btn_stop", 2f);
@@ -164,7 +144,7 @@ namespace EduApp32.Tests
 			Assert.Equal(0.02f, Time.fixedDeltaTime, 4);
 			Assert.True(PinAt(new Vector3(15f, 0f, 20f)).transform.Find("Pin/Ball").GetComponent<Renderer>().enabled);
 			Assert.True(running.wagons[0].transform.Find("AxisOfRotation/DirectionArrowForward").gameObject.activeSelf);
-			Assert.True(Active(UI + "btn_play"));
+			Assert.True(Shown(UI + "btn_play"));
 			Assert.Equal(0, host.Errors);
 		}
 
@@ -209,8 +189,7 @@ namespace EduApp32.Tests
 		public void WagonsFollowThePointIntoTheBranchBounceAtItsEndAndThePointRefusesUnderAWagon()
 		{
 			Oval();
-			Spur();
-			Rail spur = Array.Find(Rails(), r => r.railType == RAIL_TYPE.C0_R);
+			Rail spur = Spur();
 			Pin point = PinAt(new Vector3(5f, 0f, 0f));
 			Assert.Equal(Pin.SWITCH_STATE.R, point.switchState);
 			Train train = AddTrain(1, 1, 1);
@@ -241,17 +220,17 @@ namespace EduApp32.Tests
 			// The rear wagon stands on the point: a tap on it is refused.
 			Assert.Contains("first hit: Nodes/Pin[3]/Point/PointCollider", Do("tap Nodes/Pin[3]/Point/PointCollider", 0.2f));
 			Assert.Equal(Pin.SWITCH_STATE.R, point.switchState);
-			Assert.Same(SoundManager.Instance.se_common_error, LastSE());
+			Assert.Same(SoundManager.Instance.se_common_error, Se.lastOneShot);
 
 			// Job 44: the back button starts it towards wagons[0], off the spur; then the point switches.
-			Assert.Contains("first hit: Trains/Train/Wagon[1]/AxisOfRotation/BtnDirectionBack", Do("tap " + Kit.IndexedPath(train.wagons[0].transform.Find("AxisOfRotation/BtnDirectionBack").gameObject)));
+			Assert.Contains("first hit: Trains/Train/Wagon[1]/AxisOfRotation/BtnDirectionBack", Tap(train.wagons[0].transform.Find("AxisOfRotation/BtnDirectionBack").gameObject, 0f));
 			Assert.Equal(-1, train.Direction);
 			Assert.True(train.runAtStart);
 			Assert.False(ButtonShown(train.wagons[0], "BtnDirectionBack"));
 			Assert.True(RunUntil(() => train.wagons[2].transform.position.x < 0f, 5f));
 			Do("tap Nodes/Pin[3]/Point/PointCollider", 0.2f);
 			Assert.Equal(Pin.SWITCH_STATE.L, point.switchState);
-			Assert.Same(SoundManager.Instance.se_common_btn, LastSE());
+			Assert.Same(SoundManager.Instance.se_common_btn, Se.lastOneShot);
 			Assert.Equal(0, host.Errors);
 		}
 
@@ -259,17 +238,16 @@ namespace EduApp32.Tests
 		public void PointButtonSwitchesTheNextJunctionAndATapStopsTheTrainWhoseButtonsRestartIt()
 		{
 			Oval();
-			Spur();
-			Rail spur = Array.Find(Rails(), r => r.railType == RAIL_TYPE.C0_R);
+			Rail spur = Spur();
 			Train train = AddTrain(1, 1);
 			Do("click " + UI + "btn_play", 0.2f);
 
 			// The point ahead is offered by the point button with its current side (right).
-			Assert.True(Active(UI + "Bottom/btn_point/btn_point_type0_right"));
-			Assert.False(Active(UI + "Bottom/btn_point/btn_point_type0_left"));
+			Assert.True(Shown(UI + "Bottom/btn_point/btn_point_type0_right"));
+			Assert.False(Shown(UI + "Bottom/btn_point/btn_point_type0_left"));
 			Do("click " + UI + "Bottom/btn_point", 0.2f);
 			Assert.Equal(Pin.SWITCH_STATE.L, PinAt(new Vector3(5f, 0f, 0f)).switchState);
-			Assert.True(Active(UI + "Bottom/btn_point/btn_point_type0_left"));
+			Assert.True(Shown(UI + "Bottom/btn_point/btn_point_type0_left"));
 
 			// Now the train keeps to the oval: it passes (15,0,0) into the curve, never the spur.
 			bool spurTaken = false;
@@ -284,11 +262,11 @@ namespace EduApp32.Tests
 			Assert.False(spurTaken);
 
 			// Job 44: a tap on the running train brakes it; at rest it shows its direction buttons.
-			Assert.Matches("first hit: Trains/Train/Wagon.*/AxisOfRotation/Body at", Do("tap " + Kit.IndexedPath(Body(Lead(train)).gameObject)));
+			Assert.Matches("first hit: Trains/Train/Wagon.*/AxisOfRotation/Body at", Tap(Body(Lead(train)).gameObject, 0f));
 			Assert.Equal(Train.DRIVE_STATE.STOP, State(train));
 			Assert.False(train.runAtStart);
 			Assert.True(ButtonShown(train.wagons[1], "BtnDirectionForward"));
-			Do("tap " + Kit.IndexedPath(train.wagons[1].transform.Find("AxisOfRotation/BtnDirectionForward").gameObject));
+			Tap(train.wagons[1].transform.Find("AxisOfRotation/BtnDirectionForward").gameObject, 0f);
 			Assert.Equal(1, train.Direction);
 			Assert.Equal(Train.DRIVE_STATE.ACCEL, State(train));
 			Assert.Same(Body(Lead(train)).gameObject, Orbit.lasttarget);
@@ -412,10 +390,10 @@ namespace EduApp32.Tests
 
 			Do("click " + UI + "Bottom/CameraMode", 0.5f);
 			Assert.Equal(GameController.CAMERA_STATE.MANUAL, GameController.Instance.cameraState);
-			Assert.Equal("Chasing Camera:OFF", Kit.Find(UI + "Bottom/CameraMode/Label").GetComponent<UILabel>().text);
+			Assert.Equal("Chasing Camera:OFF", Label(UI + "Bottom/CameraMode/Label"));
 			Assert.Equal(40f, b.trainSound.as_driving.maxDistance);
-			Assert.True(Active(UI + "btn_next_train") && Active(UI + "btn_drive"));
-			Assert.False(Active(UI + "Bottom/btn_point"));
+			Assert.True(Shown(UI + "btn_next_train") && Shown(UI + "btn_drive"));
+			Assert.False(Shown(UI + "Bottom/btn_point"));
 			Do("click " + UI + "btn_next_train");
 			Assert.Same(Body(Lead(a)).gameObject, Orbit.lasttarget);
 			Do("click " + UI + "Bottom/CameraMode", 0.5f);
@@ -453,7 +431,7 @@ namespace EduApp32.Tests
 			Assert.Equal(new Vector3(0f, 0.8f, 0f), cab.transform.localPosition);
 			Assert.Equal(5f, cab.transform.localEulerAngles.x, 1);
 			Assert.False(Shown(Lead(train)));		// the train's bodies are hidden
-			Assert.True(Active(UI + "btn_drive_cancel"));
+			Assert.True(Shown(UI + "btn_drive_cancel"));
 
 			// A drag of 0.15 screen widths to the right turns the view 0.3 x 135 degrees; released, it eases back.
 			Do("press 667 500");

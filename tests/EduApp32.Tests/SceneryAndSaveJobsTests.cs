@@ -42,26 +42,9 @@ namespace EduApp32.Tests
 
 		static GameController Gc { get { return GameController.Instance; } }
 
-		void Click(string path)
-		{
-			string output = host.Do("click " + path.Replace("{L}", lang));
-			Assert.True(output.Split('\n').Any(l => l.StartsWith("clicked ")), output);
-		}
-
-		bool Active(string path)
-		{
-			GameObject go = host.Find(path.Replace("{L}", lang));
-			return go != null && go.activeInHierarchy;
-		}
-
 		bool OkEnabled()
 		{
 			return host.Find(Ui + lang + "/sight_btns/ok").GetComponent<UIButton>().isEnabled;
-		}
-
-		static IndependentSight[] Sights()
-		{
-			return PrefabHolder.Instance.sightParent.GetComponentsInChildren<IndependentSight>();
 		}
 
 		static IndependentSight Pending()
@@ -87,23 +70,25 @@ namespace EduApp32.Tests
 
 		void EnterSightEdit(int button)
 		{
-			Click(Ui + "{L}/Bottom/btn_sight");
+			Click(Ui + lang + "/Bottom/btn_sight");
 			host.Wait(1f);
-			Click(Ui + "{L}" + Grid + "[" + button + "]");
+			Click(Ui + lang + Grid + "[" + button + "]");
 		}
 
 		IndependentSight Place(float x, float y)
 		{
-			host.Do("tap " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture));
-			host.Wait(0.2f);
+			Do("tap " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture), 0.2f);
 			IndependentSight s = Pending();
 			Assert.NotNull(s);
 			return s;
 		}
 
-		static AudioSource SE()
+		/// <summary>A finger drag of the piece to the screen point of a world position.</summary>
+		void Drag(IndependentSight piece, Vector3 onto)
 		{
-			return (AudioSource)Kit.Get(SoundManager.Instance, "seAudioSource");
+			Do("press " + Kit.IndexedPath(piece.sightCollider.gameObject));
+			Do("move " + Screen(onto));
+			Do("release", 0.2f);
 		}
 
 		[Fact]
@@ -116,7 +101,7 @@ namespace EduApp32.Tests
 			Assert.False((bool)Kit.Get(Gc, "isShowPins"));
 			Assert.Equal(SightDefine.Instance.sightParams.Count, host.Find(Ui + "EN/SightSelector/Container/SelectScrollView/Grid").transform.childCount);
 			Assert.Equal("House1", Gc.continuousCreatingSightName);
-			Assert.True(Active(Ui + "EN/SightSelector/Container/Caption"));
+			Assert.True(Shown(Ui + "EN/SightSelector/Container/Caption"));
 
 			// A half-shift block goes to the centre of the 2.5 cell under the finger.
 			Click(Ui + "EN" + Grid + "[16]");
@@ -132,7 +117,7 @@ namespace EduApp32.Tests
 			Assert.StartsWith("CautionWhite", area.DispHitAreaObj.sharedMaterial.name);
 			Click(Ui + "EN/sight_btns/ok");
 			Assert.False(block.isPending);
-			Assert.False(Active(Ui + "EN/sight_btns"));
+			Assert.False(Shown(Ui + "EN/sight_btns"));
 			Assert.False(area.DispHitAreaObj.enabled || area.ArrowsObj.activeSelf);
 
 			// A house goes to the nearest grid point; dragged onto the block or the track its OK is refused.
@@ -144,10 +129,7 @@ namespace EduApp32.Tests
 			Assert.True(OkEnabled());
 			foreach (Vector3 onto in new[] { block.transform.position, Vector3.zero })
 			{
-				host.Do("press " + Kit.IndexedPath(house.sightCollider.gameObject));
-				host.Do("move " + Screen(onto));
-				host.Do("release");
-				host.Wait(0.2f);
+				Drag(house, onto);
 				Assert.True(Vector3.Distance(onto, house.transform.position) < 2f);
 				Assert.False(OkEnabled());
 				Assert.StartsWith("CautionRed", house.sightDispHitArea.DispHitAreaObj.sharedMaterial.name);
@@ -156,8 +138,7 @@ namespace EduApp32.Tests
 			Assert.True(house.isPending);
 
 			// A tap elsewhere cancels a piece that does not fit: it is removed.
-			host.Do("tap 300 600");
-			host.Wait(0.2f);
+			Do("tap 300 600", 0.2f);
 			Assert.True(house == null);
 
 			// Past the floor's edge (the finger on touchFloor) OK is refused as well.
@@ -187,8 +168,7 @@ namespace EduApp32.Tests
 			Click(Ui + "EN/sight_btns/ok");
 			IndependentSight second = Place(800f, 250f);
 			Assert.Equal(90f, second.transform.rotation.eulerAngles.y, 2);
-			host.Do("tap 300 600");		// a tap elsewhere keeps a piece that fits
-			host.Wait(0.2f);
+			Do("tap 300 600", 0.2f);		// a tap elsewhere keeps a piece that fits
 			Assert.False(second.isPending);
 			Assert.Null(Pending());
 
@@ -212,8 +192,7 @@ namespace EduApp32.Tests
 			IndependentSight top = ground;
 			for (int level = 1; level <= 3; level++)
 			{
-				host.Do("tap " + Kit.IndexedPath(top.sightCollider.gameObject));
-				host.Wait(0.2f);
+				Tap(top.sightCollider.gameObject, 0.2f);
 				IndependentSight next = Pending();
 				Assert.NotNull(next);
 				Assert.Equal(3.5f * level, next.transform.position.y, 3);
@@ -222,16 +201,10 @@ namespace EduApp32.Tests
 				{
 					// touchFloor follows the piece, so a drag keeps it on its level.
 					Assert.Equal(3.5f - 2f, Gc.touchFloor.transform.position.y, 3);
-					host.Do("press " + Kit.IndexedPath(next.sightCollider.gameObject));
-					host.Do("move " + Screen(next.transform.position + new Vector3(10f, 0f, 0f)));
-					host.Do("release");
-					host.Wait(0.2f);
+					Drag(next, next.transform.position + new Vector3(10f, 0f, 0f));
 					Assert.Equal(3.5f, next.transform.position.y, 3);
 					Assert.True(next.transform.position.x > ground.transform.position.x + 5f);
-					host.Do("press " + Kit.IndexedPath(next.sightCollider.gameObject));
-					host.Do("move " + Screen(ground.transform.position + new Vector3(0f, 3.5f, 0f)));
-					host.Do("release");
-					host.Wait(0.2f);
+					Drag(next, ground.transform.position + new Vector3(0f, 3.5f, 0f));
 					Assert.Equal(0f, Vector3.Distance(ground.transform.position + new Vector3(0f, 3.5f, 0f), next.transform.position), 3);
 				}
 				Click(Ui + "EN/sight_btns/ok");
@@ -240,8 +213,7 @@ namespace EduApp32.Tests
 			}
 
 			// A fifth level (17.5) is above 13.5: the tap on the top block makes nothing.
-			host.Do("tap " + Kit.IndexedPath(top.sightCollider.gameObject));
-			host.Wait(0.2f);
+			Tap(top.sightCollider.gameObject, 0.2f);
 			Assert.Null(Pending());
 			Assert.Equal(4, Sights().Length);
 			Assert.Equal(0, host.Errors);
@@ -257,35 +229,28 @@ namespace EduApp32.Tests
 			string collider = Kit.IndexedPath(house.sightCollider.gameObject);
 
 			// A tap selects it again: highlight, arrows and buttons; OK unmoved plays no OK sound.
-			host.Do("tap " + collider);
-			host.Wait(0.2f);
+			Do("tap " + collider, 0.2f);
 			Assert.True(house.sightDispHitArea.DispHitAreaObj.enabled);
 			Assert.True(house.sightDispHitArea.ArrowsObj.activeSelf);
-			Assert.True(Active(Ui + "EN/sight_btns"));
-			int sounds = SE().oneShotCount;
+			Assert.True(Shown(Ui + "EN/sight_btns"));
+			int sounds = Se.oneShotCount;
 			Click(Ui + "EN/sight_btns/ok");
-			Assert.Equal(sounds, SE().oneShotCount);
-			Assert.False(Active(Ui + "EN/sight_btns"));
+			Assert.Equal(sounds, Se.oneShotCount);
+			Assert.False(Shown(Ui + "EN/sight_btns"));
 
 			// A long press (0.43 s) selects it while the finger is still down.
-			host.Do("press " + collider);
-			host.Wait(0.6f);
-			Assert.True(Active(Ui + "EN/sight_btns"));
-			host.Do("release");
-			host.Wait(0.2f);
+			Do("press " + collider, 0.6f);
+			Assert.True(Shown(Ui + "EN/sight_btns"));
+			Do("release", 0.2f);
 
 			// Dragged by the finger it moves on the grid; OK after a move plays the OK sound.
 			Vector3 before = house.transform.position;
-			host.Do("press " + collider);
-			host.Do("move " + Screen(before + new Vector3(12.5f, 0f, 0f)));
-			host.Do("release");
-			host.Wait(0.2f);
+			Drag(house, before + new Vector3(12.5f, 0f, 0f));
 			Assert.Equal(before + new Vector3(12.5f, 0f, 0f), house.transform.position);
 			Click(Ui + "EN/sight_btns/ok");
-			Assert.Same(SoundManager.Instance.se_SightButtonOK, SE().lastOneShot);
+			Assert.Same(SoundManager.Instance.se_SightButtonOK, Se.lastOneShot);
 
-			host.Do("tap " + collider);
-			host.Wait(0.2f);
+			Do("tap " + collider, 0.2f);
 			Click(Ui + "EN/sight_btns/delete");
 			host.Wait(0.2f);
 			Assert.Empty(Sights());
@@ -296,56 +261,37 @@ namespace EduApp32.Tests
 		public void TheMenuClosesAndReturnsToTheTitleOnlyAfterYesAndNothingIsSaved()
 		{
 			Open();
-			host.Do("tap forward");
-			host.Wait(1f);
+			Do("tap forward", 1f);
 			Click(Ui + "EN/btn_menu");
 			host.Wait(0.5f);
 			Assert.Equal(GameController.STATE.MENU, Gc.state);
 			Assert.False((bool)Kit.Get(Gc, "isShowPins"));
-			Assert.True(Active(Menu + "FirstMenu/EN"));
+			Assert.True(Shown(Menu + "FirstMenu/EN"));
 			Click(Menu + "FirstMenu/EN/btn_close");
 			Assert.Equal(GameController.STATE.RAIL, Gc.state);
-			Assert.False(Active("GameUI/MenuPanel"));
+			Assert.False(Shown("GameUI/MenuPanel"));
 
 			Click(Ui + "EN/btn_menu");
 			Click(Menu + "FirstMenu/EN/btn_return_title");
-			Assert.True(Active(Menu + "ReturnTitleConfirm/EN"));
-			Assert.False(Active(Menu + "FirstMenu"));
+			Assert.True(Shown(Menu + "ReturnTitleConfirm/EN"));
+			Assert.False(Shown(Menu + "FirstMenu"));
 			Click(Menu + "ReturnTitleConfirm/EN/btn_no");
 			Assert.Equal(GameController.STATE.RAIL, Gc.state);
 			Assert.Equal("Game", EngineHost.SceneName);
 
-			Click(Ui + "EN/btn_menu");
-			Click(Menu + "FirstMenu/EN/btn_return_title");
-			Click(Menu + "ReturnTitleConfirm/EN/btn_yes");
-			host.Wait(1f);
-			Assert.Equal("Title", EngineHost.SceneName);
+			ReturnToTitle();
 			Assert.Empty(Directory.GetFiles(Define.path_save_data_dir));
 			Assert.Equal(0, host.Errors);
-		}
-
-		string Label(string path)
-		{
-			return host.Find(path.Replace("{L}", lang)).GetComponent<UILabel>().text;
 		}
 
 		/// <summary>Saves through the menu (a new layout keeps the title shown) and closes the "saved" panel.</summary>
 		void Save()
 		{
-			Click(Ui + "{L}/btn_menu");
-			Click(Menu + "FirstMenu/{L}/btn_save");
+			Click(Ui + lang + "/btn_menu");
+			Click(Menu + "FirstMenu/" + lang + "/btn_save");
 			host.Wait(0.2f);
-			Click(Menu + "SaveMenu/{L}/btn_yes");
-			Click(Menu + "SaveDone/{L}/btn_ok");
-		}
-
-		void BackToTitle()
-		{
-			Click(Ui + "{L}/btn_menu");
-			Click(Menu + "FirstMenu/{L}/btn_return_title");
-			Click(Menu + "ReturnTitleConfirm/{L}/btn_yes");
-			host.Wait(1f);
-			Assert.Equal("Title", EngineHost.SceneName);
+			Click(Menu + "SaveMenu/" + lang + "/btn_yes");
+			Click(Menu + "SaveDone/" + lang + "/btn_ok");
 		}
 
 		static WorldMeta Meta(string id)
@@ -362,18 +308,17 @@ namespace EduApp32.Tests
 		public void ANewLayoutIsSavedUnderTheNumberedDefaultOrTheTypedTitleWithItsThreeFiles()
 		{
 			Open();
-			host.Do("tap forward");
-			host.Wait(1f);
+			Do("tap forward", 1f);
 			Click(Ui + "EN/btn_menu");
 			Click(Menu + "FirstMenu/EN/btn_save");
 			host.Wait(0.2f);
-			Assert.True(Active(Menu + "SaveMenu/EN/caption") && Active(Menu + "SaveMenu/EN/btn_input"));
-			Assert.False(Active(Menu + "SaveMenu/EN/FileName2") || Active(Menu + "SaveMenu/EN/toggle_overwrite"));
+			Assert.True(Shown(Menu + "SaveMenu/EN/caption") && Shown(Menu + "SaveMenu/EN/btn_input"));
+			Assert.False(Shown(Menu + "SaveMenu/EN/FileName2") || Shown(Menu + "SaveMenu/EN/toggle_overwrite"));
 			Assert.Equal("Layout1", Label(Menu + "SaveMenu/EN/btn_input/FileName"));
 			Assert.True(Gc.captureCamera.gameObject.activeSelf);
-			Assert.True(Active(Menu + "SaveMenu/EN/Image"));
+			Assert.True(Shown(Menu + "SaveMenu/EN/Image"));
 			Click(Menu + "SaveMenu/EN/btn_yes");
-			Assert.True(Active(Menu + "SaveDone/EN"));
+			Assert.True(Shown(Menu + "SaveDone/EN"));
 			Assert.False(Gc.captureCamera.gameObject.activeSelf);
 
 			string id = Assert.Single(Ids());
@@ -389,14 +334,13 @@ namespace EduApp32.Tests
 			Assert.Equal(GameController.STATE.RAIL, Gc.state);
 
 			// A second new layout: the next number, then the keyboard's answer without commas, cut to 15.
-			BackToTitle();
+			ReturnToTitle();
 			Title();
 			Click(Ui + "EN/btn_menu");
 			Click(Menu + "FirstMenu/EN/btn_save");
 			Assert.Equal("Layout2", Label(Menu + "SaveMenu/EN/btn_input/FileName"));
 			Click(Menu + "SaveMenu/EN/btn_input");
-			host.Do("type My, first layout with a long name");
-			host.Wait(0.1f);
+			Do("type My, first layout with a long name", 0.1f);
 			Assert.Equal("My first layout", Label(Menu + "SaveMenu/EN/btn_input/FileName"));
 			Click(Menu + "SaveMenu/EN/btn_yes");
 			Assert.Equal(2, Ids().Length);
@@ -413,11 +357,11 @@ namespace EduApp32.Tests
 		static List<string> Layout()
 		{
 			List<string> list = new List<string>();
-			foreach (Rail r in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Rail>())
+			foreach (Rail r in Rails())
 			{
 				list.Add("rail " + r.railType + " " + V(r.transform.position) + " " + r.fromto.from + " " + r.destination + " " + r.railAttachmentId);
 			}
-			foreach (Pin p in PrefabHolder.Instance.nodeParent.GetComponentsInChildren<Pin>())
+			foreach (Pin p in Pins())
 			{
 				list.Add("pin " + V(p.transform.position) + " level " + p.level + " girder " + p.hasGirder + " " + p.girderDegree + " tips " + p.tips.Count + " " + p.switchState);
 			}
@@ -425,7 +369,7 @@ namespace EduApp32.Tests
 			{
 				list.Add("sight " + s.sightName + " " + V(s.transform.position) + " " + Mathf.Round(s.transform.rotation.eulerAngles.y));
 			}
-			foreach (Train t in PrefabHolder.Instance.trainParent.GetComponentsInChildren<Train>())
+			foreach (Train t in Trains())
 			{
 				string train = "train " + t.trainId + " dir " + t.Direction + " run " + t.runAtStart;
 				foreach (Wagon w in t.wagons)
@@ -443,18 +387,15 @@ namespace EduApp32.Tests
 		public void ASavedLayoutReloadsEqualAndIsOverwrittenUnderItsIdOrCopiedUnderANewOne()
 		{
 			Open();
-			host.Do("tap forward_up");
-			host.Wait(1.5f);
-			host.Do("tap forward_left");
-			host.Wait(1.5f);
+			Do("tap forward_up", 1.5f);
+			Do("tap forward_left", 1.5f);
 			EnterSightEdit(1);
 			Place(300f, 300f);
 			Click(Ui + "EN/sight_btns/rotate");
 			Click(Ui + "EN/sight_btns/ok");
 			Click(Ui + "EN/SightSelector/Container/CloseBtn");
 			host.Wait(1f);
-			host.Do("tap Nodes/Rail[1]/AxisOfRotation/S0/RailDispHitArea");
-			host.Wait(1f);
+			Do("tap Nodes/Rail[1]/AxisOfRotation/S0/RailDispHitArea", 1f);
 			Click(Ui + "EN/btn_rail/balloon/btn_addtrain");
 			host.Wait(1.5f);
 			Click(Ui + "EN/TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]");
@@ -472,19 +413,15 @@ namespace EduApp32.Tests
 
 			Save();
 			string id = Define.world_id;
-			BackToTitle();
-			Click("MyUI/BasicPanel/Common/EN/Center/Mobile/btn_savedata");
-			host.Wait(2f);
-			Click("MyUI/SelectPanel/Container_Selector/Menu_SaveData/SelectScrollView/Grid/Button_SaveData(Clone)");
-			host.Wait(4f);
-			Assert.Equal("Game", EngineHost.SceneName);
+			ReturnToTitle();
+			OpenFirstSave();
 			Assert.Equal(built, Layout());
 
 			// Overwrite (the default for a saved layout) keeps the id and the title.
 			Click(Ui + "EN/btn_menu");
 			Click(Menu + "FirstMenu/EN/btn_save");
-			Assert.True(Active(Menu + "SaveMenu/EN/toggle_overwrite"));
-			Assert.False(Active(Menu + "SaveMenu/EN/btn_input"));
+			Assert.True(Shown(Menu + "SaveMenu/EN/toggle_overwrite"));
+			Assert.False(Shown(Menu + "SaveMenu/EN/btn_input"));
 			Assert.Equal("Layout1", Label(Menu + "SaveMenu/EN/FileName2"));
 			Click(Menu + "SaveMenu/EN/btn_yes");
 			Assert.Equal(new[] { id }, Ids());
@@ -531,11 +468,11 @@ namespace EduApp32.Tests
 			{
 				Place(xs[i % 6], i < 6 ? 200f : 540f);
 				Click(Ui + "JA/sight_btns/ok");
-				Assert.Equal(i == 9, Active(attention));
+				Assert.Equal(i == 9, Shown(attention));
 				if (i == 9)
 				{
 					Click(attention + "/JA/btn_ok");
-					Assert.False(Active("GameUI/MenuPanel"));
+					Assert.False(Shown("GameUI/MenuPanel"));
 				}
 			}
 			Assert.Equal(20, Sights().Length);
@@ -550,15 +487,13 @@ namespace EduApp32.Tests
 
 		void Back(GameController.STATE expected)
 		{
-			host.Do("key U");
-			host.Wait(0.5f);
+			Do("key U", 0.5f);
 			Assert.Equal(expected, Gc.state);
 		}
 
 		void SelectFirstRail(string button)
 		{
-			host.Do("tap Nodes/Rail[1]/AxisOfRotation/S0/RailDispHitArea");
-			host.Wait(1f);
+			Do("tap Nodes/Rail[1]/AxisOfRotation/S0/RailDispHitArea", 1f);
 			Click(Ui + "EN/btn_rail/balloon/" + button);
 			host.Wait(1.5f);
 			Assert.Equal(GameController.STATE.ADD_TRAIN, Gc.state);
@@ -568,15 +503,14 @@ namespace EduApp32.Tests
 		public void TheBackKeyClosesTheTopmostLayerInTheCodesOrder()
 		{
 			Open();
-			host.Do("key Escape");		// the back key of Android only
-			host.Wait(0.5f);
+			Do("key Escape", 0.5f);		// the back key of Android only
 			Assert.Equal(GameController.STATE.RAIL, Gc.state);
 
 			// Nothing open: the menu with the return-to-title question; again: closed.
 			Back(GameController.STATE.MENU);
-			Assert.True(Active(Menu + "ReturnTitleConfirm/EN"));
+			Assert.True(Shown(Menu + "ReturnTitleConfirm/EN"));
 			Back(GameController.STATE.RAIL);
-			Assert.False(Active("GameUI/MenuPanel"));
+			Assert.False(Shown("GameUI/MenuPanel"));
 
 			Click(Ui + "EN/btn_menu");
 			Back(GameController.STATE.RAIL);
@@ -588,33 +522,33 @@ namespace EduApp32.Tests
 			Click(Menu + "FirstMenu/EN/btn_save");
 			Click(Menu + "SaveMenu/EN/btn_yes");
 			Back(GameController.STATE.RAIL);
-			Assert.False(Active("GameUI/MenuPanel"));
+			Assert.False(Shown("GameUI/MenuPanel"));
 
 			Click(Ui + "EN/Bottom/btn_sight");
 			host.Wait(1f);
 			Back(GameController.STATE.RAIL);
 			host.Wait(1f);
-			Assert.False(Active(Ui + "EN/SightSelector"));
+			Assert.False(Shown(Ui + "EN/SightSelector"));
 
 			SelectFirstRail("btn_addrailparts");
-			Assert.True(Active(Ui + "EN/RailAttachmentSelector"));
+			Assert.True(Shown(Ui + "EN/RailAttachmentSelector"));
 			Back(GameController.STATE.RAIL);
 			host.Wait(1f);
-			Assert.False(Active(Ui + "EN/RailAttachmentSelector"));
+			Assert.False(Shown(Ui + "EN/RailAttachmentSelector"));
 
 			SelectFirstRail("btn_addtrain");
 			Back(GameController.STATE.RAIL);
 			host.Wait(1f);
-			Assert.False(Active(Ui + "EN/TrainSelector"));
+			Assert.False(Shown(Ui + "EN/TrainSelector"));
 
 			// A pending train is dropped.
 			SelectFirstRail("btn_addtrain");
 			Click(Ui + "EN/TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]");
 			host.Wait(1.5f);
-			Assert.True(Active(Ui + "EN/add_train_btns"));
+			Assert.True(Shown(Ui + "EN/add_train_btns"));
 			Back(GameController.STATE.RAIL);
 			host.Wait(0.5f);
-			Assert.Empty(PrefabHolder.Instance.trainParent.GetComponentsInChildren<Train>());
+			Assert.Empty(Trains());
 
 			// In play: the driver's view is left first, then play stops.
 			SelectFirstRail("btn_addtrain");

@@ -19,30 +19,12 @@ namespace EduApp32.Tests
 	public class TitleJobsTests : TestHost
 	{
 		const string Top = "MyUI/BasicPanel/Common/EN/Top/";
-		const string Center = "MyUI/BasicPanel/Common/EN/Center/Mobile/";
 		const string Sel = "MyUI/SelectPanel/Container_Selector/";
 		const string Template = Sel + "Menu_Template/SelectScrollView/Grid/template_default";
 		const string SaveGrid = Sel + "Menu_SaveData/SelectScrollView/Grid";
 		const string SaveButton = SaveGrid + "/Button_SaveData(Clone)";
 		const string EditMenu = "MyUI/EditMenuPanel/FirstMenu/EN/";
 		const string Packs = "MyUI/AddPackPanel/Container_Selector/Menu_AddPack/SelectScrollView/Grid/";
-
-		string Click(string path)
-		{
-			string output = host.Do("click " + path);
-			Assert.True(output.Contains("clicked ") && !output.Contains("not clicked") && !output.Contains("nothing handled"), output);
-			return output;
-		}
-
-		GameObject Find(string path)
-		{
-			return host.Find(path) ?? throw new Xunit.Sdk.XunitException("no " + path);
-		}
-
-		bool Shown(string path)
-		{
-			return Find(path).activeInHierarchy;
-		}
 
 		static string Sprite(GameObject go)
 		{
@@ -81,18 +63,6 @@ namespace EduApp32.Tests
 			Assert.True(Shown(Sel + "Menu_SaveData"));
 		}
 
-		/// <summary>From the Game scene's menu back to the title, as a user does.</summary>
-		string ReturnToTitle()
-		{
-			Click("GameUI/BasicPanel/EN/btn_menu");
-			host.Wait(0.5f);
-			Click("GameUI/MenuPanel/FirstMenu/EN/btn_return_title");
-			string log = Click("GameUI/MenuPanel/ReturnTitleConfirm/EN/btn_yes");
-			host.Wait(0.5f);
-			Assert.Equal("Title", EngineHost.SceneName);
-			return log;
-		}
-
 		string PlayTemplateAndReturn()
 		{
 			OpenTemplate(0.5f);
@@ -108,9 +78,8 @@ namespace EduApp32.Tests
 			Assert.Equal("btn_music_on", Sprite(Find(Top + "btn_music")));
 			Assert.Equal("btn_shadow_on", Sprite(Find(Top + "btn_shadow")));
 			Assert.Equal(LightShadows.Hard, Find("Title_Obj/Stage/Directional Light").GetComponent<Light>().shadows);
-			AudioSource bgm = SoundManager.Instance.GetComponent<AudioSource>();
-			Assert.Same(SoundManager.Instance.bgm_Title, bgm.clip);
-			Assert.True(bgm.isPlaying);
+			Assert.Same(SoundManager.Instance.bgm_Title, Bgm.clip);
+			Assert.True(Bgm.isPlaying);
 			// Bottom bars sit 65 px up (a 16:9 phone, manualHeight = screen height).
 			Assert.Equal(65, Find("MyUI/BasicPanel/Common/EN/Bottom").GetComponent<UIWidget>().bottomAnchor.absolute);
 			Assert.Equal(65, Find("MyUI/SelectPanel/Bottom").GetComponent<UIWidget>().bottomAnchor.absolute);
@@ -211,8 +180,8 @@ namespace EduApp32.Tests
 			Click(Sel + "EN/tab_savedata");
 			Assert.Equal(new[] { "Newest", "Middle", "Oldest" }, ListedTitles());
 			Assert.False(Shown(Sel + "Menu_SaveData/NoData"));
-			Assert.Equal("TIME 01:02:05", Find(SaveButton + "[1]/Text_Time").GetComponent<UILabel>().text);
-			Assert.Equal("TIME 100:00:00", Find(SaveButton + "[2]/Text_Time").GetComponent<UILabel>().text);
+			Assert.Equal("TIME 01:02:05", Label(SaveButton + "[1]/Text_Time"));
+			Assert.Equal("TIME 100:00:00", Label(SaveButton + "[2]/Text_Time"));
 			UITexture thumb = Find(SaveButton + "[1]/Thumb").GetComponent<UITexture>();
 			Assert.Equal(80, thumb.mainTexture.width);
 			Assert.Equal(80, thumb.width);
@@ -243,7 +212,7 @@ namespace EduApp32.Tests
 
 			Click(SaveButton + "[2]/Button_Edit");
 			Assert.True(Shown(EditMenu + "Text_Title"));
-			Assert.Equal("Old one", Find(EditMenu + "Text_Title").GetComponent<UILabel>().text);
+			Assert.Equal("Old one", Label(EditMenu + "Text_Title"));
 			Assert.False(Find(EditMenu + "delete_confirm").activeSelf);
 			Assert.Contains("Keyboard opened: \"Old one\"", Click(EditMenu + "btn_rename"));
 			host.Do("type My,long,layout,name,2024");
@@ -323,7 +292,6 @@ namespace EduApp32.Tests
 		public void TitleBarSwitchesSoundEffectsMusicAndShadows()
 		{
 			Start();
-			AudioSource bgm = SoundManager.Instance.GetComponent<AudioSource>();
 			Light light = Find("Title_Obj/Stage/Directional Light").GetComponent<Light>();
 			Assert.Equal(LightShadows.None, light.shadows);
 
@@ -333,7 +301,7 @@ namespace EduApp32.Tests
 			Click(Top + "btn_music");
 			Assert.Equal(0, PlayerPrefs.GetInt("prefKeySound", 1));
 			Assert.Equal("btn_music_off", Sprite(Find(Top + "btn_music")));
-			Assert.False(bgm.isPlaying);
+			Assert.False(Bgm.isPlaying);
 			Click(Top + "btn_shadow");
 			Assert.Equal(1, PlayerPrefs.GetInt("prefKeyShadow2", 0));
 			Assert.Equal("btn_shadow_on", Sprite(Find(Top + "btn_shadow")));
@@ -344,7 +312,7 @@ namespace EduApp32.Tests
 			Click(Top + "btn_shadow");
 			Assert.Equal(1, PlayerPrefs.GetInt("prefKeySE", 0));
 			Assert.Equal("btn_music_on", Sprite(Find(Top + "btn_music")));
-			Assert.True(bgm.isPlaying);
+			Assert.True(Bgm.isPlaying);
 			Assert.Equal(LightShadows.None, light.shadows);
 			Assert.Equal(0, host.Errors);
 		}
@@ -376,7 +344,7 @@ namespace EduApp32.Tests
 			Assert.NotEqual(autoScroll.to, autoScroll.transform.localPosition);
 			host.Wait(0.2f);
 			Assert.Equal(1, PlayerPrefs.GetInt("prefKeySound", 0));
-			Assert.True(SoundManager.Instance.GetComponent<AudioSource>().isPlaying);
+			Assert.True(Bgm.isPlaying);
 			Assert.Equal(0, PlayerPrefs.GetInt("prefKeySE", 1));
 			Assert.Equal(1, PlayerPrefs.GetInt("prefKeyShadow2", 0));
 			Assert.Equal(LightShadows.Hard, Find("Title_Obj/Stage/Directional Light").GetComponent<Light>().shadows);
@@ -576,7 +544,7 @@ namespace EduApp32.Tests
 			Assert.Equal("btn_load_savedata_on" + suffix, Sprite(Find(Sel + lang + "/tab_savedata")));
 			Assert.Equal(saveButton, Find(SaveGrid).transform.GetChild(0).name);
 			Click(SaveGrid + "/" + saveButton + "/Button_Edit");
-			Assert.Equal("One", Find("MyUI/EditMenuPanel/FirstMenu/" + lang + "/Text_Title").GetComponent<UILabel>().text);
+			Assert.Equal("One", Label("MyUI/EditMenuPanel/FirstMenu/" + lang + "/Text_Title"));
 			Click("MyUI/EditMenuPanel/FirstMenu/" + lang + "/btn_cancel");
 			Click(Sel + lang + "/btn_close");
 			host.Wait(0.5f);

@@ -17,10 +17,8 @@ namespace EduApp32.Tests
 	/// </summary>
 	public class TutorialJobsTests : TestHost
 	{
-		const string UI = "GameUI/BasicPanel/EN/";
 		const string Ok_ = "GameUI/TutorialPanel/Caption/Btn";
 		const string Top = "MyUI/BasicPanel/Common/EN/Top/";
-		const string StartBtn = "MyUI/BasicPanel/Common/EN/Center/Mobile/btn_start";
 		const string LastPin = "Nodes/Pin[11]/Pin/Ball";
 		const string FirstRail = "Nodes/Rail[1]/AxisOfRotation/S0/RailDispHitArea";
 		const string Left = "HitTest/Arrows/ForwardLeft/Rotate/Offset/Model/forward_left";
@@ -32,11 +30,8 @@ namespace EduApp32.Tests
 		static bl_CameraOrbit1 Orbit { get { return Tc.bl_CameraOrbit1; } }
 		static float Distance(bl_CameraOrbit1 o) { return (float)Kit.Get(o, "distance"); }
 		static int Count<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().Length; }
-		bool Shown(string path) { return host.Find(path).activeInHierarchy; }
-		string Caption { get { return host.Find("GameUI/TutorialPanel/Caption/Text/Label").GetComponent<UILabel>().text; } }
+		string Caption { get { return Label("GameUI/TutorialPanel/Caption/Text/Label"); } }
 		static string Howto(int n) { return ((Dictionary<string, string>)Kit.Get(Tc, "csvDatas"))["HOWTO" + n.ToString("000")]; }
-		static AudioSource Se { get { return (AudioSource)Kit.Get(SoundManager.Instance, "seAudioSource"); } }
-		static AudioSource Bgm { get { return SoundManager.Instance.GetComponent<AudioSource>(); } }
 
 		void Record()
 		{
@@ -46,7 +41,8 @@ namespace EduApp32.Tests
 			}
 		}
 
-		string Do(string command, float wait = 0f)
+		/// <summary>A host command, then the game runs on, recording each step (TestHost.Do records none).</summary>
+		new string Do(string command, float wait = 0f)
 		{
 			string output = host.Do(command);
 			Record();
@@ -74,7 +70,7 @@ namespace EduApp32.Tests
 		void Open()
 		{
 			Start(tutorialSeen: false);
-			Do("click " + StartBtn, 1f);
+			Do("click " + Center + "btn_start", 1f);
 			Assert.Equal("Tutorial", EngineHost.SceneName);
 		}
 
@@ -280,7 +276,7 @@ namespace EduApp32.Tests
 			Assert.NotEqual("STOP", Kit.Get(UnityEngine.Object.FindObjectOfType<Train>(), "driveState").ToString());
 			Assert.Equal(Howto(16), Caption);
 			// The follow-camera label is set in Japanese whatever the language.
-			Assert.Equal("電車追従:ON", host.Find(UI + "Bottom/CameraMode/Label").GetComponent<UILabel>().text);
+			Assert.Equal("電車追従:ON", Label(UI + "Bottom/CameraMode/Label"));
 			// The caption asks to turn the view with the stick: held to the right, the view turns.
 			float h = Orbit.Horizontal;
 			Do("press " + UI + "Bottom/CameraController2/orbitCon");
@@ -318,7 +314,7 @@ namespace EduApp32.Tests
 			Assert.Equal(new[] { 3070, 4010, 4020, 4030, 4040, 4050, 4060, 5010, 5020 }, steps.SkipWhile(s => s != 3070));
 			Assert.Equal("Title", EngineHost.SceneName);
 			Assert.True(Shown(Top + "btn_tutorial"));
-			Do("click " + StartBtn, 1.5f);
+			Do("click " + Center + "btn_start", 1.5f);
 			Assert.Equal("Title", EngineHost.SceneName);
 			Assert.True(Shown("MyUI/SelectPanel/Container_Selector/Menu_Template"));
 			Assert.Equal(0, host.Errors);
