@@ -69,8 +69,11 @@ namespace EduApp32.Host
 				case "find":
 					FindName(host, arg);
 					break;
+				case "sound":
+					Sound(host);
+					break;
 				default:
-					host.Print("show what? scene, state, counts, rails, pins, trains, sights, panels, buttons [path], label <path>, tree <path> [depth], prefs <key>, saves, find <name>");
+					host.Print("show what? scene, state, counts, rails, pins, trains, sights, panels, buttons [path], label <path>, tree <path> [depth], prefs <key>, saves, find <name>, sound");
 					break;
 			}
 		}
@@ -241,6 +244,18 @@ namespace EduApp32.Host
 			{
 				host.Print("  " + s.sightName + " at " + V(s.transform.position) + " turned " + Num(s.transform.eulerAngles.y)
 					+ (s.isPending ? " (being placed)" : ""));
+			}
+		}
+
+		/// <summary>The audio sources playing now: object, clip, volume, loop.</summary>
+		static void Sound(GameHost host)
+		{
+			AudioSource[] playing = Array.FindAll(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.isActiveAndEnabled && a.isPlaying);
+			host.Print(playing.Length + " sound(s) playing:");
+			foreach (AudioSource a in playing)
+			{
+				host.Print("  " + Kit.IndexedPath(a.gameObject) + ": " + (a.clip != null ? a.clip.name : "no clip") + ", volume " + Num(a.volume)
+					+ (a.loop ? ", loop" : "") + (a.mute ? " (muted)" : ""));
 			}
 		}
 

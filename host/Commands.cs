@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -17,6 +18,7 @@ namespace EduApp32.Host
 			"  tap <path> | tap x y  finger tap on a 3-D object at its screen point (e.g. Nodes/Pin[2]/Pin/Ball), or at screen pixels\n" +
 			"  press x y | move x y | release   finger down / drag / up at screen pixels (origin bottom-left); press|move <path> too\n" +
 			"  hold <path> <seconds>  keep a finger on a button (zoom buttons, joystick), then release\n" +
+			"  pinch x0 y0 dx0 dy0 x1 y1 dx1 dy1   with a finger down (press), two fingers for one frame at x y, each moved by dx dy\n" +
 			"  key <KeyCode>         a key for one frame (Escape, U, F6, ...)\n" +
 			"  type <text>           answer the open on-screen keyboard\n" +
 			"  wait <seconds>        run the game for that much time\n" +
@@ -49,6 +51,9 @@ namespace EduApp32.Host
 					break;
 				case "hold":
 					Hold(host, args);
+					break;
+				case "pinch":
+					Pinch(host, args);
 					break;
 				case "release":
 					UICamera.HostRelease();
@@ -320,6 +325,27 @@ namespace EduApp32.Host
 				host.Print("moved to (" + Fmt(x) + ", " + Fmt(y) + ")");
 			}
 			EngineHost.Step();
+		}
+
+		/// <summary>
+		/// A second finger for one frame: touch 0 at (x0, y0) moved by (dx0, dy0), touch 1 likewise;
+		/// the first finger drags to (x0, y0), as in a real pinch.
+		/// </summary>
+		static void Pinch(GameHost host, List<string> args)
+		{
+			float[] v = new float[8];
+			if (args.Count != 9 || Enumerable.Range(0, 8).Any(i => !float.TryParse(args[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out v[i])))
+			{
+				host.Print("usage: pinch x0 y0 dx0 dy0 x1 y1 dx1 dy1   (screen pixels; press first)");
+				return;
+			}
+			Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(v[0], v[1]), deltaPosition = new Vector2(v[2], v[3]) },
+				new Touch { fingerId = 1, position = new Vector2(v[4], v[5]), deltaPosition = new Vector2(v[6], v[7]) });
+			bool down = UICamera.HostMove(new Vector2(v[0], v[1]));
+			EngineHost.Step();
+			Input.SetTouches();
+			EngineHost.Step();
+			host.Print(down ? "pinched (" + Fmt(v[0]) + ", " + Fmt(v[1]) + ") and (" + Fmt(v[4]) + ", " + Fmt(v[5]) + ")" : "no finger is down: press first");
 		}
 
 		static void Key(GameHost host, List<string> args)

@@ -15,6 +15,7 @@ namespace EduApp32.Host
 	///   EDUAPP_SCREEN     screen size WxH; default 1334x750
 	///   EDUAPP_LANG       English | Japanese | ChineseTraditional (Application.systemLanguage); default English
 	///   EDUAPP_NETWORK    offline | online (Application.internetReachability); default offline
+	///   EDUAPP_PLATFORM   a RuntimePlatform name, e.g. IPhonePlayer, Android (Application.platform); default LinuxPlayer
 	///   EDUAPP_HOSTMAP    host=addr:port[,host=addr:port...] for web requests, e.g. appinfo.example=127.0.0.1:8123
 	///   EDUAPP_LOG        all (default) | errors (only warnings and errors of the game's log) | none
 	/// </summary>
@@ -43,15 +44,15 @@ namespace EduApp32.Host
 		/// <summary>
 		/// Resets the engine, applies the settings, registers prefabs, resources and scenes, loads
 		/// "Title" and runs a few frames. dataDir (or EDUAPP_DATA) is the persistent data folder;
-		/// language and online override EDUAPP_LANG and EDUAPP_NETWORK.
+		/// language, online and platform override EDUAPP_LANG, EDUAPP_NETWORK and EDUAPP_PLATFORM.
 		/// </summary>
-		public static GameHost Start(string dataDir = null, SystemLanguage? language = null, bool? online = null, string streamingDir = null)
+		public static GameHost Start(string dataDir = null, SystemLanguage? language = null, bool? online = null, string streamingDir = null, RuntimePlatform? platform = null)
 		{
 			EngineHost.Reset();
 			GameHost host = new GameHost();
 			Current = host;
 			EngineHost.LogSink = host.Sink;
-			host.ApplySettings(dataDir, language, online, streamingDir);
+			host.ApplySettings(dataDir, language, online, streamingDir, platform);
 			ResetGameStatics();
 
 			Prefabs.SetupLayers();
@@ -66,7 +67,7 @@ namespace EduApp32.Host
 			return host;
 		}
 
-		void ApplySettings(string dataDir, SystemLanguage? language, bool? online, string streamingDir)
+		void ApplySettings(string dataDir, SystemLanguage? language, bool? online, string streamingDir, RuntimePlatform? platform)
 		{
 			string data = dataDir ?? Env("EDUAPP_DATA") ?? DefaultDataDir();
 			EngineHost.PersistentDataPath = Path.GetFullPath(data);
@@ -114,6 +115,21 @@ namespace EduApp32.Host
 
 			bool isOnline = online ?? string.Equals(Env("EDUAPP_NETWORK"), "online", StringComparison.OrdinalIgnoreCase);
 			EngineHost.Reachability = isOnline ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+
+			EngineHost.Platform = platform ?? RuntimePlatform.LinuxPlayer;
+			string os = Env("EDUAPP_PLATFORM");
+			if (!platform.HasValue && os != null)
+			{
+				RuntimePlatform p;
+				if (Enum.TryParse(os, true, out p) && Enum.IsDefined(p))
+				{
+					EngineHost.Platform = p;
+				}
+				else
+				{
+					Print("EDUAPP_PLATFORM: expected " + string.Join(", ", Enum.GetNames<RuntimePlatform>()) + "; kept LinuxPlayer");
+				}
+			}
 
 			EngineHost.HostMap = new Dictionary<string, string>();
 			string map = Env("EDUAPP_HOSTMAP");
@@ -188,7 +204,8 @@ namespace EduApp32.Host
 		{
 			return "data " + EngineHost.PersistentDataPath + " | templates " + EngineHost.StreamingAssetsPath
 				+ " | screen " + EngineHost.ScreenWidth + "x" + EngineHost.ScreenHeight
-				+ " | language " + EngineHost.Language + " | network " + (EngineHost.Reachability == NetworkReachability.NotReachable ? "offline" : "online");
+				+ " | language " + EngineHost.Language + " | network " + (EngineHost.Reachability == NetworkReachability.NotReachable ? "offline" : "online")
+				+ " | platform " + EngineHost.Platform;
 		}
 
 		/// <summary>

@@ -101,9 +101,10 @@ namespace EduApp32.Host.Scenes
 			Button(cross, "btn_right", ui, "actionChangeAngleRight", 70f, 0f, 60, 70);
 			Button(cross, "btn_reset", ui, "actionChangeAngleReset", 0f, 0f, 60, 60);
 
-			GameObject point = Off(Button(bottom, "btn_point", ui, "actionNextPointChange", 0f, 0f).gameObject);
-			Off(Obj(point, "btn_point_type0_left"));
-			Off(Obj(point, "btn_point_type0_right"));
+			// The icon of the point ahead is the button; with no point ahead both are hidden.
+			GameObject point = Off(Obj(bottom, "btn_point"));
+			Off(Button(point, "btn_point_type0_left", ui, "actionNextPointChange", 0f, 0f).gameObject);
+			Off(Button(point, "btn_point_type0_right", ui, "actionNextPointChange", 0f, 0f).gameObject);
 
 			// ---- top and side buttons
 			Button(l, "btn_menu", ui, "actionMenuOpen", -600f, 320f);

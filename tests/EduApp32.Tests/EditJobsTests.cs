@@ -529,6 +529,19 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
+		public void Job36_ACancelledFirstTrainLeavesPlayDisabled()
+		{
+			OpenTemplate();
+			TapRail(RailFrom(-15f, 0f, 0f));
+			Click("btn_rail/balloon/btn_addtrain", 1f);
+			Click("TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]", 1f);
+			Click("add_train_btns/cancel");
+			Assert.Empty(Trains());
+			Assert.False(Enabled("btn_play"));
+			NoErrors();
+		}
+
+		[Fact]
 		public void Job37_ARewardedVideoGivesALockedTrialTrainThatTheSavedLayoutDoesNotKeep()
 		{
 			GoogleMobileAds.Api.RewardBasedVideoAd.TestFill("trial", 1);		// the next ad load fills

@@ -245,7 +245,7 @@ namespace EduApp32.Tests
 			// The point ahead is offered by the point button with its current side (right).
 			Assert.True(Shown(UI + "Bottom/btn_point/btn_point_type0_right"));
 			Assert.False(Shown(UI + "Bottom/btn_point/btn_point_type0_left"));
-			Do("click " + UI + "Bottom/btn_point", 0.2f);
+			Do("click " + UI + "Bottom/btn_point/btn_point_type0_right", 0.2f);
 			Assert.Equal(Pin.SWITCH_STATE.L, PinAt(new Vector3(5f, 0f, 0f)).switchState);
 			Assert.True(Shown(UI + "Bottom/btn_point/btn_point_type0_left"));
 
@@ -387,6 +387,9 @@ namespace EduApp32.Tests
 			Assert.Equal(100f, b.trainSound.as_driving.maxDistance);
 			Assert.Equal(40f, a.trainSound.as_driving.maxDistance);
 			Assert.True(Vector3.Distance(Orbit.Target.position, Body(Lead(b)).position) < 1f);
+			// No point on the oval: no point icon, and the bar behind it is no button.
+			Assert.False(Shown(UI + "Bottom/btn_point/btn_point_type0_left") || Shown(UI + "Bottom/btn_point/btn_point_type0_right"));
+			Assert.Contains("nothing handled it", Do("click " + UI + "Bottom/btn_point"));
 
 			Do("click " + UI + "Bottom/CameraMode", 0.5f);
 			Assert.Equal(GameController.CAMERA_STATE.MANUAL, GameController.Instance.cameraState);
@@ -478,13 +481,13 @@ namespace EduApp32.Tests
 			// Pinch with a second finger: twist turns, spread zooms in, a parallel move tilts.
 			float h = orbit.Horizontal, v = orbit.Vertical;
 			float d = (float)Kit.Get(orbit, "distance");
-			Pinch(new Vector2(567f, 375f), Vector2.zero, new Vector2(767f, 395f), new Vector2(0f, 20f));
+			Do("pinch 567 375 0 0 767 395 0 20");
 			Assert.NotEqual(h, orbit.Horizontal);
 			h = orbit.Horizontal;
-			Pinch(new Vector2(667f, 300f), new Vector2(0f, -10f), new Vector2(667f, 450f), new Vector2(0f, 10f));
+			Do("pinch 667 300 0 -10 667 450 0 10");
 			Assert.True((float)Kit.Get(orbit, "distance") < d);
 			Assert.Equal(h, orbit.Horizontal);
-			Pinch(new Vector2(567f, 380f), new Vector2(0f, 10f), new Vector2(767f, 380f), new Vector2(0f, 10f));
+			Do("pinch 567 380 0 10 767 380 0 10");
 			Assert.Equal(v - 2f, orbit.Vertical, 2);
 			Do("release");
 
@@ -518,16 +521,6 @@ namespace EduApp32.Tests
 			Assert.Equal(Vector3.zero, orbit.Target.position);
 			Assert.Equal(70f, orbit.Vertical);
 			Assert.Equal(0, host.Errors);
-		}
-
-		/// <summary>Two fingers for one frame: the second finger turns the drag into a pinch.</summary>
-		void Pinch(Vector2 p0, Vector2 d0, Vector2 p1, Vector2 d1)
-		{
-			Input.SetTouches(new Touch { fingerId = 0, position = p0, deltaPosition = d0 }, new Touch { fingerId = 1, position = p1, deltaPosition = d1 });
-			UICamera.HostMove(p0);
-			EngineHost.Step();
-			Input.SetTouches();
-			EngineHost.Step();
 		}
 
 		[Fact]

@@ -21,7 +21,7 @@ namespace EduApp32.Tests
 		protected const string UI = "GameUI/BasicPanel/EN/";
 
 		/// <summary>Starts the app on this test's data folder; tutorialSeen stores what the tutorial's step 2010 stores.</summary>
-		protected GameHost Start(bool tutorialSeen = true, SystemLanguage language = SystemLanguage.English, bool online = false, Action prefs = null, string streaming = null)
+		protected GameHost Start(bool tutorialSeen = true, SystemLanguage language = SystemLanguage.English, bool online = false, Action prefs = null, string streaming = null, RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
 		{
 			EngineHost.PersistentDataPath = Data;
 			if (tutorialSeen)
@@ -34,7 +34,7 @@ namespace EduApp32.Tests
 			}
 			prefs?.Invoke();
 			PlayerPrefs.Save();
-			host = GameHost.Start(Data, language, online, streaming);
+			host = GameHost.Start(Data, language, online, streaming, platform);
 			Assert.True(host.Errors == 0, host.StartLog);
 			return host;
 		}

@@ -403,6 +403,18 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
+		public void RestoreOnAnApplePlayerAsksTheStoreAndUnlocksNothingNotBought()
+		{
+			Start(online: true, platform: RuntimePlatform.IPhonePlayer);
+			Click(Center + "AddPack");
+			host.Wait(1f);
+			Assert.Contains("RestorePurchases continuing: True", Click("MyUI/AddPackPanel/Container_Selector/EN/btn_restore"));
+			Assert.False(Find("MyUI/ConfirmPanel").activeSelf);
+			Assert.True(Find("MyUI/AddPackPanel").GetComponentsInChildren<TitleAddPackButton>().All(p => PlayerPrefs.GetInt(p.addpack_id, 0) != Define.prefValueUnlockInt));
+			Assert.Equal(0, host.Errors);
+		}
+
+		[Fact]
 		public void RatingIsAskedAfterThreeGamesAgainAfterTheIntervalNeverAfterNever()
 		{
 			Start();

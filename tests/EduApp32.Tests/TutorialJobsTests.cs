@@ -342,10 +342,7 @@ namespace EduApp32.Tests
 			Do("move 800 500");
 			d = Distance(orbit);
 			// A second finger turns the press into a pinch: spreading the fingers zooms in.
-			Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(567f, 375f), deltaPosition = new Vector2(-20f, 0f) },
-				new Touch { fingerId = 1, position = new Vector2(767f, 375f), deltaPosition = new Vector2(20f, 0f) });
-			Do("move 567 375");
-			Input.SetTouches();
+			Assert.StartsWith("pinched", Do("pinch 567 375 -20 0 767 375 20 0"));
 			Do("release", 1f);
 			Assert.Equal(d - 40f * orbit.PINCH_ZOOM_SPEED, Distance(orbit), 3);
 			Assert.Equal(target, orbit.Target.position);

@@ -1582,6 +1582,7 @@ namespace Valrelio.EduApp32
                 return;
             }
             Object.Destroy(this.createTrain_trainTarget);
+            Invoke("eraseTrainAfter", 0.1f);
             this.createTrain_trainTarget = null;
             this.showPins(true);
         }
