@@ -544,8 +544,13 @@ namespace EduApp32.Tests
 		[Fact]
 		public void Job37_ARewardedVideoGivesALockedTrialTrainThatTheSavedLayoutDoesNotKeep()
 		{
+			OpenTemplate();		// no fill: the scene's ad load fails
+			RewardVideoAdManager ads = host.Find("RewardVideoAdManager").GetComponent<RewardVideoAdManager>();
+			Assert.True(ads.OnFailed);
 			GoogleMobileAds.Api.RewardBasedVideoAd.TestFill("trial", 1);		// the next ad load fills
+			ReturnToTitle();
 			OpenTemplate();
+			Assert.False(ads.OnFailed);		// the old failure is not read as this load's
 			GameController gc = GameController.Instance;
 			TapRail(RailFrom(-15f, 0f, 0f));
 			Click("btn_rail/balloon/btn_addtrain", 1f);

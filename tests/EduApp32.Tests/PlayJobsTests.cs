@@ -192,6 +192,7 @@ namespace EduApp32.Tests
 			Rail spur = Spur();
 			Pin point = PinAt(new Vector3(5f, 0f, 0f));
 			Assert.Equal(Pin.SWITCH_STATE.R, point.switchState);
+			Assert.Equal(2, point.pointType);		// a straight and a right branch
 			Train train = AddTrain(1, 1, 1);
 			Do("click " + UI + "btn_play");
 

@@ -155,6 +155,32 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
+		public void APiecePlacedUnderRaisedTrackRemovesThePillarsItOverlaps()
+		{
+			Open();
+			// From the east end up to 3.5, on, and up to 7: the pin at (65,7,0) stands on two pillars.
+			Tap(PinAt(new Vector3(15f, 0f, 0f)).transform.Find("Pin/Ball").gameObject);
+			foreach (string arrow in new[] { "ForwardUp/Rotate/Offset/Model/forward_up", "Forward/Rotate/Offset/Model/forward", "ForwardUp/Rotate/Offset/Model/forward_up" })
+			{
+				Do("tap HitTest/Arrows/" + arrow, 1.5f);
+			}
+			Pin raised = PinAt(new Vector3(65f, 7f, 0f));
+			Assert.True(raised.hasGirder);
+
+			// A tree below the rails, over the pillars: it fits, and its OK takes them away.
+			EnterSightEdit(23);
+			Vector3 at = Gc.orbitCamera.WorldToScreenPoint(new Vector3(65.8f, 0f, 1.1f));
+			IndependentSight tree = Place(at.x, at.y);
+			Assert.Equal(new Vector3(65f, 0f, 0f), tree.transform.position);
+			Assert.True(OkEnabled());
+			Click(Ui + "EN/sight_btns/ok");
+			host.Wait(0.5f);
+			Assert.False(raised.hasGirder);
+			Assert.Null(raised.transform.Find(PrefabHolder.Instance.girderPrefab.name));
+			Assert.Equal(0, host.Errors);
+		}
+
+		[Fact]
 		public void RotateTurnsAPieceByItsTypesStepAndTheNextPieceStartsAtThatAngle()
 		{
 			Open();

@@ -2012,6 +2012,7 @@ namespace Valrelio.EduApp32
             RenderTexture.active = null;
 
             byte[] png = tex.EncodeToPNG();
+            Destroy(tex);
 
             System.IO.File.WriteAllBytes(path, png);
         }
@@ -2053,6 +2054,7 @@ namespace Valrelio.EduApp32
             // template file is expected to begin with a three-byte prefix such as a UTF-8 byte
             // order mark; a file without one loses its first three characters.
             string dataStr = System.Text.Encoding.UTF8.GetString(www.bytes, 3, www.bytes.Length - 3);
+            www.Dispose();
 
             path = Define.path_template_dir + template_id + ".metadata";
             url = path;
@@ -2061,6 +2063,7 @@ namespace Valrelio.EduApp32
             // Same three-byte skip as the data file; a metadata file shorter than three bytes
             // makes the length negative and GetString throws.
             string metaStr = System.Text.Encoding.UTF8.GetString(www2.bytes, 3, www2.bytes.Length - 3);
+            www2.Dispose();
             WorldMeta wm = JsonUtility.FromJson<WorldMeta>(metaStr);
 
             this.deserializeWorld(dataStr, wm.first_target_pin_id, true);

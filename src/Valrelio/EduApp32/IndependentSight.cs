@@ -97,7 +97,8 @@ namespace Valrelio.EduApp32
 
 		/// <summary>
 		/// The order matters: isCurrent is turned off before the girder test, so OnTriggerEnter
-		/// takes the girder branch and stops counting collisions.
+		/// takes the girder branch and stops counting collisions, and OnTriggerStay removes
+		/// girders the piece already overlaps.
 		/// </summary>
 		public void SightOk(bool hasEffect)
 		{

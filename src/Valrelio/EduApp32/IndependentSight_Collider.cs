@@ -99,6 +99,17 @@ namespace Valrelio.EduApp32
 		}
 
 		/// <summary>
+		/// Girders the piece already overlapped while pending raise no new enter, so the girder
+		/// test also takes the overlaps that last into its window.
+		/// </summary>
+		public void OnTriggerStay(Collider other)
+		{
+			if(!isCurrent && isGirderHitTest && other.name == "GirderCollider"){
+				other.transform.parent.parent.GetComponent<Pin>().removeGirders();
+			}
+		}
+
+		/// <summary>
 		/// Enter and exit use the same name checks so the counters stay balanced. An exit that
 		/// arrives after isCurrent turns off is not counted.
 		/// </summary>

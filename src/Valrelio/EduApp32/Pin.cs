@@ -140,7 +140,7 @@ namespace Valrelio.EduApp32
 					case DESTINATION.TURNRIGHT:	// →
 						pointTipBranchL = nosashi;
 						pointTipBranchR = shibasaki;
-						pointType = 0;
+						pointType = 2;
 						break;
 					}
 					break;

@@ -375,6 +375,7 @@ namespace Valrelio.EduApp32
 			} else if (hitRails.Count == 1) {
 
 				startHit = endHit = false;
+				endHitCount = 0;
 				
 				startTip.setTrigerOnOff(true);
 				startTip.setColliderOnOFF(true);

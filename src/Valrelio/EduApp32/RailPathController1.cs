@@ -130,6 +130,12 @@ namespace Valrelio.EduApp32
 
 			targetLocalPosition = RailPathDefine.PathVecs[targetPath.railTypeI][idx];
 
+			// Interpolation reads idx + 1, so idx must stay at least one below the last point.
+			if (idx > RailPathDefine.PathVecs[targetPath.railTypeI].Length - 2) 
+			{
+				idx = RailPathDefine.PathVecs[targetPath.railTypeI].Length - 2;
+			}
+
 			// Starts from the sample point and moves the remainder within the interval toward the
 			// following sample point.
 			targetLocalPosition = RailPathDefine.PathVecs[targetPath.railTypeI][idx] +

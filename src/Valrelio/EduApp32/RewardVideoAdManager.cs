@@ -34,14 +34,11 @@ namespace Valrelio.EduApp32
             }
         }
  
-        /// <summary>
-        /// OnFailed is not cleared here, so once a load has failed it stays true through later Load
-        /// calls.
-        /// </summary>
         public void ResetFlag()
         {
             this.IsRequesting = false;
             this.OnLoaded = false;
+            this.OnFailed = false;
             this.OnClosed = false;
             this.IsRewarded = false;
         }

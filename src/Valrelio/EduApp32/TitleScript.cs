@@ -933,6 +933,7 @@ namespace Valrelio.EduApp32 {
                     NGUITools.SetActiveSelf(BasicPanel.transform.Find("Common/JA/Top/btn_info/btn_info_badge").gameObject, false);
                 }
             }
+            www.Dispose();
         }
 
         private void SaveUpdateInfoDate() {

@@ -399,6 +399,7 @@ namespace Valrelio.EduApp32
                     // Carries the leftover distance onto the next rail; it is kept at least 0.001
                     // so the position is never 0 or negative.
                     targetRailPathPosition -= targetRailLength;
+                    targetRailLength = RailPathDefine.length[rail2.railPath.railTypeI];
                     if (targetRailPathPosition < 0.001f)
                     {
                         targetRailPathPosition = 0.001f;

@@ -66,6 +66,8 @@ namespace Valrelio.EduApp32{
 			as_start.maxDistance = 100f;
 			as_driving.rolloffMode = AudioRolloffMode.Linear;
 			as_driving.maxDistance = 100f;
+			as_brake.rolloffMode = AudioRolloffMode.Linear;
+			as_brake.maxDistance = 100f;
 			as_stop.rolloffMode = AudioRolloffMode.Linear;
 			as_stop.maxDistance = 100f;
 		}
@@ -75,6 +77,8 @@ namespace Valrelio.EduApp32{
 			as_start.maxDistance = 40f;
 			as_driving.rolloffMode = AudioRolloffMode.Linear;
 			as_driving.maxDistance = 40f;
+			as_brake.rolloffMode = AudioRolloffMode.Linear;
+			as_brake.maxDistance = 40f;
 			as_stop.rolloffMode = AudioRolloffMode.Linear;
 			as_stop.maxDistance = 40f;
 		}
