@@ -99,13 +99,13 @@ namespace Valrelio.EduApp32
 		}
 
 		/// <summary>
-		/// Girders the piece already overlapped while pending raise no new enter, so the girder
-		/// test also takes the overlaps that last into its window.
+		/// Girders the piece already overlapped while pending raise no new enter, so once the
+		/// piece is placed an overlap that lasts goes through the enter's girder branch too.
 		/// </summary>
 		public void OnTriggerStay(Collider other)
 		{
-			if(!isCurrent && isGirderHitTest && other.name == "GirderCollider"){
-				other.transform.parent.parent.GetComponent<Pin>().removeGirders();
+			if(!isCurrent){
+				OnTriggerEnter(other);
 			}
 		}
 
