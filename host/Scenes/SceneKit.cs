@@ -13,7 +13,7 @@ namespace EduApp32.Host.Scenes
 		public static readonly Vector3 UIRootPosition = new Vector3(10000f, 0f, 0f);
 		public const int ManualHeight = 750;
 
-		/// <summary>The three UI languages the scripts read ({LANG} of the inventory).</summary>
+		/// <summary>The three UI languages the scripts read.</summary>
 		public static readonly string[] Langs = { "JA", "EN", "zh_TW" };
 
 		// ---------------------------------------------------------------- objects and fields

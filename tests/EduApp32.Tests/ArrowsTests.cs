@@ -5,7 +5,7 @@ using Xunit;
 namespace EduApp32.Tests
 {
 	/// <summary>
-	/// The arrows' rules at a selected pin (jobs 26–27) that the template does not reach: a rail
+	/// The arrows' rules at a selected pin that the template does not reach: a rail
 	/// that would overlap another is not offered, a gap too short for a straight takes the short
 	/// one. The Game scene is opened on a saved layout.
 	/// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace EduApp32.Tests
 {
 	/// <summary>
-	/// The Game scene's editing jobs 23–37 as a player runs them through the host: entering from
+	/// The Game scene's editing jobs as a player runs them through the host: entering from
 	/// the title's template or save list, the loading screen, building track with the arrows and
 	/// the free rail, the rail and train balloons, rail parts, adding trains and the reward trial.
 	/// </summary>
@@ -174,7 +174,7 @@ namespace EduApp32.Tests
 		// ---- jobs ----
 
 		[Fact]
-		public void Job23_EnteringFromTheTemplateSelectsItsFirstPinAndForgetsTheTemplate()
+		public void EnteringFromTheTemplateSelectsItsFirstPinAndForgetsTheTemplate()
 		{
 			OpenTemplate();
 
@@ -193,7 +193,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job24_ASaveComesBackAsSavedAndSkipsATrainOfALockedPack()
+		public void ASaveComesBackAsSavedAndSkipsATrainOfALockedPack()
 		{
 			OpenLayout(Rich());
 
@@ -237,7 +237,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job25_TheLoadingScreenClosesAfterItsWaitOrAtOnceWhenTheInterstitialFails()
+		public void TheLoadingScreenClosesAfterItsWaitOrAtOnceWhenTheInterstitialFails()
 		{
 			OpenTemplate(0.5f);
 			GameController gc = GameController.Instance;
@@ -275,7 +275,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job26_27_ArrowsBuildUpDownLeftRightAndDiagonalRailsEachFromTheNewEnd()
+		public void ArrowsBuildUpDownLeftRightAndDiagonalRailsEachFromTheNewEnd()
 		{
 			OpenTemplate();
 			Assert.False(Offered("ForwardDown"));		// ground level: no way down
@@ -315,7 +315,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job28_TheFreeRailIsMovedTurnedAndBuiltOnOkOnlyWhereItFits()
+		public void TheFreeRailIsMovedTurnedAndBuiltOnOkOnlyWhereItFits()
 		{
 			OpenTemplate();
 			GameController gc = GameController.Instance;
@@ -365,7 +365,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job29_TheRailBalloonOffersTrashTrainAndPartsByTheCodesRules()
+		public void TheRailBalloonOffersTrashTrainAndPartsByTheCodesRules()
 		{
 			OpenLayout(Rich());
 			Balloon(RailFrom(-10f, 0f, 0f), false, true, true);		// it leads into the point: its master
@@ -383,7 +383,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job30_32_ASelectedTrainFlipsItsStartDirectionAndHandsTheSelectionToTheNextTrain()
+		public void ASelectedTrainFlipsItsStartDirectionAndHandsTheSelectionToTheNextTrain()
 		{
 			OpenLayout(TwoTrains());
 			Train a = Trains()[0];
@@ -410,7 +410,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job31_33_TrashDeletesTheTrainOrTheRailWithItsLonePinsAndTheMenuRemovesAllTrains()
+		public void TrashDeletesTheTrainOrTheRailWithItsLonePinsAndTheMenuRemovesAllTrains()
 		{
 			OpenLayout(TwoTrains());
 			Train b = Trains()[1];
@@ -449,7 +449,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job34_PartsListOnlyUnlockedPartsThatFitTheRailTypeAndLevel()
+		public void PartsListOnlyUnlockedPartsThatFitTheRailTypeAndLevel()
 		{
 			OpenLayout(Rich());
 			GameController gc = GameController.Instance;
@@ -476,7 +476,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job35_36_ANewTrainStartsWithTwoWagonsGrowsToWhatTheTrackHoldsAndIsKeptOnOkOnly()
+		public void ANewTrainStartsWithTwoWagonsGrowsToWhatTheTrackHoldsAndIsKeptOnOkOnly()
 		{
 			OpenTemplate();
 			GameController gc = GameController.Instance;
@@ -485,7 +485,7 @@ namespace EduApp32.Tests
 			Assert.Equal(GameController.STATE.ADD_TRAIN, gc.state);
 			Assert.Equal(TrainDefine.Instance.trainParams.Select(p => p.id),
 				host.Find(UI + "TrainSelector/Container/SelectScrollView/Grid").GetComponentsInChildren<TrainSelectButton>().Select(b => b.id));
-			Assert.False(Shown("TrainSelector/Container/RewardBalloon"));		// job 37: no ad loads in a run
+			Assert.False(Shown("TrainSelector/Container/RewardBalloon"));		// no ad loads in a run
 			Click("TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]", 1f);
 			Train train = Trains().Single();
 			Assert.Equal("Type01", train.trainId);
@@ -529,7 +529,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job36_ACancelledFirstTrainLeavesPlayDisabled()
+		public void ACancelledFirstTrainLeavesPlayDisabled()
 		{
 			OpenTemplate();
 			TapRail(RailFrom(-15f, 0f, 0f));
@@ -542,7 +542,7 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
-		public void Job37_ARewardedVideoGivesALockedTrialTrainThatTheSavedLayoutDoesNotKeep()
+		public void ARewardedVideoGivesALockedTrialTrainThatTheSavedLayoutDoesNotKeep()
 		{
 			OpenTemplate();		// no fill: the scene's ad load fails
 			RewardVideoAdManager ads = host.Find("RewardVideoAdManager").GetComponent<RewardVideoAdManager>();

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace EduApp32.Tests
 {
-	/// <summary>Play mode, jobs 38–48, on layouts built as a player does: template_default, arrows, rail balloon.</summary>
+	/// <summary>Play mode, on layouts built as a player does: template_default, arrows, rail balloon.</summary>
 	public class PlayJobsTests : TestHost
 	{
 		public PlayJobsTests()
@@ -136,7 +136,7 @@ namespace EduApp32.Tests
 			Assert.True(Shown(UI + "btn_stop"));
 			Assert.False(Shown(UI + "btn_play"));
 
-			// Job 45: stop brakes the trains and brings the editing state back.
+			// stop brakes the trains and brings the editing state back.
 			Do("click " + UI + "btn_stop", 2f);
 			Assert.Equal(GameController.STATE.RAIL, gc.state);
 			Assert.Equal(Train.DRIVE_STATE.STOP, State(running));
@@ -209,7 +209,7 @@ namespace EduApp32.Tests
 			Assert.True(reversed);
 			Assert.Equal(new bool[] { true, true, true }, onSpur);
 
-			// Job 40: the dead end turns the train back and it brakes; then it waits with its buttons.
+			// the dead end turns the train back and it brakes; then it waits with its buttons.
 			Assert.Equal(Train.DRIVE_STATE.DECEL, State(train));
 			float v = Speed(train);
 			host.Wait(0.2f);
@@ -223,7 +223,7 @@ namespace EduApp32.Tests
 			Assert.Equal(Pin.SWITCH_STATE.R, point.switchState);
 			Assert.Same(SoundManager.Instance.se_common_error, Se.lastOneShot);
 
-			// Job 44: the back button starts it towards wagons[0], off the spur; then the point switches.
+			// the back button starts it towards wagons[0], off the spur; then the point switches.
 			Assert.Contains("first hit: Trains/Train/Wagon[1]/AxisOfRotation/BtnDirectionBack", Tap(train.wagons[0].transform.Find("AxisOfRotation/BtnDirectionBack").gameObject, 0f));
 			Assert.Equal(-1, train.Direction);
 			Assert.True(train.runAtStart);
@@ -262,7 +262,7 @@ namespace EduApp32.Tests
 			}, 10f));
 			Assert.False(spurTaken);
 
-			// Job 44: a tap on the running train brakes it; at rest it shows its direction buttons.
+			// a tap on the running train brakes it; at rest it shows its direction buttons.
 			Assert.Matches("first hit: Trains/Train/Wagon.*/AxisOfRotation/Body at", Tap(Body(Lead(train)).gameObject, 0f));
 			Assert.Equal(Train.DRIVE_STATE.STOP, State(train));
 			Assert.False(train.runAtStart);

@@ -12,7 +12,7 @@ using Xunit;
 namespace EduApp32.Tests
 {
 	/// <summary>
-	/// Game scene jobs 49–58 as a player runs them through the host: scenery (choose, place, rotate,
+	/// Game scene jobs as a player runs them through the host: scenery (choose, place, rotate,
 	/// stack, reselect, move, delete), the menu and the way back to the title, saving (title,
 	/// files, overwrite, copy, reload), the Japanese attention notice and the back key.
 	/// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace EduApp32.Tests
 {
 	/// <summary>
-	/// The title screen's jobs (1–22) as a user runs them through the host: clicks, keys, typed
+	/// The title screen's jobs as a user runs them through the host: clicks, keys, typed
 	/// answers and native messages, each on a fresh data folder.
 	/// </summary>
 	public class TitleJobsTests : TestHost

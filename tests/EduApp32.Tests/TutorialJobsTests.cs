@@ -10,7 +10,7 @@ using Xunit;
 namespace EduApp32.Tests
 {
 	/// <summary>
-	/// The guided tutorial (jobs 59–65) and the sound settings (job 66), run as a player runs them
+	/// The guided tutorial and the sound settings, run as a player runs them
 	/// through the host: start at the title, click, tap, press keys and wait. Each test has its own
 	/// data folder. The scenario's steps are recorded frame by frame, so each test can check the
 	/// order in which the game moved through them.
