@@ -66,7 +66,7 @@ namespace Valrelio.EduApp32
         private RaycastHit hit;
 
         private bool isFloorDrag = false;
-        private bool isFloorDrag2 = false;
+        private bool isFloorScrolling = false;
         private bool isPinch = false;
 
         private Vector3 prevDragFloorWorldPos = Vector3.zero;
@@ -156,11 +156,11 @@ namespace Valrelio.EduApp32
             bl_CameraOrbit1.lasttarget = gameObject;
             if (Define.ios_type == Define.IOS_TYPE.IPAD)
             {
-                orbitCameras[1].GetComponent<bl_CameraOrbit1>().initialDistance = 30f;
+                orbitCameras[1].GetComponent<bl_CameraOrbit1>().initialDistance = bl_CameraOrbit1.ZOOM_STATE_PLAY_IPAD;
             }
             else
             {
-                orbitCameras[1].GetComponent<bl_CameraOrbit1>().initialDistance = 40f;
+                orbitCameras[1].GetComponent<bl_CameraOrbit1>().initialDistance = bl_CameraOrbit1.ZOOM_STATE_PLAY;
             }
 
             if (Define.world_id == null)
@@ -230,9 +230,9 @@ namespace Valrelio.EduApp32
                         {
                             float prevScale = (prevpos0 - prevpos1).magnitude;
                             float nowScale = (touch0.position - touch1.position).magnitude;
-                            float vec = prevScale - nowScale;
+                            float pinchDelta = prevScale - nowScale;
 
-                            this.bl_CameraOrbit1.SetPinchZoomIn(vec);
+                            this.bl_CameraOrbit1.SetPinchZoomIn(pinchDelta);
                         }
                         else
                         {
@@ -412,7 +412,6 @@ namespace Valrelio.EduApp32
 
                                 if (Physics.Raycast(this.ray.origin, this.ray.direction, out this.hit, Mathf.Infinity, layerMask))
                                 {
-                                    Vector3 hitPos = this.ray.GetPoint(this.hit.distance);
                                     this.isSightDrag = true;
                                 }
                             }
@@ -716,7 +715,7 @@ namespace Valrelio.EduApp32
                     }
 
                     this.isFloorDrag = false;
-                    this.isFloorDrag2 = false;
+                    this.isFloorScrolling = false;
                     this.isSightDrag = false;
                     this.isSpecialRailDrag = false;
                     this.isPinch = false;
@@ -730,14 +729,14 @@ namespace Valrelio.EduApp32
         {
             if (this.isTrainPlayDriveDrag)
             {
-                Vector2 screenCenter = Input.mousePosition;
-                Vector2 delta2 = screenCenter - this.firstPressScreenPos;
-                delta2 /= Screen.width;
+                Vector2 pointerPos = Input.mousePosition;
+                Vector2 dragOffset = pointerPos - this.firstPressScreenPos;
+                dragOffset /= Screen.width;
                 // Offset from the press point in screen widths, doubled and clamped to ±1, e.g.
                 // half a screen width right gives 1, which turns the view by 135 degrees.
-                delta2 = new Vector2(Mathf.Clamp((delta2 * 2f).x, -1, 1), Mathf.Clamp((delta2 * 2f).y, -1, 1));
+                dragOffset = new Vector2(Mathf.Clamp((dragOffset * 2f).x, -1, 1), Mathf.Clamp((dragOffset * 2f).y, -1, 1));
 
-                this.orbitCamera.transform.localRotation = Quaternion.Euler(this.trainPlayDriveCameraQuaternionEuler + new Vector3(-delta2.y * 70f, delta2.x * 135f, 0));
+                this.orbitCamera.transform.localRotation = Quaternion.Euler(this.trainPlayDriveCameraQuaternionEuler + new Vector3(-dragOffset.y * 70f, dragOffset.x * 135f, 0));
             }
 
             if (this.bl_CameraOrbit1 != null)
@@ -752,7 +751,7 @@ namespace Valrelio.EduApp32
                     if (Input.touchCount == 2)
                     {
                         this.isFloorDrag = false;
-                        this.isFloorDrag2 = false;
+                        this.isFloorScrolling = false;
                         this.isSpecialRailDrag = false;
                         this.isSightDrag = false;
                         this.isPinch = true;
@@ -766,7 +765,7 @@ namespace Valrelio.EduApp32
                         {
                             uiScript.actionCameraMode();
                         }
-                        this.isFloorDrag2 = true;
+                        this.isFloorScrolling = true;
                     }
 
                     this.ray = this.orbitCamera.ScreenPointToRay(Input.mousePosition);
@@ -1069,7 +1068,7 @@ namespace Valrelio.EduApp32
                 }
                 else
                 {
-                    this.orbitCamera.transform.localPosition = new Vector3(0, 0.8f, -0);
+                    this.orbitCamera.transform.localPosition = new Vector3(0, 0.8f, 0);
                     this.trainPlayDriveCameraQuaternionEuler = new Vector3(5, 180, 0);
                 }
                 this.orbitCamera.transform.localRotation = Quaternion.Euler(this.trainPlayDriveCameraQuaternionEuler);
@@ -1132,8 +1131,7 @@ namespace Valrelio.EduApp32
 
         private void setShadow()
         {
-            bool flag = PlayerPrefs.GetInt("prefKeyShadow2", 0) == 1;
-            if (flag)
+            if (PlayerPrefs.GetInt("prefKeyShadow2", 0) == 1)
             {
                 this.stageLight.shadows = LightShadows.Hard;
             }
@@ -1154,14 +1152,14 @@ namespace Valrelio.EduApp32
             {
                 // Half-shifting sights snap to the centre of a 2.5 cell, e.g. x 3.7 ->
                 // floor(1.48)*2.5+1.25 = 3.75.
-                floorWorldPos = new Vector3(Mathf.Floor(floorWorldPos.x / 2.5f) * 2.5f + 2.5f / 2f, floorWorldPos.y, Mathf.Floor(floorWorldPos.z / 2.5f) * 2.5f + 2.5f / 2f);
+                floorWorldPos = new Vector3(Mathf.Floor(floorWorldPos.x / IndependentSight.GRID_UNIT) * IndependentSight.GRID_UNIT + IndependentSight.GRID_UNIT / 2f, floorWorldPos.y, Mathf.Floor(floorWorldPos.z / IndependentSight.GRID_UNIT) * IndependentSight.GRID_UNIT + IndependentSight.GRID_UNIT / 2f);
             }
             else
             {
                 // Other sights round to the nearest 2.5 grid line: add half a cell, then floor,
                 // e.g. x 3.7 -> 4.95 -> 2.5.
-                floorWorldPos = new Vector3(floorWorldPos.x + 2.5f / 2f, floorWorldPos.y, floorWorldPos.z + 2.5f / 2f);
-                floorWorldPos = new Vector3(Mathf.Floor(floorWorldPos.x / 2.5f) * 2.5f, floorWorldPos.y, Mathf.Floor(floorWorldPos.z / 2.5f) * 2.5f);
+                floorWorldPos = new Vector3(floorWorldPos.x + IndependentSight.GRID_UNIT / 2f, floorWorldPos.y, floorWorldPos.z + IndependentSight.GRID_UNIT / 2f);
+                floorWorldPos = new Vector3(Mathf.Floor(floorWorldPos.x / IndependentSight.GRID_UNIT) * IndependentSight.GRID_UNIT, floorWorldPos.y, Mathf.Floor(floorWorldPos.z / IndependentSight.GRID_UNIT) * IndependentSight.GRID_UNIT);
             }
 
             this.creatingSight = IndependentSightBuilder.Instance.InstantiateSight(floorWorldPos, this.continuousCreatingSightName, this.creatingSightRotateDegree);
@@ -1194,12 +1192,12 @@ namespace Valrelio.EduApp32
 
             if (SightDefine.Instance.GetSightParam(continuousCreatingSightName).isHalfShifting)
             {
-                floorWorldPos = new Vector3(Mathf.Floor(floorWorldPos.x / 2.5f) * 2.5f + 2.5f / 2f, floorWorldPos.y, Mathf.Floor(floorWorldPos.z / 2.5f) * 2.5f + 2.5f / 2f);
+                floorWorldPos = new Vector3(Mathf.Floor(floorWorldPos.x / IndependentSight.GRID_UNIT) * IndependentSight.GRID_UNIT + IndependentSight.GRID_UNIT / 2f, floorWorldPos.y, Mathf.Floor(floorWorldPos.z / IndependentSight.GRID_UNIT) * IndependentSight.GRID_UNIT + IndependentSight.GRID_UNIT / 2f);
             }
             else
             {
-                floorWorldPos = new Vector3(floorWorldPos.x + 2.5f / 2f, floorWorldPos.y, floorWorldPos.z + 2.5f / 2f);
-                floorWorldPos = new Vector3(Mathf.Floor(floorWorldPos.x / 2.5f) * 2.5f, floorWorldPos.y, Mathf.Floor(floorWorldPos.z / 2.5f) * 2.5f);
+                floorWorldPos = new Vector3(floorWorldPos.x + IndependentSight.GRID_UNIT / 2f, floorWorldPos.y, floorWorldPos.z + IndependentSight.GRID_UNIT / 2f);
+                floorWorldPos = new Vector3(Mathf.Floor(floorWorldPos.x / IndependentSight.GRID_UNIT) * IndependentSight.GRID_UNIT, floorWorldPos.y, Mathf.Floor(floorWorldPos.z / IndependentSight.GRID_UNIT) * IndependentSight.GRID_UNIT);
             }
 
             this.creatingSight = IndependentSightBuilder.Instance.InstantiateSight(floorWorldPos, this.continuousCreatingSightName, this.creatingSightRotateDegree);
@@ -1429,7 +1427,7 @@ namespace Valrelio.EduApp32
         private void _makeRailAttachment(Rail target, string id)
         {
             GameObject ra_Lib = PrefabHolder.Instance.railAttachmentPrefabs.Find(item => item.name == RailAttachmentDefine.Instance.getCanonicalId(id));
-            GameObject ra_Obj = (GameObject)Instantiate(ra_Lib);
+            GameObject ra_Obj = Instantiate(ra_Lib);
             ra_Obj.name = ra_Lib.name;
             Transform child = ra_Obj.transform;
 
@@ -1873,26 +1871,26 @@ namespace Valrelio.EduApp32
                 return;
             }
 
-            int num = 0;
+            int trainIndex = 0;
             for (int i = 0; i < trains.Length; i++)
             {
-                num = i;
+                trainIndex = i;
                 if (trains[i] == firstTrain)
                 {
                     break;
                 }
             }
             // Picks the train after the selected one, wrapping to the first.
-            num++;
-            if (num >= trains.Length)
+            trainIndex++;
+            if (trainIndex >= trains.Length)
             {
-                num = 0;
+                trainIndex = 0;
             }
 
             this.trashTargets = new List<Object>();
-            this.trashTargets.Add(trains[num].gameObject);
+            this.trashTargets.Add(trains[trainIndex].gameObject);
 
-            this.bl_CameraOrbit1.tellTarget(trains[num].wagons[0].transform.gameObject);
+            this.bl_CameraOrbit1.tellTarget(trains[trainIndex].wagons[0].transform.gameObject);
         }
 
         private void eraseTrainAfter()
@@ -2046,8 +2044,7 @@ namespace Valrelio.EduApp32
         private IEnumerator loadWorldTemplate(string template_id)
         {
             string path = Define.path_template_dir + Define.world_id + ".data";
-            string url = path;
-            WWW www = new WWW(url);
+            WWW www = new WWW(path);
             yield return www;
 
             // Skips the first three bytes of the template file before decoding as UTF-8, so every
@@ -2057,8 +2054,7 @@ namespace Valrelio.EduApp32
             www.Dispose();
 
             path = Define.path_template_dir + template_id + ".metadata";
-            url = path;
-            WWW www2 = new WWW(url);
+            WWW www2 = new WWW(path);
             yield return www2;
             // Same three-byte skip as the data file; a metadata file shorter than three bytes
             // makes the length negative and GetString throws.
@@ -2114,12 +2110,10 @@ namespace Valrelio.EduApp32
 
                 pin_data.switch_state_left = ( pins[i].switchState == Pin.SWITCH_STATE.L );
 
-                int tipAdded = 0;
                 foreach (Tip tip in pins[i].tips)
                 {
                     bool isStartTip = (tip.getRail().getStartTip() == tip);
                     pin_data.tips.Add(new TipData(tip.getRail().GetInstanceID(), isStartTip));
-                    tipAdded++;
                 }
                 world_data.pins.Add(pin_data);
             }
@@ -2133,13 +2127,13 @@ namespace Valrelio.EduApp32
                 {
                     continue;
                 }
-                IndependentSightData rail_object_data = new IndependentSightData(
+                IndependentSightData sight_data = new IndependentSightData(
                         independent_sights[i].GetInstanceID(),
                         independent_sights[i].sightName,
                         independent_sights[i].transform.position
                 );
-                rail_object_data.degree = independent_sights[i].transform.rotation.eulerAngles.y;
-                world_data.independent_sights.Add(rail_object_data);
+                sight_data.degree = independent_sights[i].transform.rotation.eulerAngles.y;
+                world_data.independent_sights.Add(sight_data);
             }
 
             Train[] trains = PrefabHolder.Instance.trainParent.transform.GetComponentsInChildren<Train>();
@@ -2165,8 +2159,7 @@ namespace Valrelio.EduApp32
                 world_data.trains.Add(train_data);
             }
 
-            string json_str = JsonUtility.ToJson(world_data);
-            return json_str;
+            return JsonUtility.ToJson(world_data);
         }
 
         private void deserializeWorld(string jsonStr, int first_target_pin_id, bool loadFromTemplate)
@@ -2269,8 +2262,8 @@ namespace Valrelio.EduApp32
 
             for (int i = 0; i < world_data.independent_sights.Count; i++)
             {
-                IndependentSightData rail_object_data = world_data.independent_sights[i];
-                IndependentSight sight = IndependentSightBuilder.Instance.RestoreSight(rail_object_data.position, rail_object_data.sight_string_id, rail_object_data.degree);
+                IndependentSightData sight_data = world_data.independent_sights[i];
+                IndependentSight sight = IndependentSightBuilder.Instance.RestoreSight(sight_data.position, sight_data.sight_string_id, sight_data.degree);
                 sight.sightDispHitArea.TurnOff();
                 sight.sightDispHitArea.TurnOffArrows();
                 sight.loadFromTemplate = loadFromTemplate;
@@ -2318,7 +2311,7 @@ namespace Valrelio.EduApp32
                         // A wagon whose rail id is not found in the file is silently not created.
                         if (wagonRailPath != null)
                         {
-                            GameObject wagon = TrainBuilder.Instance.InstantiateRestoreWagonObject(trainGO, wagonRailPath, wagonData.target_spline_position, wagonData.is_reverse);
+                            TrainBuilder.Instance.InstantiateRestoreWagonObject(trainGO, wagonRailPath, wagonData.target_spline_position, wagonData.is_reverse);
                         }
                     }
 
