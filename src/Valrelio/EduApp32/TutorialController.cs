@@ -319,11 +319,11 @@ namespace Valrelio.EduApp32 {
                     Vector2 lastPosT1 = t1.position - t1.deltaPosition;
                     Vector2 lastPosT2 = t2.position - t2.deltaPosition;
 
-                    // b is the distance between the fingers in the last frame and a the distance
-                    // now, so a positive difference means the fingers are closing.
-                    float b = ( lastPosT1 - lastPosT2 ).magnitude;
-                    float a = ( t1.position - t2.position ).magnitude;
-                    float sub = b - a;
+                    // prevScale is the distance between the fingers in the last frame and nowScale the
+                    // distance now, so a positive difference means the fingers are closing.
+                    float prevScale = ( lastPosT1 - lastPosT2 ).magnitude;
+                    float nowScale = ( t1.position - t2.position ).magnitude;
+                    float sub = prevScale - nowScale;
                     bl_CameraOrbit1.SetPinchZoomIn( sub );
                 }
             }
@@ -672,8 +672,8 @@ namespace Valrelio.EduApp32 {
             Vector3 screenPos = bl_CameraOrbit1.GetCamera.WorldToScreenPoint( worldPos );
             screenPos = new Vector3( screenPos.x + screenOffset.x, screenPos.y + screenOffset.y, 0 );
 
-            Vector3 worldPos2 = nguiCamera.ScreenToWorldPoint( screenPos );
-            Vector3 localPos = arrow.parent.InverseTransformPoint( worldPos2 );
+            Vector3 nguiWorldPos = nguiCamera.ScreenToWorldPoint( screenPos );
+            Vector3 localPos = arrow.parent.InverseTransformPoint( nguiWorldPos );
 
             arrow.localPosition = localPos;
             NGUITools.SetActive( arrow.gameObject, true );
@@ -805,7 +805,6 @@ namespace Valrelio.EduApp32 {
                                         // step 3020 has senarioTargetRail set.
                                         if ( hit.transform.parent.parent.parent.GetComponent<Rail>() == senarioTargetRail ) {
                                             stateRailInit();
-                                            Rail rail = hit.transform.parent.parent.parent.GetComponent<Rail>();
 
                                             hit.transform.parent.parent.parent.GetComponent<Rail>().startBlink();
                                             createTrain_railTarget = hit.transform.parent.parent.parent.gameObject;
@@ -1273,8 +1272,7 @@ namespace Valrelio.EduApp32 {
         IEnumerator loadWorldTemplate( string template_id ) {
             string path = Define.path_template_dir + Define.world_id;
             path += ".data";
-            string url = path;
-            WWW www = new WWW( url );
+            WWW www = new WWW( path );
             yield return www;
             // Template files are read from the third byte on, so the first three bytes are always
             // dropped, whether or not they hold a UTF-8 byte order mark. A file shorter than three
@@ -1283,8 +1281,7 @@ namespace Valrelio.EduApp32 {
 
             path = Define.path_template_dir + template_id;
             path += ".metadata";
-            url = path;
-            WWW www2 = new WWW( url );
+            WWW www2 = new WWW( path );
             yield return www2;
             // Same three-byte skip as the data file above.
             string metaStr = System.Text.Encoding.UTF8.GetString( www2.bytes, 3, www2.bytes.Length - 3 ); //BOM対策のため先頭３を外す
@@ -1393,7 +1390,7 @@ namespace Valrelio.EduApp32 {
         }
 
         public void actionCameraMode() {
-            bool isAutoMode = actionCameraMode2();
+            actionCameraMode2();
         }
 
         public bool actionCameraMode2() {
@@ -1516,7 +1513,6 @@ namespace Valrelio.EduApp32 {
         }
 
         public void trainSelectorAnimationFinished() {
-            TweenPosition t = BasicPanel.transform.Find( BASE_NAME + "/TrainSelector/Container" ).GetComponent<TweenPosition>();
             // Called when the container's tween ends. The flag tells whether this was the end of a
             // close or of an open.
             if ( isTrainSelectorShow ) {

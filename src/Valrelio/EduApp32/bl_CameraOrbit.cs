@@ -312,7 +312,7 @@ namespace Valrelio.EduApp32
 			zoom_prev_state_sight_edit = distance;
 			// Only retargets when the zoom is within 1 of 100, the rail-state distance. Any other
 			// zoom the player chose is kept.
-			if ( 100 - 1 <= distance && distance <= 100f + 1 ) {
+			if ( ZOOM_STATE_RAIL - 1 <= distance && distance <= ZOOM_STATE_RAIL + 1 ) {
 				if ( Define.ios_type == Define.IOS_TYPE.IPAD ) {
 					distance = ZOOM_STATE_SIGHT_EDIT_IPAD;
 				} else {
