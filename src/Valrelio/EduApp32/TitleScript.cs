@@ -63,18 +63,18 @@ namespace Valrelio.EduApp32 {
             }
 
             if (GameObject.Find("ValrelioAccessLogger") == null) {
-                GameObject o5 = Instantiate(Resources.Load("ValrelioAccessLogger"), new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
-                o5.name = "ValrelioAccessLogger";
+                GameObject accessLoggerObject = Instantiate(Resources.Load("ValrelioAccessLogger"), new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                accessLoggerObject.name = "ValrelioAccessLogger";
             }
 
             if (GameObject.Find("GoogleMobileAdsManager") == null) {
-                GameObject o = Instantiate(Resources.Load("GoogleMobileAdsManager"), new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
-                o.name = "GoogleMobileAdsManager";
+                GameObject adsManagerObject = Instantiate(Resources.Load("GoogleMobileAdsManager"), new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                adsManagerObject.name = "GoogleMobileAdsManager";
             }
 
             if (GameObject.Find("GAv4") == null) {
-                GameObject o4 = Instantiate(Resources.Load("GAv4"), new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
-                o4.name = "GAv4";
+                GameObject analyticsObject = Instantiate(Resources.Load("GAv4"), new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                analyticsObject.name = "GAv4";
             }
 
             // The language is chosen once here. JA_OR_EN becomes part of every UI path below, so
@@ -192,7 +192,7 @@ namespace Valrelio.EduApp32 {
             this.setShadow(shadow);
 
             if (PlatformUtility.IsLongerThan16to9()) {
-                Vector3 localScale3 = Vector3.zero;
+                Vector3 gridPosition = Vector3.zero;
                 float localScale = 0f;
 
                 BasicPanel.transform.Find("Common/" + JA_OR_EN + "/Center/Mobile").localScale = Vector3.one * 0.9f;
@@ -215,19 +215,19 @@ namespace Valrelio.EduApp32 {
                 // For example, x = 100 becomes 82.
                 localScale = 0.82f;
                 SelectPanel.transform.Find("Container_Selector/Menu_Template/SelectScrollView/Grid").localScale = Vector3.one * localScale;
-                localScale3 = SelectPanel.transform.Find("Container_Selector/Menu_Template/SelectScrollView/Grid").localPosition;
-                SelectPanel.transform.Find("Container_Selector/Menu_Template/SelectScrollView/Grid").localPosition = new Vector3(localScale3.x * localScale, localScale3.y, localScale3.z);
+                gridPosition = SelectPanel.transform.Find("Container_Selector/Menu_Template/SelectScrollView/Grid").localPosition;
+                SelectPanel.transform.Find("Container_Selector/Menu_Template/SelectScrollView/Grid").localPosition = new Vector3(gridPosition.x * localScale, gridPosition.y, gridPosition.z);
                 SelectPanel.transform.Find("Container_Selector/Menu_SaveData/SelectScrollView/Grid").localScale = Vector3.one * localScale;
                 SelectPanel.transform.Find("Container_Selector/Menu_SaveData/SelectScrollView/Draggable").localScale = Vector3.one * localScale;
-                localScale3 = SelectPanel.transform.Find("Container_Selector/Menu_SaveData/SelectScrollView/Grid").localPosition;
-                SelectPanel.transform.Find("Container_Selector/Menu_SaveData/SelectScrollView/Grid").localPosition = new Vector3(localScale3.x * localScale, localScale3.y, localScale3.z);
+                gridPosition = SelectPanel.transform.Find("Container_Selector/Menu_SaveData/SelectScrollView/Grid").localPosition;
+                SelectPanel.transform.Find("Container_Selector/Menu_SaveData/SelectScrollView/Grid").localPosition = new Vector3(gridPosition.x * localScale, gridPosition.y, gridPosition.z);
 
                 AddPackPanel.transform.Find("Container_Title/" + JA_OR_EN + "/TitleAddPack").GetComponent<UIWidget>().bottomAnchor.absolute -= 27;
                 AddPackPanel.transform.Find("Container_Title/" + JA_OR_EN + "/TitleAddPack").GetComponent<UIWidget>().topAnchor.absolute -= 27;
                 AddPackPanel.transform.Find("Container_Selector/Menu_AddPack/SelectScrollView/Grid").localScale = Vector3.one * localScale;
                 AddPackPanel.transform.Find("Container_Selector/Menu_AddPack/SelectScrollView/Draggable").localScale = Vector3.one * localScale;
-                localScale3 = AddPackPanel.transform.Find("Container_Selector/Menu_AddPack/SelectScrollView/Grid").localPosition;
-                AddPackPanel.transform.Find("Container_Selector/Menu_AddPack/SelectScrollView/Grid").localPosition = new Vector3(localScale3.x * localScale, localScale3.y, localScale3.z);
+                gridPosition = AddPackPanel.transform.Find("Container_Selector/Menu_AddPack/SelectScrollView/Grid").localPosition;
+                AddPackPanel.transform.Find("Container_Selector/Menu_AddPack/SelectScrollView/Grid").localPosition = new Vector3(gridPosition.x * localScale, gridPosition.y, gridPosition.z);
 
                 MenuPanel.transform.Find("Center").localScale = Vector3.one * localScale;
             }
@@ -292,14 +292,14 @@ namespace Valrelio.EduApp32 {
                 string metadataFilePath = Define.path_save_data_dir + current_edit_world_id + ".metadata";
                 // The write time is read before the file is rewritten so that it can be put back
                 // afterwards.
-                DateTime td = File.GetLastWriteTime(metadataFilePath);
+                DateTime lastWriteTime = File.GetLastWriteTime(metadataFilePath);
                 WorldMeta meta = JsonUtility.FromJson<WorldMeta>(File.ReadAllText(metadataFilePath, Encoding.UTF8));
                 meta.user_title = current_edit_world_user_title;
                 File.WriteAllText(metadataFilePath, JsonUtility.ToJson(meta), Encoding.UTF8);
                 // Putting back the old write time matters because the save list is sorted newest
                 // first by the metadata file's write time; without it, renaming a save would move
                 // it to the top.
-                File.SetLastWriteTime(metadataFilePath, td);
+                File.SetLastWriteTime(metadataFilePath, lastWriteTime);
 
                 EditMenuPanel.transform.Find("FirstMenu/" + JA_OR_EN + "/Text_Title").GetComponent<UILabel>().text = current_edit_world_user_title;
                 // The edit target is cleared after the rename is written, so later edit actions
@@ -631,25 +631,24 @@ namespace Valrelio.EduApp32 {
             // The copy's id is the current UTC time down to milliseconds, so it sorts after older
             // ids. Two copies made in the same millisecond would get the same id, and the
             // overwrite flag on File.Copy would then replace the first copy.
-            DateTime td = System.DateTime.UtcNow;
-            string s = td.ToString("yyyyMMddHHmmssfff");
+            string newWorldId = System.DateTime.UtcNow.ToString("yyyyMMddHHmmssfff");
 
             string original_world_id = current_edit_world_id;
 
             // 行動データのコピー
-            File.Copy(Define.path_save_data_dir + original_world_id + ".data", Define.path_save_data_dir + s + ".data", true);
+            File.Copy(Define.path_save_data_dir + original_world_id + ".data", Define.path_save_data_dir + newWorldId + ".data", true);
             // キャプチャ画像のコピー     
-            File.Copy(Define.path_save_data_dir + original_world_id + ".png", Define.path_save_data_dir + s + ".png", true);
+            File.Copy(Define.path_save_data_dir + original_world_id + ".png", Define.path_save_data_dir + newWorldId + ".png", true);
             // メタ情報のコピー             
 
             //meta.user_titleなどの更新
 
             string srcFilePath = Define.path_save_data_dir + original_world_id + ".metadata";
-            string destFilePath = Define.path_save_data_dir + s + ".metadata";
+            string destFilePath = Define.path_save_data_dir + newWorldId + ".metadata";
             WorldMeta meta = JsonUtility.FromJson<WorldMeta>(File.ReadAllText(srcFilePath, Encoding.UTF8));
             // The copied metadata must carry the new id, or the copy would point back to the
             // source save.
-            meta.world_id = s;
+            meta.world_id = newWorldId;
             meta.user_title = DataUtil.getCopyUserTitle(meta.user_title);
 
             // The metadata is written last, after the .data and .png copies. Because the list is
@@ -867,7 +866,7 @@ namespace Valrelio.EduApp32 {
             // These switches animate over 0.2 s, unlike the instant setup done when the menu
             // opens.
             tween.duration = 0.2f;
-            tween.Play(SoundManager.Instance.isPlayBGM ? false : true);
+            tween.Play(!SoundManager.Instance.isPlayBGM);
         }
 
         public void actionMenuSwitchSE() {
@@ -878,7 +877,7 @@ namespace Valrelio.EduApp32 {
 
             UITweener tween = MenuPanel.transform.Find("Center/" + JA_OR_EN + "/item2/switch/switch").GetComponent<UITweener>();
             tween.duration = 0.2f;
-            tween.Play(SoundManager.Instance.isPlaySE ? false : true);
+            tween.Play(!SoundManager.Instance.isPlaySE);
         }
 
         public void actionMenuSwitchShadow() {
@@ -893,7 +892,7 @@ namespace Valrelio.EduApp32 {
 
             UITweener tween = MenuPanel.transform.Find("Center/" + JA_OR_EN + "/item3/switch/switch").GetComponent<UITweener>();
             tween.duration = 0.2f;
-            tween.Play(shadow ? false : true);
+            tween.Play(!shadow);
         }
 
         public void actionMenuSwitchAutoScroll() {
@@ -908,7 +907,7 @@ namespace Valrelio.EduApp32 {
 
             UITweener tween = MenuPanel.transform.Find("Center/" + JA_OR_EN + "/item4/switch/switch").GetComponent<UITweener>();
             tween.duration = 0.2f;
-            tween.Play(autoScroll ? false : true);
+            tween.Play(!autoScroll);
         }
 
         IEnumerator GetUpdateInfoDateAsync() {
@@ -920,12 +919,12 @@ namespace Valrelio.EduApp32 {
             } else {
                 // うまく行ったときだけ入れ替え
                 updateInfoDateNumStr = www.downloadHandler.text;
-                string prefkeyLastUpdateInfoDate = PlayerPrefs.GetString("prefKeyLastUpdateInfoDate", "20001010123456");
+                string lastUpdateInfoDate = PlayerPrefs.GetString("prefKeyLastUpdateInfoDate", "20001010123456");
                 // The two values are compared as ordinal-style strings, which orders them
                 // correctly only while both have the same fixed-width digit form. The default is
                 // used when nothing was stored yet, so on first run any later server value shows
                 // the badge.
-                if (updateInfoDateNumStr.CompareTo(prefkeyLastUpdateInfoDate) > 0) {
+                if (updateInfoDateNumStr.CompareTo(lastUpdateInfoDate) > 0) {
                     // This badge path is fixed to the JA tree, not JA_OR_EN, unlike most paths in
                     // this class.
                     NGUITools.SetActiveSelf(BasicPanel.transform.Find("Common/JA/Top/btn_info/btn_info_badge").gameObject, true);

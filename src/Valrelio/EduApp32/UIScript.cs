@@ -235,15 +235,11 @@ namespace Valrelio.EduApp32 {
 		}
 
 		void Update () {
-			if (dispLoadingPanel) {
-			}
-
 			// Back key on Android, U key elsewhere. The branches are checked in order, and the
 			// first one that matches wins.
 			if ((Input.GetKeyDown(KeyCode.Escape) && Application.platform == RuntimePlatform.Android) || 
 				(Input.GetKeyDown(KeyCode.U) && Application.platform != RuntimePlatform.Android)) {
 				GameController.STATE state = GameController.Instance.state;
-				GameController.CAMERA_STATE cameraState = GameController.Instance.cameraState;
 				// Drive mode is left first. Stopping play needs a second press.
 				if (state == GameController.STATE.TRAIN_PLAY && GameController.Instance.isTrainPlayDrive) {
 					actionTrainPlayModeDrive();
@@ -411,7 +407,7 @@ namespace Valrelio.EduApp32 {
 		}
 
 		public void actionCameraMode() {
-			bool isAuto = actionCameraMode2();
+			actionCameraMode2();
 		}
 
 		public bool actionCameraMode2() {
@@ -436,10 +432,10 @@ namespace Valrelio.EduApp32 {
 		public void actionStop() {
 			SoundManager.Instance.playSE(SoundManager.Instance.se_Cancel);
 			GameController.Instance.changeState(GameController.STATE.RAIL);
-			UIButton btn = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_up").GetComponent<UIButton>();
-			btn.isEnabled = true;
-			UIButton btn2 = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_down").GetComponent<UIButton>();
-			btn2.isEnabled = true;
+			UIButton upButton = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_up").GetComponent<UIButton>();
+			upButton.isEnabled = true;
+			UIButton downButton = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_down").GetComponent<UIButton>();
+			downButton.isEnabled = true;
 			// Passing false means the short loading screen used when returning to rail mode.
 			loadingStart(false);
 		}
@@ -596,10 +592,10 @@ namespace Valrelio.EduApp32 {
 		public void actionMenuCameraReset() {
 			SoundManager.Instance.playSE(SoundManager.Instance.se_common_btn);
 			CameraOrbit.ResetCameraForStateRail();
-			UIButton btn = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_up").GetComponent<UIButton>();
-			btn.isEnabled = true;
-			UIButton btn2 = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_down").GetComponent<UIButton>();
-			btn2.isEnabled = true;
+			UIButton upButton = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_up").GetComponent<UIButton>();
+			upButton.isEnabled = true;
+			UIButton downButton = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_down").GetComponent<UIButton>();
+			downButton.isEnabled = true;
 		}
 
 		public void actionMenuTrainReset() {
@@ -714,21 +710,21 @@ namespace Valrelio.EduApp32 {
 			bool result;
 			CameraOrbit.changeAngleDown(out result);
 			SoundManager.Instance.playSE(SoundManager.Instance.se_CameraAngleChange);
-			UIButton btn = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_up").GetComponent<UIButton>();
-			btn.isEnabled = true;
-			UIButton btn2 = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_down").GetComponent<UIButton>();
+			UIButton upButton = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_up").GetComponent<UIButton>();
+			upButton.isEnabled = true;
+			UIButton downButton = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_down").GetComponent<UIButton>();
 			// The down button is disabled once changeAngleDown reports it can go no further.
-			btn2.isEnabled = result;
+			downButton.isEnabled = result;
 		}
 
 		public void actionChangeAngleUp() {
 			bool result;
 			CameraOrbit.changeAngleUp(out result);
 			SoundManager.Instance.playSE(SoundManager.Instance.se_CameraAngleChange);
-			UIButton btn = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_up").GetComponent<UIButton>();
-			btn.isEnabled = result;
-			UIButton btn2 = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_down").GetComponent<UIButton>();
-			btn2.isEnabled = true;
+			UIButton upButton = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_up").GetComponent<UIButton>();
+			upButton.isEnabled = result;
+			UIButton downButton = BasicPanel.transform.Find(BASE_NAME + "/Bottom/CameraController/Cross/btn_down").GetComponent<UIButton>();
+			downButton.isEnabled = true;
 		}
 
 		public void actionChangeAngleLeft() {
@@ -804,7 +800,6 @@ namespace Valrelio.EduApp32 {
 		/// opened.
 		/// </summary>
 		public void sightSelectorAnimationFinished() {
-			TweenPosition tw = BasicPanel.transform.Find(BASE_NAME + "/SightSelector/Container").GetComponent<TweenPosition>();
 			if (isSightSelectorShow) {
 				NGUITools.SetActive(BasicPanel.transform.Find(BASE_NAME + "/SightSelector/Container/SelectScrollView").gameObject, false);
 				NGUITools.SetActive(BasicPanel.transform.Find(BASE_NAME + "/SightSelector").gameObject, false);
@@ -847,7 +842,7 @@ namespace Valrelio.EduApp32 {
 				float width = BasicPanel.transform.Find(BASE_NAME + "/Bottom").GetComponent<UIWidget>().localSize.x;
 				// 55.5 is the grid's fixed vertical offset. The x value of half the Bottom width
 				// moves the first icon to the left edge.
-				sv.transform.Find("Grid").transform.localPosition = new Vector3(- width * 0.5f, 55.5f, 0);
+				sv.transform.Find("Grid").localPosition = new Vector3(- width * 0.5f, 55.5f, 0);
 			}
 			NGUITools.SetActive(sv.gameObject, true);
 			NGUITools.SetActive(BasicPanel.transform.Find(BASE_NAME + "/SightSelector/Container/CloseBtn").gameObject, true);
@@ -985,7 +980,6 @@ namespace Valrelio.EduApp32 {
 		/// close tween ends.
 		/// </summary>
 		public void trainSelectorAnimationFinished() {
-			TweenPosition tw = BasicPanel.transform.Find(BASE_NAME + "/TrainSelector/Container").GetComponent<TweenPosition>();
 			if (isTrainSelectorShow) {
 				NGUITools.SetActive(BasicPanel.transform.Find(BASE_NAME + "/TrainSelector/Container/SelectScrollView").gameObject, false);
 				NGUITools.SetActive(BasicPanel.transform.Find(BASE_NAME + "/TrainSelector").gameObject, false);
@@ -1130,7 +1124,6 @@ namespace Valrelio.EduApp32 {
 		/// Same open/close rule as the other two selectors.
 		/// </summary>
 		public void railAttachmentSelectorAnimationFinished() {
-			TweenPosition tw = BasicPanel.transform.Find(BASE_NAME + "/RailAttachmentSelector/Container").GetComponent<TweenPosition>();
 			if (isRailAttachmentSelectorShow) {
 				NGUITools.SetActive(BasicPanel.transform.Find(BASE_NAME + "/RailAttachmentSelector/Container/SelectScrollView").gameObject, false);
 				NGUITools.SetActive(BasicPanel.transform.Find(BASE_NAME + "/RailAttachmentSelector").gameObject, false);
