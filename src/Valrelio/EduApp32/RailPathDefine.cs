@@ -434,13 +434,13 @@ namespace Valrelio.EduApp32 {
 			}
 
 			//Path 10
-			const int pointDown = 100;
+			const int pointLength2 = 100;
 			// Path 10 is a straight run of 5 along +x with interval 5 / 100 = 0.05, giving 101
 			// points.
 			length[10] = 5f;
-			interval[10] = length[10] / pointDown;
-			PathVecs [10] = new Vector3[pointDown + 1];
-			for (int i = 0; i <= pointDown; i++) {
+			interval[10] = length[10] / pointLength2;
+			PathVecs [10] = new Vector3[pointLength2 + 1];
+			for (int i = 0; i <= pointLength2; i++) {
 				// The last point is 100 × 0.05 = 5, which equals length[10].
 				PathVecs [10][i] = new Vector3 (i * interval[10], 0f, 0.0f);
 			}

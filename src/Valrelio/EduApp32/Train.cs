@@ -144,7 +144,7 @@ namespace Valrelio.EduApp32
                             if (isEndPoint)
                             {
                                 direction *= -1;
-                                for (int i = 0; i < (int)wagons.Count; i++)
+                                for (int i = 0; i < wagons.Count; i++)
                                 {
                                     wagons[i].setOppositeDirection();
                                 }
@@ -166,7 +166,7 @@ namespace Valrelio.EduApp32
             if (speed != tempSpeed)
             {
                 speed = tempSpeed;
-                for (int i = 0; i < (int)wagons.Count; i++)
+                for (int i = 0; i < wagons.Count; i++)
                 {
                     wagons[i].setSpeed(speed);
                 }
@@ -367,12 +367,12 @@ namespace Valrelio.EduApp32
                         return false;
                     }
 
-                    Rail rail2 = tip.getRail();
+                    Rail nextRail = tip.getRail();
                     // If the rails meet end-to-start the facing is kept, otherwise the next rail
                     // runs the other way and the facing flips.
                     if (targetRailIsReverse)
                     {
-                        if (RailHelper.isOppositeDirection(targetRail.GetComponent<Rail>().fromto.from, rail2.fromto.to))
+                        if (RailHelper.isOppositeDirection(targetRail.GetComponent<Rail>().fromto.from, nextRail.fromto.to))
                         {
                             targetRailIsReverse = targetRailIsReverse;
                         }
@@ -383,7 +383,7 @@ namespace Valrelio.EduApp32
                     }
                     else
                     {
-                        if (RailHelper.isOppositeDirection(targetRail.GetComponent<Rail>().fromto.to, rail2.fromto.from))
+                        if (RailHelper.isOppositeDirection(targetRail.GetComponent<Rail>().fromto.to, nextRail.fromto.from))
                         {
                             targetRailIsReverse = targetRailIsReverse;
                         }
@@ -394,12 +394,12 @@ namespace Valrelio.EduApp32
                     }
                     MyDebug.Log("targetRailIsReverse:" + targetRailIsReverse);
 
-                    targetRail = rail2.gameObject;
+                    targetRail = nextRail.gameObject;
 
                     // Carries the leftover distance onto the next rail; it is kept at least 0.001
                     // so the position is never 0 or negative.
                     targetRailPathPosition -= targetRailLength;
-                    targetRailLength = RailPathDefine.length[rail2.railPath.railTypeI];
+                    targetRailLength = RailPathDefine.length[nextRail.railPath.railTypeI];
                     if (targetRailPathPosition < 0.001f)
                     {
                         targetRailPathPosition = 0.001f;
@@ -489,7 +489,7 @@ namespace Valrelio.EduApp32
             wagonHit = false;
             bool isLeadWagon = (next == 0);
             // Spawned 10 units below the origin so it does not show before setup places it.
-            GameObject wagon = (GameObject)Instantiate(PrefabHolder.Instance.wagonPrefab, new Vector3(0, -10, 0), Quaternion.identity);
+            GameObject wagon = Instantiate(PrefabHolder.Instance.wagonPrefab, new Vector3(0, -10, 0), Quaternion.identity);
             wagon.name = PrefabHolder.Instance.wagonPrefab.name;
             wagon.transform.parent = transform;
             wagon.GetComponent<Wagon>().setup(targetRailPath, targetSplinePosition, trainId, targetRailIsReverses[next], isLeadWagon);
@@ -618,7 +618,7 @@ namespace Valrelio.EduApp32
                 wagons[i].setWagonDirection(direction == -1);
                 if (i == wagons.Count / 2)
                 {
-                    GameObject gameObj = (GameObject)Instantiate(PrefabHolder.Instance.trainSoundPrefab);
+                    GameObject gameObj = Instantiate(PrefabHolder.Instance.trainSoundPrefab);
                     gameObj.name = PrefabHolder.Instance.trainSoundPrefab.name;
                     Transform gameObjTransform = gameObj.transform;
                     gameObjTransform.parent = wagons[i].transform;
@@ -672,7 +672,7 @@ namespace Valrelio.EduApp32
         /// rail ends.
         /// </summary>
         public GameObject restoreWagon(RailPath targetRailPath, float targetPosition, bool isReverse){
-            GameObject wagon = (GameObject)Instantiate(PrefabHolder.Instance.wagonPrefab);
+            GameObject wagon = Instantiate(PrefabHolder.Instance.wagonPrefab);
             wagon.name = PrefabHolder.Instance.wagonPrefab.name;
             wagon.transform.parent = transform;
 
@@ -977,7 +977,7 @@ namespace Valrelio.EduApp32
             // A three-tip pin is a point; the branch set by switchState is the rail ahead.
             if (tip.belongPin.tips.Count == 3)
             {
-                tip = tip.belongPin.switchState == 0 ? tip.belongPin.pointTipBranchL : tip.belongPin.pointTipBranchR;
+                tip = tip.belongPin.switchState == Pin.SWITCH_STATE.L ? tip.belongPin.pointTipBranchL : tip.belongPin.pointTipBranchR;
                 if (tip.getRail().isCrossing)
                 {
                     tip.getRail().crossing.BarClose();

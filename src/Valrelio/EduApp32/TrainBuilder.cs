@@ -30,7 +30,7 @@ namespace Valrelio.EduApp32
 
         public GameObject InstantiateTrainObject(GameObject _rail, string trainId)
         {
-            GameObject trainObj = (GameObject)Instantiate(PrefabHolder.Instance.trainPrefab);
+            GameObject trainObj = Instantiate(PrefabHolder.Instance.trainPrefab);
             trainObj.name = PrefabHolder.Instance.trainPrefab.name;
             Train train = trainObj.GetComponent<Train>();
             Transform trainTransform = trainObj.transform;
@@ -44,7 +44,7 @@ namespace Valrelio.EduApp32
         /// InstantiateRestoreWagonObject, with no track calculation.
         /// </summary>
         public GameObject InstantiateRestoreTrainObject(string trainId){
-            GameObject trainObj = (GameObject)Instantiate(PrefabHolder.Instance.trainPrefab);
+            GameObject trainObj = Instantiate(PrefabHolder.Instance.trainPrefab);
             trainObj.name = PrefabHolder.Instance.trainPrefab.name;
             Train train = trainObj.GetComponent<Train>();
             Transform trainTransform = trainObj.transform;

@@ -74,7 +74,7 @@ namespace Valrelio.EduApp32{
 				return (item.name == prefabName);
 			});
 			// If no prefab has the requested name, Find returns null and Instantiate fails here.
-			GameObject instancedObject = GameObject.Instantiate (prefab) as GameObject;
+			GameObject instancedObject = GameObject.Instantiate (prefab);
 			instancedObject.name = prefab.name;
 			instancedObject.transform.parent = this.transform.Find ("AxisOfRotation/Body");
 			instancedObject.transform.localPosition = Vector3.zero;
@@ -171,15 +171,15 @@ namespace Valrelio.EduApp32{
 		}
 
 		// 客車の列車進行方向を示す矢印の向きを変更
-		public void setDirectionArrow(int param){
+		public void setDirectionArrow(int direction){
 			// 1 lights the forward arrow, -1 lights the back arrow, and any other value shows both
 			// arrows in their off state.
-			if (param == 1) {
+			if (direction == 1) {
 				transform.Find ("AxisOfRotation/DirectionArrowForward").gameObject.SetActive (true);
 				transform.Find ("AxisOfRotation/DirectionArrowBack").gameObject.SetActive (false);
 				transform.Find ("AxisOfRotation/DirectionArrowForwardOff").gameObject.SetActive (false);
 				transform.Find ("AxisOfRotation/DirectionArrowBackOff").gameObject.SetActive (true);
-			}else if (param == -1) {
+			}else if (direction == -1) {
 				transform.Find ("AxisOfRotation/DirectionArrowForward").gameObject.SetActive (false);
 				transform.Find ("AxisOfRotation/DirectionArrowBack").gameObject.SetActive (true);
 				transform.Find ("AxisOfRotation/DirectionArrowForwardOff").gameObject.SetActive (true);

@@ -25,16 +25,16 @@ namespace Valrelio.EduApp32{
 				if (other.name == "RailEndCollider") {
 					// Relies on a fixed hierarchy: the Pin sits two levels above the end collider,
 					// the Wagon three above this object and the Train four above.
-					int targetEnd = other.transform.parent.parent.GetComponent<Pin>().level;
-					this.transform.parent.parent.parent.parent.GetComponent<Train> ().wagonOnEndReached (this.transform.parent.parent.parent.GetComponent<Wagon> (), targetEnd);
+					int endLevel = other.transform.parent.parent.GetComponent<Pin>().level;
+					this.transform.parent.parent.parent.parent.GetComponent<Train> ().wagonOnEndReached (this.transform.parent.parent.parent.GetComponent<Wagon> (), endLevel);
 				} else if (other.name == "WagonCollider") {
 					// Contact between wagons of the same train is ignored. Contact with a
 					// different train is reported as reaching end level 1.
 					if (this.transform.parent.parent.parent.parent.GetComponent <Train> ().GetInstanceID() == other.transform.parent.parent.parent.parent.GetComponent <Train> ().GetInstanceID()) {
 						return;
 					}
-					int targetEnd = 1;
-					this.transform.parent.parent.parent.parent.GetComponent<Train> ().wagonOnEndReached (this.transform.parent.parent.parent.GetComponent<Wagon> (), targetEnd);
+					int endLevel = 1;
+					this.transform.parent.parent.parent.parent.GetComponent<Train> ().wagonOnEndReached (this.transform.parent.parent.parent.GetComponent<Wagon> (), endLevel);
 				}
 
 			} else if(hitTesting) {
