@@ -34,7 +34,7 @@ namespace Valrelio.EduApp32
 		/// </summary>
 		public GameObject InstantiateArrowsObject(Vector3 _pos, DIRECTION _dir, Pin _pin, Tip _tip)
 		{
-			GameObject gameObj = (GameObject)Instantiate(PrefabHolder.Instance.arrowsPrefab);
+			GameObject gameObj = Instantiate(PrefabHolder.Instance.arrowsPrefab);
 			gameObj.name = PrefabHolder.Instance.arrowsPrefab.name;
 			Arrows self = gameObj.GetComponent<Arrows>();
 			self.fromDirection = _dir;

@@ -249,13 +249,13 @@ namespace Valrelio.EduApp32
 
 		public List<Rail>getRails()
 		{
-			List<Rail> rules = new List<Rail>();
+			List<Rail> rails = new List<Rail>();
 			foreach(Tip tip in tips) {
-				if (!rules.Contains(tip.getRail())) {
-					rules.Add(tip.getRail());
+				if (!rails.Contains(tip.getRail())) {
+					rails.Add(tip.getRail());
 				}
 			}
-			return rules;
+			return rails;
 		}
 		
 		/// <summary>
@@ -408,7 +408,7 @@ namespace Valrelio.EduApp32
 		}
 		// ポイントブロックを非表示
 		public void hidePoint() {
-			transform.Find("Point").gameObject.SetActive(false);;
+			transform.Find("Point").gameObject.SetActive(false);
 		}
 	
 		public void changeSwitchState() {
@@ -473,7 +473,7 @@ namespace Valrelio.EduApp32
 				girders = new GameObject[level-1];
 
 				for( int i = 0; i < level-1; i++ ){
-					girderGo =(GameObject)Instantiate( PrefabHolder.Instance.girderPrefab);
+					girderGo =Instantiate( PrefabHolder.Instance.girderPrefab);
 					girders[i] = girderGo;
 					girderGo.name = PrefabHolder.Instance.girderPrefab.name;
 					objGo = girderGo.transform;

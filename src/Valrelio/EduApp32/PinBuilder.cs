@@ -48,9 +48,9 @@ namespace Valrelio.EduApp32
 			objTr.localScale = Vector3.one;
 
 			// ピンの中身（表示物
-			GameObject pin2 = Instantiate( PrefabHolder.Instance.innerPinPrefab);
-			pin2.name = PrefabHolder.Instance.innerPinPrefab.name;
-			objTr = pin2.transform;
+			GameObject innerPin = Instantiate( PrefabHolder.Instance.innerPinPrefab);
+			innerPin.name = PrefabHolder.Instance.innerPinPrefab.name;
+			objTr = innerPin.transform;
 			objTr.parent = pin.transform;
 			objTr.localPosition = Vector3.zero;
 			objTr.localRotation = Quaternion.identity;
@@ -58,14 +58,14 @@ namespace Valrelio.EduApp32
 
 			// The switch block is made hidden on every pin; showPoint turns it on once the pin has
 			// three tips.
-			GameObject pin3 = Instantiate( PrefabHolder.Instance.pointPrefab);
-			pin3.name = PrefabHolder.Instance.pointPrefab.name;
-			objTr = pin3.transform;
+			GameObject point = Instantiate( PrefabHolder.Instance.pointPrefab);
+			point.name = PrefabHolder.Instance.pointPrefab.name;
+			objTr = point.transform;
 			objTr.parent = pin.transform;
 			objTr.localPosition = Vector3.zero;
 			objTr.localRotation = Quaternion.identity;
 			objTr.localScale = Vector3.one;
-			pin3.SetActive(false);
+			point.SetActive(false);
 
 			return pin;
 

@@ -153,7 +153,7 @@ namespace Valrelio.EduApp32
 			float offset = RailHelper.getDegree(direction);
 
 			// レール生成
-			railGO = (GameObject)Instantiate( PrefabHolder.Instance.prefabRails[(int)railType] );
+			railGO = Instantiate( PrefabHolder.Instance.prefabRails[(int)railType] );
 			railGO.name = PrefabHolder.Instance.prefabRails[(int)railType].name;
 			Transform objGO = railGO.transform;
 
@@ -389,8 +389,8 @@ namespace Valrelio.EduApp32
 					// 分岐３になるものは配置不可
 					if (endOtherGO.GetComponent<Tip> ().belongPin.tips.Count >= 3) {
 						usableRail = false;
-					} else if (endOtherGO.GetComponent<Tip> ().getWorldDirection () == endTip.GetComponent<Tip> ().getWorldDirection () ||
-					           RailHelper.getInverseDirection (endOtherGO.GetComponent<Tip> ().getWorldDirection ()) == endTip.GetComponent<Tip> ().getWorldDirection ()) {
+					} else if (endOtherGO.GetComponent<Tip> ().getWorldDirection () == endTip.getWorldDirection () ||
+					           RailHelper.getInverseDirection (endOtherGO.GetComponent<Tip> ().getWorldDirection ()) == endTip.getWorldDirection ()) {
 
 						if (endHitCount == 2) {		// 接続先のTipが2つ
 							if (isSlope ()) {
@@ -411,7 +411,7 @@ namespace Valrelio.EduApp32
 								// 警告処理	排除する
 							} else {
 								if (isSlope () ) {
-									if (endOtherGO.GetComponent<Tip> ().getWorldDirection () == endTip.GetComponent<Tip> ().getWorldDirection ()) {
+									if (endOtherGO.GetComponent<Tip> ().getWorldDirection () == endTip.getWorldDirection ()) {
 										usableRail = false;
 									} else {
 										usableRail = true;

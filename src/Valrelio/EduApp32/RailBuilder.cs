@@ -51,7 +51,7 @@ namespace Valrelio.EduApp32
 	    /// railType and direction.
 	    /// </summary>
 	    public GameObject InstantiateRailObject(Vector3 _startPos, DIRECTION _from, DESTINATION _dest, bool isFirst, bool isShort){
-	        GameObject gameObj = (GameObject)Instantiate(PrefabHolder.Instance.railPrefab);
+	        GameObject gameObj = Instantiate(PrefabHolder.Instance.railPrefab);
 	        gameObj.name = PrefabHolder.Instance.railPrefab.name;
 	        Rail self = gameObj.GetComponent<Rail>();
 	
@@ -101,7 +101,7 @@ namespace Valrelio.EduApp32
 	    }
 	    public IEnumerator InstantiateTestRailObject(Vector3 _startPos, DIRECTION _from, DESTINATION _dest, bool isShort)
 	    {
-	      GameObject gameObj = (GameObject)Instantiate(PrefabHolder.Instance.railPrefab);
+	      GameObject gameObj = Instantiate(PrefabHolder.Instance.railPrefab);
 	      gameObj.name = PrefabHolder.Instance.railPrefab.name;
 	      Rail self = gameObj.GetComponent<Rail>();
 	
@@ -136,7 +136,7 @@ namespace Valrelio.EduApp32
 	    }
 	    public GameObject InstantiateRestoreRailObject(Vector3 _startPos, DIRECTION _from, DESTINATION _dest, bool isShort)
 	    {
-	        GameObject gameObj = (GameObject)Instantiate(PrefabHolder.Instance.railPrefab);
+	        GameObject gameObj = Instantiate(PrefabHolder.Instance.railPrefab);
 	        gameObj.name = PrefabHolder.Instance.railPrefab.name;
 	        Rail self = gameObj.GetComponent<Rail>();
 	

@@ -21,7 +21,7 @@ namespace Valrelio.EduApp32
 	    /// </summary>
 	    public IEnumerator InstantiateTestRailObject(Vector3 _startPos, DIRECTION _from, DESTINATION _dest, bool isShort)
 	    {
-	      GameObject gameObj = (GameObject)Instantiate(PrefabHolder.Instance.railPrefab);
+	      GameObject gameObj = Instantiate(PrefabHolder.Instance.railPrefab);
 	      gameObj.name = PrefabHolder.Instance.railPrefab.name;
 	      Rail self = gameObj.GetComponent<Rail>();
 	
