@@ -29,7 +29,7 @@ public class LoadingObj : MonoBehaviour {
 	public GameObject childO2;
 	bool loop = false;
 	float delaytime = 0.15f;
-	float yy = 1f;
+	float letterY = 1f;
 	Vector3 pos;
 	List<GameObject> objs;
 	List<GameObject> children;
@@ -80,14 +80,14 @@ public class LoadingObj : MonoBehaviour {
 			return;
 		// Letter target height climbs 2 per cycle, 3, 5, 7 after a reset, until pause sets it back
 		// to 1.
-		yy += 2f;
+		letterY += 2f;
 		iTween.MoveAdd (gameObject, iTween.Hash ("y", -0.05f, "time", 5f, "easetype", "linear","islocal",true, "oncomplete", "ObjAnimation","oncompletetarget",gameObject) );
 		if (longVersion) {
 			int i=1;
 			foreach (GameObject g in objs) {
 				// A delay of 0.15 × i staggers the letters: the first starts at 0.15 s, the
 				// twelfth at 1.8 s.
-				iTween.MoveTo (g, iTween.Hash ("y", yy, "time", 1f, "delay", delaytime * i, "easetype", "easeInOutExpo", "islocal", true, "ignoretimescale", false));
+				iTween.MoveTo (g, iTween.Hash ("y", letterY, "time", 1f, "delay", delaytime * i, "easetype", "easeInOutExpo", "islocal", true, "ignoretimescale", false));
 				i++;
 			}
 			i=1;
@@ -117,7 +117,7 @@ public class LoadingObj : MonoBehaviour {
 			iTween.Stop (c);
 			c.transform.localRotation = Quaternion.identity;
 		}
-		yy = 1;
+		letterY = 1;
 		loop = false;
 	}
 

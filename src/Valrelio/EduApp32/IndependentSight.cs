@@ -83,7 +83,7 @@ namespace Valrelio.EduApp32
 		    {
 					// Rails drop the pointer height and sit at y = 0; other pieces keep pos.y.
 					pos = new Vector3(pos.x + GRID_UNIT, 0.0f, pos.z + GRID_UNIT);
-	           		pos = new Vector3(Mathf.Floor(pos.x / 5.0f) * 5.0f, 0.0f, Mathf.Floor(pos.z / 5.0f) * 5.0f);
+	           		pos = new Vector3(Mathf.Floor(pos.x / GRID_UNIT_RAIL) * GRID_UNIT_RAIL, 0.0f, Mathf.Floor(pos.z / GRID_UNIT_RAIL) * GRID_UNIT_RAIL);
 		    }else{
 				if(isHalfShifting){
 					pos = new Vector3(Mathf.Floor(pos.x / GRID_UNIT) * GRID_UNIT+1.25f, pos.y, Mathf.Floor(pos.z / GRID_UNIT) * GRID_UNIT+1.25f);
@@ -129,8 +129,8 @@ namespace Valrelio.EduApp32
 	        }
 	        else
 	        {
-	            var iteratorRotateUnit = SightDefine.Instance.GetSightParam(sightName).rotateUnit;
-	            transform.Rotate(new Vector3(0.0f, iteratorRotateUnit, 0.0f));
+	            var rotateUnit = SightDefine.Instance.GetSightParam(sightName).rotateUnit;
+	            transform.Rotate(new Vector3(0.0f, rotateUnit, 0.0f));
         }
         }
 

@@ -36,21 +36,21 @@ namespace Valrelio.EduApp32
 		{
 			IndependentSight ans=null;
 
-			GameObject iteratorSight = Instantiate(PrefabHolder.Instance.sightPrefab) ;
-			iteratorSight.name = PrefabHolder.Instance.sightPrefab.name;
-			iteratorSight.transform.parent=PrefabHolder.Instance.sightParent.transform;
-			iteratorSight.transform.localRotation=Quaternion.Euler(new Vector3(0f,degree,0f));
-			ans=iteratorSight.GetComponent<IndependentSight>();
+			GameObject sightObject = Instantiate(PrefabHolder.Instance.sightPrefab) ;
+			sightObject.name = PrefabHolder.Instance.sightPrefab.name;
+			sightObject.transform.parent=PrefabHolder.Instance.sightParent.transform;
+			sightObject.transform.localRotation=Quaternion.Euler(new Vector3(0f,degree,0f));
+			ans=sightObject.GetComponent<IndependentSight>();
 			ans.sightName = _sightId;
 
-			GameObject iteratorVisible = PrefabHolder.Instance.sightPrefabs.Find(delegate(GameObject item){
+			GameObject visiblePrefab = PrefabHolder.Instance.sightPrefabs.Find(delegate(GameObject item){
 				return item.name == "Sight_"+_sightId;
 			});
-			GameObject iteratorVisibleSight = Instantiate(iteratorVisible);
-			iteratorVisibleSight.name = iteratorVisible.name;
-			iteratorVisibleSight.transform.parent=iteratorSight.transform;
-            iteratorVisibleSight.transform.localPosition = Vector3.zero;
-			iteratorVisibleSight.transform.localRotation=Quaternion.identity;
+			GameObject visibleObject = Instantiate(visiblePrefab);
+			visibleObject.name = visiblePrefab.name;
+			visibleObject.transform.parent=sightObject.transform;
+            visibleObject.transform.localPosition = Vector3.zero;
+			visibleObject.transform.localRotation=Quaternion.identity;
 			ans.Prepare();
 		
 		    if (ans.sightDispHitArea != null)
@@ -73,23 +73,23 @@ namespace Valrelio.EduApp32
 		{
 			IndependentSight ans=null;
 			
-			GameObject iteratorSight = Instantiate(PrefabHolder.Instance.sightPrefab) ;
-			iteratorSight.name = PrefabHolder.Instance.sightPrefab.name;
-			iteratorSight.transform.parent=PrefabHolder.Instance.sightParent.transform;
-			iteratorSight.transform.localRotation=Quaternion.Euler(new Vector3(0f,degree,0f));
-			ans=iteratorSight.GetComponent<IndependentSight>();
+			GameObject sightObject = Instantiate(PrefabHolder.Instance.sightPrefab) ;
+			sightObject.name = PrefabHolder.Instance.sightPrefab.name;
+			sightObject.transform.parent=PrefabHolder.Instance.sightParent.transform;
+			sightObject.transform.localRotation=Quaternion.Euler(new Vector3(0f,degree,0f));
+			ans=sightObject.GetComponent<IndependentSight>();
 			ans.sightName = _sightId;
 			ans.isPending = false;
 			
-			GameObject iteratorVisible = PrefabHolder.Instance.sightPrefabs.Find(delegate(GameObject item){
+			GameObject visiblePrefab = PrefabHolder.Instance.sightPrefabs.Find(delegate(GameObject item){
 				return item.name == "Sight_"+_sightId;
 			});
-			GameObject iteratorVisibleSight = Instantiate(iteratorVisible);
-			iteratorVisibleSight.name = iteratorVisible.name;
-			iteratorVisibleSight.transform.parent=iteratorSight.transform;
-			iteratorVisibleSight.transform.localPosition = Vector3.zero;
-			iteratorVisibleSight.transform.localRotation=Quaternion.identity;
-			iteratorSight.transform.position = _startPos;
+			GameObject visibleObject = Instantiate(visiblePrefab);
+			visibleObject.name = visiblePrefab.name;
+			visibleObject.transform.parent=sightObject.transform;
+			visibleObject.transform.localPosition = Vector3.zero;
+			visibleObject.transform.localRotation=Quaternion.identity;
+			sightObject.transform.position = _startPos;
 			return ans;
 		}
 	}
