@@ -529,6 +529,32 @@ namespace EduApp32.Tests
 		}
 
 		[Fact]
+		public void ASecondPickAfterARefusedOneKeepsTheSelectorOpenAndItsCloseGoesBackToRail()
+		{
+			OpenTemplate();
+			GameController gc = GameController.Instance;
+			// A loop of six left curves off the middle pin ends in a 5-long S2, too short for any train.
+			Tap(PinAt(-5f, 0f, 0f).transform.Find("Pin/Ball").gameObject);
+			for (int i = 0; i < 6; i++)
+			{
+				TapArrow("ForwardLeft", "forward_left");
+			}
+			TapArrow("Forward", "forward");
+			TapRail(RailFrom(-15f, 0f, 10f, RAIL_TYPE.S2));
+			Click("btn_rail/balloon/btn_addtrain", 1f);
+			Click("TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[1]", 1f);
+			Click("TrainSelector/Container/SelectScrollView/Grid/Button_TrainSelect(Clone)[12]", 1f);
+			Assert.Empty(Trains().Single().wagons);
+			Assert.Same(SoundManager.Instance.se_common_error, Se.lastOneShot);
+			Click("TrainSelector/Container/CloseBtn", 1f);
+			Assert.Equal(GameController.STATE.RAIL, gc.state);
+			Assert.Empty(Trains());
+			Assert.True(Shown("btn_play"));
+			Assert.False(Enabled("btn_play"));
+			NoErrors();
+		}
+
+		[Fact]
 		public void ACancelledFirstTrainLeavesPlayDisabled()
 		{
 			OpenTemplate();

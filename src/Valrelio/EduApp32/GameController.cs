@@ -1580,7 +1580,6 @@ namespace Valrelio.EduApp32
                 return;
             }
             Object.Destroy(this.createTrain_trainTarget);
-            Invoke("eraseTrainAfter", 0.1f);
             this.createTrain_trainTarget = null;
             this.showPins(true);
         }

@@ -1072,6 +1072,7 @@ namespace Valrelio.EduApp32 {
 			GameController.Instance.changeState(GameController.STATE.RAIL);
 			hideAddTrainButtons();
 			hideRailButton();
+			Invoke("updateDisplayUI", 0.1f);
 		}
 		
 		public void trainSelectOKButton() {
